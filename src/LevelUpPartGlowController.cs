@@ -1,0 +1,67 @@
+using UnityEngine;
+
+/// <summary>
+/// Fades and scales in the glow behind a level-up part. The fade starts 0.25s after the scale and
+/// lasts 2s.
+/// </summary>
+public class LevelUpPartGlowController : MonoBehaviour
+{	
+	//----------------------------------------
+	// Set in Inspector
+	//----------------------------------------
+	[SerializeField] private GameObject glow;
+
+	private BasicTween alphaTween;
+	private BasicTween scaleTween;
+	
+	private bool _open;
+	private bool _openComplete;
+	
+	//----------------------------------------
+	// Open
+	//----------------------------------------
+	public void Open(float fuse)
+	{
+		alphaTween = new BasicTween(0, 1, 2, new EaseFuntion(Ease.QuartEaseOut), fuse + 0.25f);
+		GetComponent<CanvasGroup>().alpha = alphaTween.value;
+
+		scaleTween = new BasicTween(0.6f, 1, 0.75f, new EaseFuntion(Ease.QuartEaseOut), fuse);
+		glow.transform.localScale = new Vector3(scaleTween.value, scaleTween.value, 1);
+		scaleTween.AddEventListener("complete",onOpenComplete);
+		
+		_open = true;
+	}
+
+	//----------------------------------------
+	// Close
+	//----------------------------------------
+	public void Close()
+	{
+		_open = false;
+		_openComplete = false;
+	
+		if(scaleTween != null) scaleTween.RemoveEventListener("complete",onOpenComplete);
+	}
+
+	//----------------------------------------
+	// Update
+	//----------------------------------------
+	public void Update()
+	{
+		// Updates stop once the 0.75s scale finishes, so the alpha stays wherever it had reached.
+		if (_open && !_openComplete)
+		{
+			float a = alphaTween.Update();
+			GetComponent<CanvasGroup>().alpha = a;
+
+			float s = scaleTween.Update();
+			glow.transform.localScale = new Vector3(s, s, 1);
+		}
+	}
+
+	private void onOpenComplete()
+	{
+		scaleTween.RemoveEventListener("complete",onOpenComplete);
+		_openComplete = true;
+	}	
+}

@@ -1,0 +1,88 @@
+using UnityEngine;
+
+/// <summary>
+/// Special-ability tutorial: freezes time when the local blade's spirit reaches 1 and waits for the
+/// player to trigger the ability.
+/// </summary>
+public class ScanTutorialDialog : DialogController
+{
+    public GameObject pushButtonPrompt;
+	public CanvasGroup ButtonContainer;
+
+	private bool wasShowingButtons;
+	private bool activatedSpirit;
+	private TimingManager.Token pauseToken;
+	
+	public override void Enter ()
+	{
+		base.Enter ();
+
+        pushButtonPrompt.SetActive(false);
+        BladeManager.Instance.GetLocalBlade().AddBuff(BaseBuff.BuffType.TUTORIAL, 1.0f, 1000f);
+		ButtonContainer.alpha = 0;
+		wasShowingButtons = false;
+		activatedSpirit = false;
+		
+		Entered ();
+	}
+
+	private void Update ()
+	{
+		BeyBlade lb = BladeManager.Instance.GetLocalBlade();
+		BeyBlade rb = BladeManager.Instance.GetRemoteBlade();
+		
+		// Buttons show only while both blades exist and are ACTIVE; the flag makes each fade start
+		// once per change.
+		bool showBtns = lb != null && lb.GetState() == BeyBlade.BeyBladeState.ACTIVE && rb != null && rb.GetState() == BeyBlade.BeyBladeState.ACTIVE;
+		
+		if (showBtns && !wasShowingButtons)
+		{
+			ButtonContainer.gameObject.FadeIn(1.0f, EaseMode.In, EaseType.Quadratic, 0f);
+			wasShowingButtons = true;
+		}
+		else if (!showBtns && wasShowingButtons)
+		{
+			ButtonContainer.gameObject.FadeOut(1.0f, EaseMode.Out, EaseType.Quadratic, 0f);
+			wasShowingButtons = false;
+		}
+		
+		// pauseToken guards against stacking more time-scale changes while the prompt is up;
+		// activatedSpirit stops it reopening afterwards.
+		if (!activatedSpirit && pauseToken == null && BladeManager.Instance.GetLocalBlade().Attributes.GetSpirit() >= 1.0f)
+		{
+			pushButtonPrompt.SetActive(true);
+			CameraManager.Instance.SetCamera (BaseCamera.CameraType.FIRSTPERSON, BladeManager.Instance.GetLocalBlade().transform, BladeManager.Instance.GetRemoteBlade().transform,
+			                                                 3f, new Vector3 (1.5f, 0.75f, 0f), new Vector3 (7f, 3.5f, 0f));
+			// Time is scaled to zero until ActivateSpirit disposes the token.
+			pauseToken = TimingManager.Instance.ModifyTime(0f);
+		}
+		
+	}
+
+	public void ActivateSpirit () 
+	{
+		BeyBlade bb = BladeManager.Instance.GetLocalBlade();
+		if (AIBrain.Instance.IsSpiritAbiltyUsable ()) {
+            pushButtonPrompt.SetActive(false);
+			if (pauseToken != null) {
+				pauseToken.Dispose ();
+				pauseToken = null;
+			}	
+			activatedSpirit = true;
+			
+			NetworkMessageManager.Instance.SendMessage(400, new ActivateAbilityMessage(bb.Id, 0), true);			
+		}
+	}
+    
+	public void ActivateAbility ()
+	{
+		
+	}
+	
+	public override void Exit (bool terminate)
+	{
+		base.Exit (terminate);
+		
+		Exited ();
+	}
+}

@@ -1,0 +1,107 @@
+using UnityEngine;
+using QuadaTroPlugin;
+using UnityEngine.UI;
+using System.Collections.Generic;
+
+public class TournamentProgressDialog : DialogController
+{
+	private const float backgroundScale = 0.8f;
+	private const float cardWidth = 244;
+	private const float cardSpacer = 100;
+
+	public TournamentCard CardPrefab;
+	public RectTransform CardContainer;
+	public Text Title;
+	public Text Counter;
+
+	int lastItem = -1;
+	List<TournamentCard> cards = new List<TournamentCard>();
+	public void DoLoad()
+	{
+		Tournament tourny = TournamentManager.Instance.GetWeeklyTournament();
+		// Cycles place through 0..opponents.Length, one past the last opponent so the boss card is
+		// included; with 3 opponents it goes 1,2,3,0,1...
+		lastItem = (lastItem + 1) % (tourny.opponents.Length + 1);
+		LoadTournament(tourny, lastItem);
+	}
+
+	public override void Enter()
+	{
+		base.Enter();
+		Entered();
+	}
+
+	/// <summary>
+	/// Rebuilds one card per opponent plus the boss, then animates from the card before place to
+	/// the card at place; place 0 pans from the boss back to the first card.
+	/// </summary>
+	public void LoadTournament(Tournament tournament, int place)
+	{
+		foreach(TournamentCard t in cards)
+		{
+			Destroy(t.gameObject);
+		}
+		cards.Clear();
+		List<BladeDescription> opps = new List<BladeDescription>(tournament.opponents);
+		opps.Add(tournament.boss);
+		for(int i = 0; i < opps.Count; i++)
+		{
+			TournamentCard tcard = GameObject.Instantiate(CardPrefab);
+			// The card at place-1 is the one just reached; it starts full size and every other
+			// card starts at backgroundScale.
+			bool current = i == place-1;
+			tcard.LoadOpponent(opps[i], i == opps.Count-1, !current, i < place-1);
+			tcard.transform.SetParent(CardContainer, false);
+			tcard.transform.localScale = current? new Vector3(1,1,1) : new Vector3(backgroundScale, backgroundScale, 1);
+			cards.Add(tcard);
+		}
+		if(GBPlugin.GetLanguage().Equals("es"))
+		{
+			Title.text = tournament.GenerateTitle("EL ");
+		}
+		else
+		{
+			Title.text = tournament.GenerateTitle(" ");
+		}
+		if(GBPlugin.GetLanguage().Equals("es"))
+		{
+			// Spanish gets "N DE M"; other languages get "N/M".
+			Counter.text = (place + 1).ToString() + " DE " + opps.Count.ToString();
+		}
+		else
+		{
+			Counter.text = (place + 1)+"/"+opps.Count;
+		}
+		float height = CardContainer.anchoredPosition.y;
+		if(place > 0)
+		{
+			// Each card slot is cardWidth plus a spacer on both sides, 444 units; the half card
+			// width centres the card. For place 2, fromX = 444 + 122 = 566 and toX = 888 + 122 =
+			// 1010.
+			float fromX = (cardWidth + cardSpacer * 2)* (place-1) + (cardWidth/2);
+			float toX = (cardWidth + cardSpacer * 2)*place + (cardWidth/2);
+			CardContainer.anchoredPosition = new Vector2(-fromX, height);
+			cards[place-1].MarkComplete(1f);
+			// All three animations share the 2 second start so the shrink, reveal and pan happen
+			// together after MarkComplete.
+			cards[place-1].gameObject.AnimateScaleTo(new Vector3(backgroundScale, backgroundScale, 1f), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
+			cards[place].Reveal(2f);
+			cards[place].gameObject.AnimateScaleTo(new Vector3(1,1,1), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
+			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-toX, height), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
+		} else {
+			// Starts the container at the last (boss) card so the intro pans back across the whole
+			// row to the first card.
+			float fromX = (cardWidth + cardSpacer * 2)* (opps.Count-1) + (cardWidth/2);
+			CardContainer.anchoredPosition = new Vector2(-fromX, height);
+			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-(cardWidth+(cardSpacer*2))/2, height), 1f, EaseMode.InOut, EaseType.Quadratic, startTime: 1f);
+			cards[0].Reveal(1.75f);
+			cards[0].gameObject.AnimateScaleTo(new Vector3(1,1,1), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:1.5f);
+		}
+	}
+
+	public override void Exit(bool terminate)
+	{
+		base.Exit(terminate);
+		Exited();
+	}
+}
