@@ -118,7 +118,11 @@ public class AudioManager
         mUnique.Clear();
     }
     
-    public int PlayCue(string cueName, int delay, bool allowMultiple)
+    /// <summary>
+    /// useCriticalChannels is for UI sounds: they play at the highest priority, so the engine keeps
+    /// a channel for them however many other sounds are playing.
+    /// </summary>
+    public int PlayCue(string cueName, int delay = 0, bool allowMultiple = false, bool useCriticalChannels = false)
     {
         if (!allowMultiple && IsCuePlaying(cueName))
         {
@@ -127,7 +131,7 @@ public class AudioManager
             return -1;
         }
 
-        return PlayCue(GetCue(cueName), delay, null, allowMultiple);
+        return PlayCue(GetCue(cueName), delay, null, allowMultiple, useCriticalChannels);
     }
 
     public int PlayCue(string cueName, int delay, GameObject obj, bool allowMultiple)
@@ -145,7 +149,7 @@ public class AudioManager
         return PlayCue(cue, delay, null, allowMultiple);
     }
 
-    public int PlayCue(AudioCue cue, int delay, GameObject obj, bool allowMultiple)
+    public int PlayCue(AudioCue cue, int delay, GameObject obj, bool allowMultiple, bool useCriticalChannels = false)
     {
         // A null cue covers a name that did not load from Resources.
         if (cue == null || !allowMultiple && IsCuePlaying(cue))
@@ -161,7 +165,7 @@ public class AudioManager
 
         // Ids keep rising and are never reused, so an old id cannot reach a later cue.
         playingCue.mId = mNextId++;
-        playingCue.Play(cue, obj, delay);
+        playingCue.Play(cue, obj, delay, useCriticalChannels);
 
         mUnique.Add(cue);
         
@@ -425,7 +429,7 @@ public class AudioManager
             }
         }
         
-        public void Play(AudioCue cue, GameObject gameObject, int delay)
+        public void Play(AudioCue cue, GameObject gameObject, int delay, bool critical)
         {
             // Cleared first so a cue that fails a check below keeps no earlier cue.
             mCue = null;
@@ -469,6 +473,8 @@ public class AudioManager
             mAudioSources[0].maxDistance = cue.m3DFalloffDist;
             mAudioSources[1].spatialBlend = cue.m3DEffect;
             mAudioSources[1].maxDistance = cue.m3DFalloffDist;
+            // 0 is the engine's highest priority, 128 its default.
+            mAudioSources[0].priority = mAudioSources[1].priority = critical ? 0 : 128;
             
             // Allocated again each time the cue plays, which drops clips loaded by earlier plays.
             mCue.Clips = new AudioClip[mCue.mClipDescs.Length];

@@ -73,7 +73,7 @@ public class BattleSimulator {
         return mState != SimulationState.INACTIVE;
     }
 
-    public void Simulate(SimulationDoneDelegate doneDelegate, BeyBlade blade0, BeyBlade blade1, int numTimes, int updatesPerFrame) {
+    public void Simulate(SimulationDoneDelegate doneDelegate, BeyBlade blade0, BeyBlade blade1, int numTimes, int updatesPerFrame = -1) {
         // A call while a run is active is ignored, with no callback.
         if (mState == SimulationState.INACTIVE) {
             mDoneDelegate = doneDelegate;

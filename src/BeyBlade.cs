@@ -22,7 +22,8 @@ public class BeyBlade : MonoBehaviour
         ACTIVE,
         DYING,
         ABOUTTOEXPLODE,
-        EXPLODING
+        EXPLODING,
+        KNOCKED_OUT
     }
 
     public Transform TiltTransform;

@@ -88,7 +88,7 @@ public class BladeRoomStats : MonoBehaviour {
     /// <summary>
     /// Repeated opens while already open only reactivate the object and restart no slides.
     /// </summary>
-    public void Open(float fuse) {
+    public void Open(float fuse = 0) {
 
         
         gameObject.SetActive(true);

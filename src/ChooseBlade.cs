@@ -126,7 +126,7 @@ public class ChooseBlade : MonoBehaviour
   /// animations created here. The anim style also decides mIsPlayerBlade: HORIZONTAL marks the
   /// player's own blade.
   /// </summary>
-  public void Initialize( Transform parent, ChooseBladeAnimator.AnimationStyle animStyle, int currentSlot, bool allBlades )
+  public void Initialize( Transform parent, ChooseBladeAnimator.AnimationStyle animStyle, int currentSlot, bool allBlades = false )
   {
     mAllBlades = allBlades;
     mCurrentBladeStats = new BladeManager.BladeStats();

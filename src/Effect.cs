@@ -151,7 +151,7 @@ public class Effect : MonoBehaviour
 
     }
 
-    public virtual void Stop(bool immediateStop)
+    public virtual void Stop(bool immediateStop = false)
     {
         if (!BattleSimulator.Instance.IsActive())
         {

@@ -170,7 +170,7 @@ public class GameStateManager
     /// HandleStateChangeMessage; CHOOSEBLADE is sent to the server id only, the others without a
     /// target.
     /// </summary>
-    public void SwitchToState(BaseState.StateType state, int parameter)
+    public void SwitchToState(BaseState.StateType state, int parameter = 0)
     {
 		if( state == BaseState.StateType.CHOOSEBLADE )
 	    	NetworkMessageManager.Instance.SendMessage(StateChangeMessageCode, new StateChangeMessage((int)state, parameter), true, ServerId);

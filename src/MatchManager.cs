@@ -207,4 +207,19 @@ public class MatchManager
     {
         return burst;
     }
+
+    /// <summary>
+    /// The rules of a match: how long the launch charge counts down.
+    /// </summary>
+    public class MatchRules
+    {
+        public float chargeDuration = LaunchState.k_LaunchTime;
+    }
+
+    private MatchRules mRules = new MatchRules();
+
+    public MatchRules Rules()
+    {
+        return mRules;
+    }
 }

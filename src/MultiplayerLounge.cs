@@ -435,7 +435,7 @@ public class MultiplayerLounge : MonoBehaviour
 		BladePartId middleId = null;
 		BladePartId bottomId = null;
         MatchManager.Instance.SetLocalPlayerBladeSlot(chooseBlade.GetCurrentSlot());
-		chooseBlade.GetNames(out topId, out middleId, out bottomId);
+		chooseBlade.GetNames(ref topId, ref middleId, ref bottomId);
 
 		int topLevel = PlayerSaveDataManager.Instance.GetBladeTopLevel(topId.ObjectName);
 		int middleLevel = PlayerSaveDataManager.Instance.GetBladeMiddleLevel(middleId.ObjectName);

@@ -8,6 +8,7 @@ public class TournamentProgressDialog : DialogController
 	private const float backgroundScale = 0.8f;
 	private const float cardWidth = 244;
 	private const float cardSpacer = 100;
+	private const float PROGRESS_DIALOG_ANIM_TIME = 1f;
 
 	public TournamentCard CardPrefab;
 	public RectTransform CardContainer;

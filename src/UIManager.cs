@@ -196,7 +196,7 @@ public class UIManager {
 		}
 	}
 
-	public void FadeIn(bool world, bool ui, float time, FadeCompleteDelegate fadeCompleteDelegate){
+	public void FadeIn(bool world, bool ui, float time, FadeCompleteDelegate fadeCompleteDelegate = null){
 		mFadeWorld = world;
 		mFadeUI = ui;
 		mFadeCompleteDelegate = fadeCompleteDelegate;

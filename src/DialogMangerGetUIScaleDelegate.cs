@@ -1,0 +1,4 @@
+/// <summary>
+/// Gives DialogManager the current UI scale.
+/// </summary>
+public delegate float DialogMangerGetUIScaleDelegate();

@@ -1,0 +1,35 @@
+using UnityEngine;
+
+/// <summary>
+/// Head-on duel: both blades attack and drive straight at each other. Done at the first hit.
+/// </summary>
+public class DuelAttackAI : BaseAI
+{
+    private CircleMovement mCircle1;
+    private CircleMovement mCircle2;
+
+    public DuelAttackAI()
+        : base()
+    {
+    }
+
+    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    {
+        base.Start(blade1, blade2);
+        SetActionStates(BeyBlade.ActionState.ATTACK, BeyBlade.ActionState.ATTACK);
+        mCircle1 = Circle(blade1, blade2.MoveComponent.Position(), 0.0f);
+        mCircle2 = Circle(blade2, blade1.MoveComponent.Position(), 0.0f);
+    }
+
+    public override bool Update(float dTime)
+    {
+        mCircle1.SetTargetPos(mBlade2.MoveComponent.Position());
+        mCircle2.SetTargetPos(mBlade1.MoveComponent.Position());
+        return mHits == 0;
+    }
+
+    public override void Stop(bool earlyStop)
+    {
+        SetActionStates(BeyBlade.ActionState.NONE, BeyBlade.ActionState.NONE);
+    }
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// Which end of an animation the easing slows: the start, the end, or both.
+/// </summary>
+public enum EaseMode
+{
+    In,
+    Out,
+    InOut
+}
