@@ -1,37 +1,54 @@
 using UnityEngine;
 
 /// <summary>
-/// Wobble of the blade: impacts add to it and it settles over time, faster for a low, wide blade.
+/// Wobble of the blade, from 0 (steady) to 1. A hit adds its damage to the wobble, which settles
+/// at a rate of radius / height per second, so a low, wide blade steadies sooner. The wobble tilts
+/// WobbleTiltTransform while WobbleSpinTransform turns with the spin.
 /// </summary>
 public class StabilityComponent
 {
+    private const float k_MaxWobbleAngle = 15.0f;
+
+    private BeyBlade mBlade;
+    private float mWobble;
+    private float mSettleRate = 1.0f;
+    private float mAngle;
+
     public void Intialize(BeyBlade blade)
     {
-        throw new System.NotImplementedException();
+        mBlade = blade;
+        Reset();
     }
 
     public void InitializeGometryBasedValues(float radius, float height)
     {
-        throw new System.NotImplementedException();
+        mSettleRate = radius / height;
     }
 
     public void Reset()
     {
-        throw new System.NotImplementedException();
+        mWobble = 0.0f;
     }
 
     public void Update(float dTime)
     {
-        throw new System.NotImplementedException();
+        mWobble -= mWobble * Mathf.Min(1.0f, mSettleRate * dTime);
+
+        mAngle = (mAngle + mBlade.SpinComponent.GetSpin() * Mathf.Rad2Deg * dTime) % 360.0f;
+        mBlade.WobbleSpinTransform.localRotation = Quaternion.Euler(0.0f, mAngle, 0.0f);
+        mBlade.WobbleTiltTransform.localRotation = Quaternion.Euler(mWobble * k_MaxWobbleAngle, 0.0f, 0.0f);
     }
 
     public void HandleImpact(float damage)
     {
-        throw new System.NotImplementedException();
+        mWobble = Mathf.Min(1.0f, mWobble + damage);
     }
 
+    /// <summary>
+    /// 1 for a steady blade, down to 0 at full wobble; it scales the blade's defence.
+    /// </summary>
     public float GetStabilityValue()
     {
-        throw new System.NotImplementedException();
+        return 1.0f - mWobble;
     }
 }
