@@ -2,9 +2,11 @@ using UnityEngine;
 
 /// <summary>
 /// Position and velocity of a blade in the arena bowl. On the floor the blade rolls down the
-/// bowl's slope, loses speed to friction and, while ACTIVE, drives in the direction of its
-/// scripted movement; in the air it falls. The position and velocity are network variables: the
-/// side that owns the blade sends them and the other side pulls its own simulation towards them.
+/// bowl's slope and, while ACTIVE with a scripted movement, drives in the movement's direction at
+/// its driving force times BladeSpeedMultiplier, else loses speed to friction; in the air it
+/// falls. The bowl has no rim to leave, so a blade is never knocked out. The position and velocity
+/// are network variables: the side that owns the blade sends them and the other side pulls its own
+/// simulation towards them.
 /// </summary>
 public class MoveComponent
 {
@@ -13,10 +15,14 @@ public class MoveComponent
     /// </summary>
     private const float k_Gravity = 9.81f;
     /// <summary>
-    /// Share of its flat speed a blade on the floor loses per second. A driving blade therefore
-    /// settles at the speed its driving force asks for.
+    /// Share of its flat speed a blade rolling on the floor loses per second.
     /// </summary>
-    private const float k_Friction = 1.0f;
+    private const float k_Friction = 2.0f;
+    /// <summary>
+    /// Share of the gap between its velocity and the one it drives at that a driving blade closes
+    /// per second.
+    /// </summary>
+    private const float k_Traction = 4.0f;
     /// <summary>
     /// Half the distance over which the floor's slope is measured.
     /// </summary>
@@ -44,7 +50,7 @@ public class MoveComponent
 
     /// <summary>
     /// The blade's network variables take ids 2 * Id and 2 * Id + 1, replacing those of an earlier
-    /// blade with the same id; the local side owns them.
+    /// blade with the same id; the side whose blade it is owns them.
     /// </summary>
     public void Initialize(BeyBlade blade, bool isLocal)
     {
@@ -63,7 +69,7 @@ public class MoveComponent
 
     /// <summary>
     /// Stops the blade where it is and drops its scripted movement, driving force override and
-    /// bounce count.
+    /// clash count.
     /// </summary>
     public void Reset()
     {
@@ -87,13 +93,19 @@ public class MoveComponent
         Vector3 acceleration = Vector3.zero;
         if (mOnGround)
         {
-            acceleration = SlopeAcceleration(mPosition) - new Vector3(mVelocity.x, 0.0f, mVelocity.z) * k_Friction;
+            Vector3 flatVelocity = new Vector3(mVelocity.x, 0.0f, mVelocity.z);
             // Only an ACTIVE blade drives itself; a dying one just rolls.
             if (mMovement != null && mBlade.GetState() == BeyBlade.BeyBladeState.ACTIVE)
             {
                 float force = mOverrideDrivingForce ? mDrivingForce : GetDrivingForceSpeedModifier();
-                acceleration += mMovement.GetDrivingDirection(mPosition) * (force * GameTuningValues.Instance.BladeSpeedMultiplier * k_Friction);
+                Vector3 drivingVelocity = mMovement.GetDrivingDirection(mPosition) * (force * GameTuningValues.Instance.BladeSpeedMultiplier);
+                acceleration = (drivingVelocity - flatVelocity) * k_Traction;
             }
+            else
+            {
+                acceleration = -flatVelocity * k_Friction;
+            }
+            acceleration += SlopeAcceleration(mPosition);
         }
         else
         {
@@ -171,13 +183,14 @@ public class MoveComponent
     }
 
     /// <summary>
-    /// A push at the blade's rim: the force changes the velocity by force / CollisionRadius, so a
-    /// push of radius times speed sends the blade back at that speed. The torque turns the blade
-    /// aside: every blade spins the same way, so it is deflected to the right of the torque.
+    /// A push at the blade's rim, of the blade's radius times its speed into the clash: it changes
+    /// the velocity by twice force / CollisionRadius, so a blade that hits head on at a speed leaves
+    /// at that speed. The torque turns the blade aside by torque / CollisionRadius: every blade
+    /// spins the same way, so it is always deflected to the same side.
     /// </summary>
     public void AddImpactForce(Vector3 force, Vector3 torque)
     {
-        Vector3 push = (force + Vector3.Cross(torque, Vector3.up)) / (float)mBlade.Attributes.CollisionRadius;
+        Vector3 push = (2.0f * force + Vector3.Cross(torque, Vector3.up)) / (float)mBlade.Attributes.CollisionRadius;
         mVelocity.x += push.x;
         mVelocity.z += push.z;
     }
