@@ -111,7 +111,7 @@ public class BladeTests
 
         Step(500);
         Vector3 pos = mLocal.MoveComponent.Position();
-        Assert.InRange(new Vector2(pos.x, pos.z).magnitude, 2.0f, 5.0f);
+        Assert.InRange(new Vector2(pos.x, pos.z).magnitude, 2.5f, 4.0f);
         Assert.True(mLocal.MoveComponent.GetVelocity().magnitude > GameTuningValues.Instance.BladeSpeedMultiplier * 0.5f);
 
         // A dying blade no longer drives itself.
