@@ -57,7 +57,7 @@ public class BaseAI
     /// <summary>
     /// Seconds between two jumps of a scripted spirit move, as in WyvernAttack.
     /// </summary>
-    protected const float k_JumpTime = 0.02f;
+    private const float k_JumpTime = 0.02f;
 
     protected BeyBlade mBlade1;
     protected BeyBlade mBlade2;
@@ -150,10 +150,6 @@ public class BaseAI
     {
         Vector3 dir = from.MoveComponent.Position() - other.MoveComponent.Position();
         dir.y = 0.0f;
-        if (dir.sqrMagnitude < 0.0001f)
-        {
-            dir = Vector3.forward;
-        }
         return dir.normalized * dist;
     }
 
@@ -296,8 +292,6 @@ public class BaseAI
     /// </summary>
     protected void FinishSpiritAnim()
     {
-        // Needs SpiritAbility.TriggerAttack(): forwards to Spirit.TriggerAttack on the overlay the
-        // ability is playing, if any.
         mBlade1.GetSpiritAbility().TriggerAttack();
     }
 

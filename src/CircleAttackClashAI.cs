@@ -6,7 +6,7 @@ using UnityEngine;
 /// </summary>
 public class CircleAttackClashAI : BaseAI
 {
-    private const float k_CloseSpeed = 1.0f;
+    private const float k_CloseSpeed = 2.0f;
 
     private CircleMovement mCircle;
     private float mRadius;

@@ -1,8 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// After the duel's hit the blades lock together: both attack and keep driving at the point
-/// between them, grinding. Lasts the scenario's execute time.
+/// After the duel's hit the blades lock together, both driving at the point between them and
+/// grinding; the duel's attack is over, so each contact is incidental. Lasts the scenario's
+/// execute time.
 /// </summary>
 public class GrappleAI : BaseAI
 {
@@ -17,7 +18,7 @@ public class GrappleAI : BaseAI
     public override void Start(BeyBlade blade1, BeyBlade blade2)
     {
         base.Start(blade1, blade2);
-        SetActionStates(BeyBlade.ActionState.ATTACK, BeyBlade.ActionState.ATTACK);
+        SetActionStates(BeyBlade.ActionState.NONE, BeyBlade.ActionState.NONE);
         mCircle1 = Circle(blade1, MidPoint(), 0.0f);
         mCircle2 = Circle(blade2, MidPoint(), 0.0f);
     }
@@ -27,11 +28,6 @@ public class GrappleAI : BaseAI
         mCircle1.SetTargetPos(MidPoint());
         mCircle2.SetTargetPos(MidPoint());
         return true;
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        SetActionStates(BeyBlade.ActionState.NONE, BeyBlade.ActionState.NONE);
     }
 
     private Vector3 MidPoint()

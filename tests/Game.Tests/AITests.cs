@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -15,13 +16,16 @@ public class AITests
     private static void StartMatch(out BeyBlade local, out BeyBlade remote)
     {
         PlayerLoop.Reset();
+        // The effect pool and the time tokens outlive a scene in these singletons: an earlier
+        // test's pool holds destroyed effects, and a token it left would slow this match.
+        typeof(EffectManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        typeof(TimingManager).GetField("s_Instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "AITests", Path.GetRandomFileName());
         Directory.CreateDirectory(Application.persistentDataPath);
         new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
         new GameObject("Main").AddComponent<Main>();
         PlayerLoop.Step();
 
-        BladeManager.Instance.ClearBlades();
         local = BladeManager.Instance.CreateBeyBlade(0, true, BladeManager.Instance.GetRandomBlade(1));
         remote = BladeManager.Instance.CreateBeyBlade(1, true, BladeManager.Instance.GetRandomBlade(1));
         BladeManager.Instance.SetLocalBlade(local);
