@@ -15,16 +15,19 @@ public class BladeRoomHistoryPanelController : MonoBehaviour
     [SerializeField]
     private Text drawsText;
 
+    private string _currentSpirit = string.Empty;
+
     /// <summary>
-    /// The spirit thumb id shown; empty before the first one.
+    /// The spirit thumb id shown; empty until one is shown after Init.
     /// </summary>
     public string CurrentSpirit
     {
-        get { return spiritThumb.CurrentSpiritID; }
+        get { return _currentSpirit; }
     }
 
     public void Init()
     {
+        _currentSpirit = string.Empty;
         spiritThumb.Close();
     }
 
@@ -45,6 +48,7 @@ public class BladeRoomHistoryPanelController : MonoBehaviour
 
     public void UpdateSpirit(string spiritThumbId)
     {
+        _currentSpirit = spiritThumbId;
         spiritThumb.Close();
         spiritThumb.Init(spiritThumbId);
         spiritThumb.Open(true);

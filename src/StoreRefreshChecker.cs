@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Badge on the store button. Once the saved store list is a sale duration old, new stock is due,
-/// so the new items count as not yet viewed and the badge shows until the store is entered.
+/// so the new items count as not yet viewed and the badge shows until the store is entered. A sold
+/// out store has no sale time; it restocks on entry.
 /// </summary>
 public class StoreRefreshChecker : MonoBehaviour
 {
@@ -14,7 +15,7 @@ public class StoreRefreshChecker : MonoBehaviour
 	{
 		PlayerSaveDataManager.StoreList storeList = PlayerSaveDataManager.Instance.GetStoreItemList();
 
-		if (storeList.GetNumberItems() > 0
+		if (!PlayerSaveDataManager.Instance.StoreSoldOut && storeList.GetNumberItems() > 0
 			&& (DateTime.Now - storeList.TimeSaleStart).TotalSeconds >= StoreDialog.kStoreSaleDuration)
 		{
 			PlayerSaveDataManager.Instance.NewStoreItemsViewed = false;
