@@ -19,7 +19,7 @@ public class StoreResultsTests
     {
         PlayerLoop.Reset();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "StoreResultsTests-" + Guid.NewGuid().ToString("N"));
-        SaveLoadManager.Instance.Initialize();
+        PlatformCore.InitializeCore();
         ArenaManager.Instance.Initialize();
         BladeManager.Instance.Initialize();
         LoadSave();
@@ -128,7 +128,7 @@ public class StoreResultsTests
         Assert.False(product.GetComponent<Button>().interactable);
 
         // What the save file holds once the frame's save is written.
-        SaveLoadManager.Instance.Update(0f);
+        PlatformCore.UpdateCore(Time.deltaTime);
         SaveLoadManager.Instance.Initialize();
         LoadSave();
         Assert.Equal(50000, PlayerSaveDataManager.Instance.GetNumPoints());
