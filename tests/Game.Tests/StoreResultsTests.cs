@@ -13,11 +13,13 @@ using Xunit;
 public class StoreResultsTests
 {
     /// <summary>
-    /// The managers the store and the results use, started as Main does, on a fresh save folder.
+    /// The scene's tuning values and the managers the store and the results use, started as Main
+    /// does, on a fresh save folder.
     /// </summary>
     static void StartGame()
     {
         PlayerLoop.Reset();
+        new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "StoreResultsTests-" + Guid.NewGuid().ToString("N"));
         PlatformCore.InitializeCore();
         ArenaManager.Instance.Initialize();
