@@ -54,11 +54,6 @@ public class BaseAI
         NUMTYPES
     }
 
-    /// <summary>
-    /// Seconds between two jumps of a scripted spirit move, as in WyvernAttack.
-    /// </summary>
-    private const float k_JumpTime = 0.02f;
-
     protected BeyBlade mBlade1;
     protected BeyBlade mBlade2;
 
@@ -66,8 +61,6 @@ public class BaseAI
     /// Blade collisions (and projectile hits) counted since Start.
     /// </summary>
     protected int mHits;
-
-    private float mJumpETime;
 
     /// <summary>
     /// The aura of the running spirit move. Static because the setup plays it and the attack, a
@@ -81,9 +74,14 @@ public class BaseAI
     {
     }
 
+    /// <summary>
+    /// Takes the blades and clears the hit count.
+    /// </summary>
     public virtual void Start(BeyBlade blade1, BeyBlade blade2)
     {
-        TakeBlades(blade1, blade2);
+        mBlade1 = blade1;
+        mBlade2 = blade2;
+        mHits = 0;
     }
 
     /// <summary>
@@ -111,17 +109,6 @@ public class BaseAI
     public virtual bool ProximitySlowMotionActive()
     {
         return true;
-    }
-
-    /// <summary>
-    /// Takes the blades and clears the hit count and jump time.
-    /// </summary>
-    protected void TakeBlades(BeyBlade blade1, BeyBlade blade2)
-    {
-        mBlade1 = blade1;
-        mBlade2 = blade2;
-        mHits = 0;
-        mJumpETime = 0.0f;
     }
 
     /// <summary>
@@ -154,128 +141,12 @@ public class BaseAI
     }
 
     /// <summary>
-    /// True once per k_JumpTime passed; the leftover time is kept so the jump rate does not drift.
-    /// </summary>
-    protected bool NextJump(float dTime)
-    {
-        mJumpETime += dTime;
-        if (mJumpETime > k_JumpTime)
-        {
-            mJumpETime -= k_JumpTime;
-            return true;
-        }
-        return false;
-    }
-
-    /// <summary>
     /// Places the blade on the arena floor at pos.
     /// </summary>
     protected static void PlaceAt(BeyBlade blade, Vector3 pos)
     {
         pos.y = ArenaManager.Instance.GetGroundYValueAtLocation(pos);
         blade.MoveComponent.Teleport(pos, Vector3.zero, true);
-    }
-
-    /// <summary>
-    /// One jump of a scripted move: pos.y is the height above the arena floor at (x, z).
-    /// </summary>
-    protected void JumpTo(BeyBlade blade, Vector3 pos)
-    {
-        pos.y += ArenaManager.Instance.GetGroundYValueAtLocation(pos);
-        blade.MoveComponent.Teleport(pos, Vector3.zero, false);
-    }
-
-    /// <summary>
-    /// The point at the given angle (degrees, turning like WyvernAttack) and distance around the
-    /// arena centre, at height y.
-    /// </summary>
-    protected static Vector3 AroundCentre(float degrees, float dist, float y)
-    {
-        Quaternion rot = new Quaternion();
-        rot.eulerAngles = new Vector3(0.0f, -degrees, 0.0f);
-        Vector3 pos = rot * new Vector3(0.0f, 0.0f, dist);
-        pos.y = y;
-        return pos;
-    }
-
-    /// <summary>
-    /// A flat velocity of the given speed from pos toward mBlade2.
-    /// </summary>
-    protected Vector3 TowardRival(Vector3 pos, float speed)
-    {
-        Vector3 d = mBlade2.MoveComponent.Position() - pos;
-        d.y = 0.0f;
-        return d.normalized * speed;
-    }
-
-    /// <summary>
-    /// Sends a projectile at mBlade2. Only single player or the server spawns it; the message
-    /// creates it on every peer.
-    /// </summary>
-    protected void FireProjectile(Vector3 pos, Vector3 vel, float homing, float gravity, ProjectileManager.EffectId effect, ProjectileManager.EffectId hitEffect)
-    {
-        if (!NetworkConnectionManager.Instance.IsMultiplayer() || NetworkConnectionManager.Instance.IsServer())
-        {
-            ProjectileManager.Instance.CreateProjectile(pos, vel, homing, gravity, 0.25f, mBlade2.Id, effect, hitEffect, Vector3.zero);
-        }
-    }
-
-    /// <summary>
-    /// Pushes blade away from a hit at pos.
-    /// </summary>
-    protected static void PushAway(BeyBlade blade, Vector3 pos, float strength)
-    {
-        Vector3 d = blade.MoveComponent.Position() - pos;
-        d.Normalize();
-        blade.MoveComponent.AddImpactForce(d * strength, d * strength);
-    }
-
-    /// <summary>
-    /// The setup every spirit move shares with WyvernSetup: the attacker is placed at attackerPos
-    /// and glows with a trail, the rival is pinned circling the arena centre, and the camera looks
-    /// from the attacker at the rival.
-    /// </summary>
-    protected void StartSpiritSetup(BeyBlade blade1, BeyBlade blade2, Vector3 attackerPos, Color trailStart, Color trailEnd)
-    {
-        TakeBlades(blade1, blade2);
-
-        PlaceAt(blade1, attackerPos);
-        blade1.MoveComponent.SetMovmement(BaseMovement.MovementType.NUMTYPES);
-        blade1.ModelComponent.SetMaterialBrightness(3.0f, 2.0f);
-
-        PlaceAt(blade2, Vector3.zero);
-
-        PlaySpiritEffects();
-
-        TrailManager.Instance.CreateEmitter(blade1.CenterEmitter, new Vector3(0f, -0.1f, 0f), 0.4f, 1f, true, trailStart, trailEnd);
-
-        Circle(blade2, Vector3.zero, 0.025f);
-        blade2.MoveComponent.OverrideDrivingForce(true, 2.5f);
-        CameraManager.Instance.SetCamera(BaseCamera.CameraType.FIRSTPERSON, blade1.transform, blade2.transform, 0f,
-                new Vector3(2f, 0.75f, 0f), new Vector3(3f, 0.75f, 0f));
-
-        FinishSpiritAnim();
-    }
-
-    /// <summary>
-    /// Start of every spirit attack: the attacker attacks, the rival is open to it.
-    /// </summary>
-    protected void StartSpiritAttack(BeyBlade blade1, BeyBlade blade2)
-    {
-        TakeBlades(blade1, blade2);
-        SetActionStates(BeyBlade.ActionState.ATTACK, BeyBlade.ActionState.VULNERABLE);
-    }
-
-    /// <summary>
-    /// End of every spirit attack, as WyvernAttack.Stop: action states cleared, trail and spirit
-    /// effects removed, the rival's driving force given back.
-    /// </summary>
-    protected void StopSpiritAttack()
-    {
-        SetActionStates(BeyBlade.ActionState.NONE, BeyBlade.ActionState.NONE);
-        TrailManager.Instance.DestroyEmitter(mBlade1.CenterEmitter);
-        KillSpiritEffects(false);
-        mBlade2.MoveComponent.OverrideDrivingForce(false, 0f);
     }
 
     /// <summary>

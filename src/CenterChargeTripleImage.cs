@@ -4,12 +4,11 @@ using UnityEngine;
 /// Triple charge: the rival is held at the arena centre and the attacker charges it three times,
 /// each time from the rim a third of a turn further round. Done after the third hit.
 /// </summary>
-public class CenterChargeTripleImage : BaseAI
+public class CenterChargeTripleImage : ChargeAttackAI
 {
     private const int k_Charges = 3;
     private const float k_ChargeDist = 4.0f;
 
-    private CircleMovement mAttack;
     private Vector3 mStart;
 
     public CenterChargeTripleImage()
@@ -20,21 +19,14 @@ public class CenterChargeTripleImage : BaseAI
     public override void Start(BeyBlade blade1, BeyBlade blade2)
     {
         base.Start(blade1, blade2);
-        SetActionStates(BeyBlade.ActionState.ATTACK, BeyBlade.ActionState.VULNERABLE);
         mStart = BackOffPoint(blade1, blade2, k_ChargeDist);
         Circle(blade2, Vector3.zero, 0.0f);
-        mAttack = Circle(blade1, blade2.MoveComponent.Position(), 0.0f);
     }
 
     public override bool Update(float dTime)
     {
-        mAttack.SetTargetPos(mBlade2.MoveComponent.Position());
+        base.Update(dTime);
         return mHits < k_Charges;
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        SetActionStates(BeyBlade.ActionState.NONE, BeyBlade.ActionState.NONE);
     }
 
     /// <summary>

@@ -4,7 +4,7 @@ using UnityEngine;
 /// Scripted special move. The attacker sweeps twice round the rival at touching distance, slashing
 /// it at every contact; each hit knocks the rival away. The move ends after the second sweep.
 /// </summary>
-public class DeathScytherAttack : BaseAI
+public class DeathScytherAttack : SpiritAttack
 {
     private const int k_Sweeps = 2;
     /// <summary>
@@ -16,46 +16,24 @@ public class DeathScytherAttack : BaseAI
     /// </summary>
     private const float k_SlashForce = 2.0f;
 
-    private int mStep;
     private float mRadius;
 
     public DeathScytherAttack()
-        : base()
+        : base(k_Sweeps * k_SweepSteps, k_SlashForce)
     {
     }
 
     public override void Start(BeyBlade blade1, BeyBlade blade2)
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
+        base.Start(blade1, blade2);
         // A little inside the sum of the collision radii, so the sweep cuts into the rival.
         mRadius = ((float)blade1.Attributes.CollisionRadius + (float)blade2.Attributes.CollisionRadius) * 0.9f;
     }
 
-    public override void Stop(bool earlyStop)
+    protected override void Jump()
     {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
-        {
-            ++mStep;
-            Vector3 pos = mBlade2.MoveComponent.Position() + AroundCentre(360.0f * mStep / k_SweepSteps, mRadius, 0.0f);
-            pos.y = 0.0f;
-            JumpTo(mBlade1, pos);
-        }
-        return mStep < k_Sweeps * k_SweepSteps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, k_SlashForce);
+        Vector3 pos = mBlade2.MoveComponent.Position() + AroundCentre(360.0f * mStep / k_SweepSteps, mRadius, 0.0f);
+        pos.y = 0.0f;
+        JumpTo(pos);
     }
 }

@@ -1,16 +1,24 @@
 using UnityEngine;
 
 /// <summary>
-/// Head-on duel: both blades attack and drive straight at each other. Done at the first hit.
+/// Head-on duel: both blades attack and drive straight at each other, bouncing off and coming back,
+/// until they have clashed mClashes times; once here, so it is done at the first hit.
 /// </summary>
 public class DuelAttackAI : BaseAI
 {
+    private readonly int mClashes;
+
     private CircleMovement mCircle1;
     private CircleMovement mCircle2;
 
     public DuelAttackAI()
-        : base()
+        : this(1)
     {
+    }
+
+    protected DuelAttackAI(int clashes)
+    {
+        mClashes = clashes;
     }
 
     public override void Start(BeyBlade blade1, BeyBlade blade2)
@@ -25,7 +33,7 @@ public class DuelAttackAI : BaseAI
     {
         mCircle1.SetTargetPos(mBlade2.MoveComponent.Position());
         mCircle2.SetTargetPos(mBlade1.MoveComponent.Position());
-        return mHits == 0;
+        return mHits < mClashes;
     }
 
     public override void Stop(bool earlyStop)

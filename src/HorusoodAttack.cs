@@ -5,7 +5,7 @@ using UnityEngine;
 /// floor to 3 units up and in, dropping a blue fireball on the rival every fifth of the climb; then
 /// it dives onto the rival. The move ends with the dive.
 /// </summary>
-public class HorusoodAttack : BaseAI
+public class HorusoodAttack : SpiritAttack
 {
     private const float k_StartDist = 4.0f;
     private const float k_TopDist = 3.0f;
@@ -18,62 +18,32 @@ public class HorusoodAttack : BaseAI
     private const int k_Shots = 5;
     private const float k_ShotSpeed = 3.0f;
 
-    private int mStep;
-    private Vector3 mTop;
-
     public HorusoodAttack()
-        : base()
+        : base(k_ClimbSteps + k_DiveSteps, 1.0f)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-        mTop = AroundCentre(360.0f, k_TopDist, k_TopHeight);
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        Vector3 pos;
+        if (mStep <= k_ClimbSteps)
         {
-            ++mStep;
-            Vector3 pos;
-            if (mStep <= k_ClimbSteps)
+            float t = (float)mStep / k_ClimbSteps;
+            pos = AroundCentre(360.0f * t, Mathf.Lerp(k_StartDist, k_TopDist, t), k_TopHeight * t);
+            if (mStep % (k_ClimbSteps / k_Shots) == 0)
             {
-                float t = (float)mStep / k_ClimbSteps;
-                pos = AroundCentre(360.0f * t, Mathf.Lerp(k_StartDist, k_TopDist, t), k_TopHeight * t);
-                if (mStep % (k_ClimbSteps / k_Shots) == 0)
-                {
-                    Vector3 start = pos;
-                    start.y += ArenaManager.Instance.GetGroundYValueAtLocation(pos);
-                    FireProjectile(start, TowardRival(pos, k_ShotSpeed), 0.05f, 0.5f,
-                            ProjectileManager.EffectId.BlueFireBall, ProjectileManager.EffectId.BlueExplode);
-                }
+                Vector3 start = pos;
+                start.y += ArenaManager.Instance.GetGroundYValueAtLocation(pos);
+                FireProjectile(start, TowardRival(pos, k_ShotSpeed), 0.05f, 0.5f,
+                        ProjectileManager.EffectId.BlueFireBall, ProjectileManager.EffectId.BlueExplode);
             }
-            else
-            {
-                Vector3 target = mBlade2.MoveComponent.Position();
-                target.y = 0.0f;
-                pos = Vector3.Lerp(mTop, target, (float)(mStep - k_ClimbSteps) / k_DiveSteps);
-            }
-            JumpTo(mBlade1, pos);
         }
-        return mStep < k_ClimbSteps + k_DiveSteps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, 1.0f);
+        else
+        {
+            Vector3 target = mBlade2.MoveComponent.Position();
+            target.y = 0.0f;
+            pos = Vector3.Lerp(AroundCentre(360.0f, k_TopDist, k_TopHeight), target, (float)(mStep - k_ClimbSteps) / k_DiveSteps);
+        }
+        JumpTo(pos);
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// every third of the turn, breathes a fan of three green fireballs at it, one per head. The move
 /// ends with the turn.
 /// </summary>
-public class KerbeusAttack : BaseAI
+public class KerbeusAttack : SpiritAttack
 {
     private const float k_Dist = 4.0f;
     /// <summary>
@@ -16,52 +16,24 @@ public class KerbeusAttack : BaseAI
     private const float k_FanDegrees = 15.0f;
     private const float k_ShotSpeed = 4.0f;
 
-    private int mStep;
-
     public KerbeusAttack()
-        : base()
+        : base(k_Steps, 1.0f)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-    }
+        Vector3 pos = AroundCentre(360.0f * mStep / k_Steps, k_Dist, 0.0f);
+        JumpTo(pos);
 
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        if (mStep % (k_Steps / k_Volleys) == 0)
         {
-            ++mStep;
-            Vector3 pos = AroundCentre(360.0f * mStep / k_Steps, k_Dist, 0.0f);
-            JumpTo(mBlade1, pos);
-
-            if (mStep % (k_Steps / k_Volleys) == 0)
+            Vector3 dir = TowardRival(pos, k_ShotSpeed);
+            for (int head = -1; head <= 1; ++head)
             {
-                Vector3 dir = TowardRival(pos, k_ShotSpeed);
-                for (int head = -1; head <= 1; ++head)
-                {
-                    FireProjectile(pos, Quaternion.Euler(0.0f, head * k_FanDegrees, 0.0f) * dir, 0.05f, 0.0f,
-                            ProjectileManager.EffectId.GreenFireBall, ProjectileManager.EffectId.GreenExplode);
-                }
+                FireProjectile(pos, Quaternion.Euler(0.0f, head * k_FanDegrees, 0.0f) * dir, 0.05f, 0.0f,
+                        ProjectileManager.EffectId.GreenFireBall, ProjectileManager.EffectId.GreenExplode);
             }
         }
-        return mStep < k_Steps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, 1.0f);
     }
 }

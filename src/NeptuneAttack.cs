@@ -5,7 +5,7 @@ using UnityEngine;
 /// its start, throwing a water ball at the rival every 0.3 seconds. The move ends after one and a
 /// half sways.
 /// </summary>
-public class NeptuneAttack : BaseAI
+public class NeptuneAttack : SpiritAttack
 {
     private const float k_Dist = 4.0f;
     private const float k_SwayDegrees = 30.0f;
@@ -17,49 +17,21 @@ public class NeptuneAttack : BaseAI
     private const int k_Shots = 10;
     private const float k_ShotSpeed = 4.0f;
 
-    private int mStep;
-
     public NeptuneAttack()
-        : base()
+        : base(k_Steps, 1.0f)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-    }
+        float degrees = Mathf.Sin(2.0f * Mathf.PI * mStep / k_SwaySteps) * k_SwayDegrees;
+        Vector3 pos = AroundCentre(degrees, k_Dist, 0.0f);
+        JumpTo(pos);
 
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        if (mStep % (k_Steps / k_Shots) == 0)
         {
-            ++mStep;
-            float degrees = Mathf.Sin(2.0f * Mathf.PI * mStep / k_SwaySteps) * k_SwayDegrees;
-            Vector3 pos = AroundCentre(degrees, k_Dist, 0.0f);
-            JumpTo(mBlade1, pos);
-
-            if (mStep % (k_Steps / k_Shots) == 0)
-            {
-                FireProjectile(pos, TowardRival(pos, k_ShotSpeed), 0.05f, 0.0f,
-                        ProjectileManager.EffectId.WaterBall, ProjectileManager.EffectId.WaterExplode);
-            }
+            FireProjectile(pos, TowardRival(pos, k_ShotSpeed), 0.05f, 0.0f,
+                    ProjectileManager.EffectId.WaterBall, ProjectileManager.EffectId.WaterExplode);
         }
-        return mStep < k_Steps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, 1.0f);
     }
 }

@@ -53,17 +53,17 @@ public abstract class NetworkMessageBase
 		return value;
 	}
 
+	/// <summary>
+	/// A float is written as the int of its bits.
+	/// </summary>
 	public static void WriteFloat( float value, byte[] data, ref int offset )
 	{
-		BinaryPrimitives.WriteSingleLittleEndian( data.AsSpan( offset ), value );
-		offset += FloatSize();
+		WriteInt( BitConverter.SingleToInt32Bits( value ), data, ref offset );
 	}
 
 	public static float ReadFloat( byte[] data, ref int offset )
 	{
-		float value = BinaryPrimitives.ReadSingleLittleEndian( data.AsSpan( offset ) );
-		offset += FloatSize();
-		return value;
+		return BitConverter.Int32BitsToSingle( ReadInt( data, ref offset ) );
 	}
 
 	public static void WriteVector3( Vector3 value, byte[] data, ref int offset )

@@ -5,7 +5,7 @@ using UnityEngine;
 /// raising a slow tornado that crawls along the floor at the rival every 45 degrees, five in all.
 /// The move ends with the half turn.
 /// </summary>
-public class OdinAttack : BaseAI
+public class OdinAttack : SpiritAttack
 {
     private const float k_Dist = 4.0f;
     /// <summary>
@@ -15,49 +15,22 @@ public class OdinAttack : BaseAI
     private const int k_TornadoSteps = 25;
     private const float k_TornadoSpeed = 3.0f;
 
-    private int mStep;
-
     public OdinAttack()
-        : base()
+        : base(k_Steps + 1, 1.0f)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-    }
+        int step = mStep - 1;
+        Vector3 pos = AroundCentre(180.0f * step / k_Steps, k_Dist, 0.0f);
+        JumpTo(pos);
 
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        if (step % k_TornadoSteps == 0)
         {
-            Vector3 pos = AroundCentre(180.0f * mStep / k_Steps, k_Dist, 0.0f);
-            JumpTo(mBlade1, pos);
-
-            if (mStep % k_TornadoSteps == 0)
-            {
-                // A tornado has no hit effect of its own.
-                FireProjectile(pos, TowardRival(pos, k_TornadoSpeed), 0.1f, 0.0f,
-                        ProjectileManager.EffectId.Tornado, ProjectileManager.EffectId.NumEffectIds);
-            }
-            ++mStep;
+            // A tornado has no hit effect of its own.
+            FireProjectile(pos, TowardRival(pos, k_TornadoSpeed), 0.1f, 0.0f,
+                    ProjectileManager.EffectId.Tornado, ProjectileManager.EffectId.NumEffectIds);
         }
-        return mStep <= k_Steps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, 1.0f);
     }
 }

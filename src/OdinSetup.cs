@@ -4,31 +4,10 @@ using UnityEngine;
 /// Sets up the move like WyvernSetup. The attacker is placed on the radius-4 circle OdinAttack
 /// orbits, with a grey trail, and the rival is pinned circling the arena centre.
 /// </summary>
-public class OdinSetup : BaseAI
+public class OdinSetup : SpiritSetup
 {
     public OdinSetup()
-        : base()
+        : base(4.0f, new Color(0.7f, 0.7f, 0.7f, 0.25f), new Color(1f, 0.8f, 0f, 1f))
     {
-    }
-
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
-    {
-        StartSpiritSetup(blade1, blade2, new Vector3(0.0f, 0.0f, 4.0f),
-                new Color(0.7f, 0.7f, 0.7f, 0.25f), new Color(1f, 0.8f, 0f, 1f));
-    }
-
-    public override bool Update(float dTime)
-    {
-        // Finishes at once; all setup happens in Start.
-        return false;
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        // The spirit effects run on into the attack, whose Stop kills them.
-        if (earlyStop)
-        {
-            KillSpiritEffects(false);
-        }
     }
 }

@@ -5,7 +5,7 @@ using UnityEngine;
 /// a yellow fireball high over it every 36 degrees; the fireballs fall onto the rival. The move
 /// ends with the turn.
 /// </summary>
-public class RagnarukAttack : BaseAI
+public class RagnarukAttack : SpiritAttack
 {
     private const float k_Dist = 3.0f;
     /// <summary>
@@ -16,50 +16,22 @@ public class RagnarukAttack : BaseAI
     private const float k_ShotSpeed = 2.0f;
     private const float k_ShotRise = 4.0f;
 
-    private int mStep;
-
     public RagnarukAttack()
-        : base()
+        : base(k_Steps, 1.0f)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-    }
+        Vector3 pos = AroundCentre(360.0f * mStep / k_Steps, k_Dist, 0.0f);
+        JumpTo(pos);
 
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        if (mStep % (k_Steps / k_Shots) == 0)
         {
-            ++mStep;
-            Vector3 pos = AroundCentre(360.0f * mStep / k_Steps, k_Dist, 0.0f);
-            JumpTo(mBlade1, pos);
-
-            if (mStep % (k_Steps / k_Shots) == 0)
-            {
-                // Thrown up and over; gravity brings it down on the rival.
-                Vector3 vel = TowardRival(pos, k_ShotSpeed) + Vector3.up * k_ShotRise;
-                FireProjectile(pos, vel, 0.05f, 1.0f,
-                        ProjectileManager.EffectId.YellowFireBall, ProjectileManager.EffectId.YellowExplode);
-            }
+            // Thrown up and over; gravity brings it down on the rival.
+            Vector3 vel = TowardRival(pos, k_ShotSpeed) + Vector3.up * k_ShotRise;
+            FireProjectile(pos, vel, 0.05f, 1.0f,
+                    ProjectileManager.EffectId.YellowFireBall, ProjectileManager.EffectId.YellowExplode);
         }
-        return mStep < k_Steps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, 1.0f);
     }
 }

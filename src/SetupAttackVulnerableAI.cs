@@ -9,20 +9,29 @@ public class SetupAttackVulnerableAI : BaseAI
 {
     private const float k_CircleRadius = 3.0f;
 
+    private readonly BeyBlade.ActionState mAttackerState;
+    private readonly float mRadius;
+
     private CircleMovement mCircle;
 
     public SetupAttackVulnerableAI()
-        : base()
+        : this(BeyBlade.ActionState.NONE, k_CircleRadius)
     {
+    }
+
+    protected SetupAttackVulnerableAI(BeyBlade.ActionState attackerState, float radius)
+    {
+        mAttackerState = attackerState;
+        mRadius = radius;
     }
 
     public override void Start(BeyBlade blade1, BeyBlade blade2)
     {
         base.Start(blade1, blade2);
-        SetActionStates(BeyBlade.ActionState.VULNERABLE, BeyBlade.ActionState.NONE);
+        SetActionStates(BeyBlade.ActionState.VULNERABLE, mAttackerState);
         blade1.MoveComponent.SetMovmement(BaseMovement.MovementType.NUMTYPES);
         blade1.MoveComponent.OverrideDrivingForce(true, 0.0f);
-        mCircle = Circle(blade2, blade1.MoveComponent.Position(), k_CircleRadius);
+        mCircle = Circle(blade2, blade1.MoveComponent.Position(), mRadius);
     }
 
     public override bool Update(float dTime)

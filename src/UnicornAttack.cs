@@ -5,7 +5,7 @@ using UnityEngine;
 /// charges straight through the rival to the far rim; the hit throws the rival hard. The move ends
 /// with the charge.
 /// </summary>
-public class UnicornAttack : BaseAI
+public class UnicornAttack : SpiritAttack
 {
     private const float k_Dist = 5.0f;
     /// <summary>
@@ -18,51 +18,23 @@ public class UnicornAttack : BaseAI
     /// </summary>
     private const float k_ChargeForce = 3.0f;
 
-    private int mStep;
-
     public UnicornAttack()
-        : base()
+        : base(k_RunSteps + k_ChargeSteps, k_ChargeForce)
     {
     }
 
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
+    protected override void Jump()
     {
-        StartSpiritAttack(blade1, blade2);
-        mStep = 0;
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        StopSpiritAttack();
-    }
-
-    public override bool Update(float dTime)
-    {
-        if (NextJump(dTime))
+        Vector3 pos;
+        if (mStep <= k_RunSteps)
         {
-            ++mStep;
-            Vector3 pos;
-            if (mStep <= k_RunSteps)
-            {
-                pos = AroundCentre(180.0f * mStep / k_RunSteps, k_Dist, 0.0f);
-            }
-            else
-            {
-                Vector3 from = AroundCentre(180.0f, k_Dist, 0.0f);
-                pos = Vector3.Lerp(from, -from, (float)(mStep - k_RunSteps) / k_ChargeSteps);
-            }
-            JumpTo(mBlade1, pos);
+            pos = AroundCentre(180.0f * mStep / k_RunSteps, k_Dist, 0.0f);
         }
-        return mStep < k_RunSteps + k_ChargeSteps;
-    }
-
-    public override bool ProximitySlowMotionActive()
-    {
-        return false;
-    }
-
-    public override void HandleBladeCollision(Vector3 pos)
-    {
-        PushAway(mBlade2, pos, k_ChargeForce);
+        else
+        {
+            Vector3 from = AroundCentre(180.0f, k_Dist, 0.0f);
+            pos = Vector3.Lerp(from, -from, (float)(mStep - k_RunSteps) / k_ChargeSteps);
+        }
+        JumpTo(pos);
     }
 }

@@ -4,31 +4,10 @@ using UnityEngine;
 /// Sets up the move like WyvernSetup. The attacker is placed on the rim point ValkyrieAttack's
 /// first dash starts from, with a golden trail, and the rival is pinned circling the arena centre.
 /// </summary>
-public class ValkyrieSetup : BaseAI
+public class ValkyrieSetup : SpiritSetup
 {
     public ValkyrieSetup()
-        : base()
+        : base(4.0f, new Color(1f, 1f, 1f, 0.25f), new Color(1f, 0.8f, 0f, 1f))
     {
-    }
-
-    public override void Start(BeyBlade blade1, BeyBlade blade2)
-    {
-        StartSpiritSetup(blade1, blade2, new Vector3(0.0f, 0.0f, 4.0f),
-                new Color(1f, 1f, 1f, 0.25f), new Color(1f, 0.8f, 0f, 1f));
-    }
-
-    public override bool Update(float dTime)
-    {
-        // Finishes at once; all setup happens in Start.
-        return false;
-    }
-
-    public override void Stop(bool earlyStop)
-    {
-        // The spirit effects run on into the attack, whose Stop kills them.
-        if (earlyStop)
-        {
-            KillSpiritEffects(false);
-        }
     }
 }
