@@ -13,18 +13,13 @@ namespace UnityEngine
         public static float deltaTime { get { return k_FrameTime * timeScale; } }
         public static float unscaledDeltaTime { get { return k_FrameTime; } }
         public static float realtimeSinceStartup { get; internal set; }
-        public static float time { get; internal set; }
-        public static float unscaledTime { get { return realtimeSinceStartup; } }
-        public static int frameCount { get { return Engine.sFrame; } }
     }
 
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3 }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
-        public Vector2 deltaPosition;
         public TouchPhase phase;
     }
 
@@ -36,31 +31,18 @@ namespace UnityEngine
         public static Vector3 acceleration { get { return new Vector3(0f, 0f, -1f); } }
         public static Vector3 mousePosition { get; internal set; }
         public static Touch[] touches { get { return sTouches.ToArray(); } }
-        public static int touchCount { get { return sTouches.Count; } }
         public static Touch GetTouch(int index) { return sTouches[index]; }
         public static bool GetKeyDown(string name) { return sKeysDown.Contains(name); }
         public static bool GetMouseButton(int button) { return button == 0 && sTouches.Count > 0 && sTouches[0].phase != TouchPhase.Ended; }
-        public static bool GetMouseButtonDown(int button) { return button == 0 && sTouches.Count > 0 && sTouches[0].phase == TouchPhase.Began; }
-        public static bool GetMouseButtonUp(int button) { return button == 0 && sTouches.Count > 0 && sTouches[0].phase == TouchPhase.Ended; }
     }
 
     public sealed class Screen
     {
         public static int width { get { return 1024; } }
         public static int height { get { return 768; } }
-        public static float dpi { get { return 132f; } }
     }
 
-    public enum SystemLanguage
-    {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English, Estonian,
-        Faroese, Finnish, French, German, Greek, Hebrew, Hugarian, Icelandic, Indonesian, Italian, Japanese, Korean,
-        Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian, Slovak, Slovenian,
-        Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified, ChineseTraditional, Unknown,
-        Hungarian = Hugarian
-    }
-
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+    public enum SystemLanguage { English = 10, Spanish = 34 }
 
     public class Application
     {
@@ -68,24 +50,15 @@ namespace UnityEngine
         public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return true; } }
-        public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
         public static SystemLanguage systemLanguage = SystemLanguage.English;
         public static int targetFrameRate = -1;
-        public static void Quit() { PlayerLoop.sQuit = true; }
-        public static void OpenURL(string url) { Debug.Log("OpenURL " + url); }
     }
 
     public class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogException(Exception exception) { Console.WriteLine("Exception: " + exception); PlayerLoop.sExceptions++; }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
     }
 }

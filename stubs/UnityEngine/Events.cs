@@ -8,7 +8,6 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
-    public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
     internal sealed class PersistentCall
     {
@@ -44,7 +43,6 @@ namespace UnityEngine.Events
         [NonSerialized] internal List<PersistentCall> mPersistent = new List<PersistentCall>();
 
         public abstract void RemoveAllListeners();
-        public int GetPersistentEventCount() { return mPersistent.Count; }
 
         protected void InvokePersistent(object arg) { foreach (PersistentCall p in mPersistent.ToArray()) p.Invoke(arg); }
 

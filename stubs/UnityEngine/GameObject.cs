@@ -17,10 +17,6 @@ namespace UnityEngine
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
         internal GameObject(string name, bool live)
         {
             this.name = name;
@@ -167,7 +163,6 @@ namespace UnityEngine
         public string tag { get { return mGameObject.tag; } set { mGameObject.tag = value; } }
 
         public T GetComponent<T>() { return mGameObject.GetComponent<T>(); }
-        public Component GetComponent(Type type) { return mGameObject.GetComponent(type); }
         public T[] GetComponents<T>() { return mGameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return mGameObject.GetComponentsInChildren<T>(includeInactive); }
@@ -204,8 +199,6 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine); }
-        public void StopAllCoroutines() { Engine.StopCoroutines(this); }
-        public static void print(object message) { Debug.Log(message); }
     }
 
     public class YieldInstruction { }

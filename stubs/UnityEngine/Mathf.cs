@@ -9,8 +9,6 @@ namespace UnityEngine
         public const float PI = (float)Math.PI;
         public const float Deg2Rad = PI * 2f / 360f;
         public const float Rad2Deg = 360f / (PI * 2f);
-        public const float Infinity = float.PositiveInfinity;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
@@ -18,7 +16,6 @@ namespace UnityEngine
         public static float Sin(float f) { return (float)Math.Sin(f); }
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Tan(float f) { return (float)Math.Tan(f); }
-        public static float Asin(float f) { return (float)Math.Asin(f); }
         public static float Acos(float f) { return (float)Math.Acos(f); }
         public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
         public static float Ceil(float f) { return (float)Math.Ceiling(f); }
@@ -26,7 +23,6 @@ namespace UnityEngine
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         // Like Unity, halves round to the nearest even number.
-        public static float Round(float f) { return (float)Math.Round(f); }
         public static int RoundToInt(float f) { return (int)Math.Round(f); }
         public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 
@@ -57,7 +53,6 @@ namespace UnityEngine
         }
 
         public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
-        public static float LerpUnclamped(float a, float b, float t) { return a + (b - a) * t; }
         public static float InverseLerp(float a, float b, float value) { return a != b ? Clamp01((value - a) / (b - a)) : 0f; }
 
         public static float SmoothStep(float from, float to, float t)
@@ -71,11 +66,6 @@ namespace UnityEngine
         {
             if (Math.Abs(target - current) <= maxDelta) return target;
             return current + Sign(target - current) * maxDelta;
-        }
-
-        public static bool Approximately(float a, float b)
-        {
-            return Math.Abs(b - a) < Max(1e-6f * Max(Math.Abs(a), Math.Abs(b)), Epsilon * 8f);
         }
 
         public static float DeltaAngle(float current, float target)
@@ -167,30 +157,6 @@ namespace UnityEngine
             uint span = unchecked((uint)(max - min));
             return unchecked(min + (int)(Next() % span));
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                while (true)
-                {
-                    float x = Range(-1f, 1f), y = Range(-1f, 1f);
-                    if (x * x + y * y <= 1f) return new Vector2(x, y);
-                }
-            }
-        }
-
-        public static Vector3 insideUnitSphere
-        {
-            get
-            {
-                while (true)
-                {
-                    float x = Range(-1f, 1f), y = Range(-1f, 1f), z = Range(-1f, 1f);
-                    if (x * x + y * y + z * z <= 1f) return new Vector3(x, y, z);
-                }
-            }
-        }
     }
 
     public struct Rect
@@ -203,8 +169,6 @@ namespace UnityEngine
         public float y { get { return m_YMin; } set { m_YMin = value; } }
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
-
-        public Vector2 position { get { return new Vector2(m_XMin, m_YMin); } set { m_XMin = value.x; m_YMin = value.y; } }
         public Vector2 size { get { return new Vector2(m_Width, m_Height); } set { m_Width = value.x; m_Height = value.y; } }
         public Vector2 center
         {
@@ -216,11 +180,6 @@ namespace UnityEngine
         public float yMin { get { return m_YMin; } set { float old = yMax; m_YMin = value; m_Height = old - m_YMin; } }
         public float xMax { get { return m_XMin + m_Width; } set { m_Width = value - m_XMin; } }
         public float yMax { get { return m_YMin + m_Height; } set { m_Height = value - m_YMin; } }
-
-        public bool Contains(Vector2 point)
-        {
-            return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-        }
 
         public override string ToString()
         {
@@ -235,25 +194,7 @@ namespace UnityEngine
         Vector3 m_Extents;
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
-
-        public Vector3 center { get { return m_Center; } set { m_Center = value; } }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-        public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
-        public Vector3 min { get { return m_Center - m_Extents; } set { SetMinMax(value, max); } }
-        public Vector3 max { get { return m_Center + m_Extents; } set { SetMinMax(min, value); } }
-
-        void SetMinMax(Vector3 mn, Vector3 mx)
-        {
-            m_Extents = (mx - mn) * 0.5f;
-            m_Center = mn + m_Extents;
-        }
-
-        public void Encapsulate(Vector3 point)
-        {
-            Vector3 mn = min, mx = max;
-            SetMinMax(new Vector3(Math.Min(mn.x, point.x), Math.Min(mn.y, point.y), Math.Min(mn.z, point.z)),
-                      new Vector3(Math.Max(mx.x, point.x), Math.Max(mx.y, point.y), Math.Max(mx.z, point.z)));
-        }
 
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }
@@ -262,8 +203,6 @@ namespace UnityEngine
     {
         Vector3 m_Origin;
         Vector3 m_Direction;
-
-        public Ray(Vector3 origin, Vector3 direction) { m_Origin = origin; m_Direction = direction.normalized; }
 
         public Vector3 origin { get { return m_Origin; } set { m_Origin = value; } }
         public Vector3 direction { get { return m_Direction; } set { m_Direction = value.normalized; } }
@@ -284,11 +223,6 @@ namespace UnityEngine
             uint h = 2166136261u;
             foreach (char ch in layerName) h = unchecked((h ^ ch) * 16777619u);
             return 9 + (int)(h % 23u);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < s_Builtin.Length && s_Builtin[layer] != null ? s_Builtin[layer] : "";
         }
     }
 }

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
 
     public class Object
     {
@@ -45,10 +45,8 @@ namespace UnityEngine
         }
 
         public static void Destroy(Object obj) { if (!IsNull(obj)) Engine.QueueDestroy(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
         public static void DestroyObject(Object obj) { Destroy(obj); }
         public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) obj.DestroyNow(); }
-        public static void DontDestroyOnLoad(Object target) { }
 
         internal virtual void DestroyNow() { mDestroyed = true; }
     }
@@ -67,7 +65,6 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
         public static ScriptableObject CreateInstance(Type type) { return (ScriptableObject)Activator.CreateInstance(type, true); }
     }
 }

@@ -17,9 +17,6 @@ namespace UnityEngine
         internal static bool sQuit;
         internal static int sExceptions;
 
-        public static bool quit { get { return sQuit; } }
-        public static int exceptions { get { return sExceptions; } }
-
         public static void Reset()
         {
             Engine.Reset();
@@ -27,7 +24,6 @@ namespace UnityEngine
             Input.sKeysDown.Clear();
             Time.timeScale = 1f;
             Time.realtimeSinceStartup = 0f;
-            Time.time = 0f;
             sQuit = false;
             sExceptions = 0;
         }
@@ -35,14 +31,12 @@ namespace UnityEngine
         public static void Step()
         {
             Time.realtimeSinceStartup += Time.unscaledDeltaTime;
-            Time.time += Time.deltaTime;
             Engine.Frame();
             for (int i = Input.sTouches.Count - 1; i >= 0; i--)
             {
                 Touch t = Input.sTouches[i];
-                if (t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled) { Input.sTouches.RemoveAt(i); continue; }
+                if (t.phase == TouchPhase.Ended) { Input.sTouches.RemoveAt(i); continue; }
                 t.phase = TouchPhase.Stationary;
-                t.deltaPosition = Vector2.zero;
                 Input.sTouches[i] = t;
             }
             Input.sKeysDown.Clear();
@@ -65,9 +59,8 @@ namespace UnityEngine
 
         static void SetTouch(Vector2 pos, TouchPhase phase)
         {
-            Vector2 last = Input.sTouches.Count > 0 ? Input.sTouches[0].position : pos;
             Input.sTouches.Clear();
-            Input.sTouches.Add(new Touch { fingerId = 0, position = pos, deltaPosition = pos - last, phase = phase });
+            Input.sTouches.Add(new Touch { position = pos, phase = phase });
             Input.mousePosition = pos;
         }
 
@@ -112,7 +105,6 @@ namespace UnityEngine
             if (s != null && !s.interactable) { Console.WriteLine(name + " is not interactable"); return false; }
             Vector3 p = go.transform.position;
             PointerEventData data = new PointerEventData { position = new Vector2(p.x + Screen.width / 2f, p.y + Screen.height / 2f) };
-            data.pressPosition = data.position;
             foreach (IPointerDownHandler h in go.GetComponents<IPointerDownHandler>()) h.OnPointerDown(data);
             foreach (IPointerUpHandler h in go.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
             EventTrigger trigger = go.GetComponent<EventTrigger>();

@@ -60,8 +60,6 @@ namespace UnityEngine
             sCache[path] = asset;
             return asset;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 
     internal static class AssetLoader

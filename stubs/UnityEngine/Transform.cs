@@ -6,8 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum Space { World = 0, Self = 1 }
-
     public class Transform : Component, IEnumerable
     {
         [NonSerialized] internal Transform mParent;
@@ -22,7 +20,6 @@ namespace UnityEngine
         public Vector3 localEulerAngles { get { return m_LocalRotation.eulerAngles; } set { m_LocalRotation = Quaternion.Euler(value); } }
 
         public Transform parent { get { return mParent; } set { SetParent(value, true); } }
-        public Transform root { get { return mParent == null ? this : mParent.root; } }
         public int childCount { get { return mChildren.Count; } }
 
         public Matrix4x4 localToWorldMatrix
@@ -55,17 +52,13 @@ namespace UnityEngine
             }
         }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
         public Vector3 InverseTransformPoint(Vector3 p) { return worldToLocalMatrix.MultiplyPoint3x4(p); }
         public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public void Translate(Vector3 translation) { position += TransformDirection(translation); }
-        public void Translate(Vector3 translation, Space relativeTo) { if (relativeTo == Space.World) position += translation; else Translate(translation); }
         public void Rotate(Vector3 eulers) { m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers); }
-        public void LookAt(Vector3 worldPosition) { rotation = Quaternion.LookRotation(worldPosition - position); }
 
         public void SetParent(Transform p) { SetParent(p, true); }
         public void SetParent(Transform p, bool worldPositionStays)
@@ -89,7 +82,6 @@ namespace UnityEngine
         static float Div(float a, float b) { return b == 0f ? a : a / b; }
 
         public Transform GetChild(int index) { return mChildren[index]; }
-        public int GetSiblingIndex() { return mParent == null ? Engine.sRoots.IndexOf(gameObject) : mParent.mChildren.IndexOf(this); }
         public void SetSiblingIndex(int index)
         {
             if (mParent == null) return;
@@ -98,7 +90,6 @@ namespace UnityEngine
         }
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
         public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.mParent) if (t == p) return true; return false; }
 
         public Transform Find(string n)
         {
@@ -155,13 +146,6 @@ namespace UnityEngine
                 }
                 return new Rect(-pivot.x * size.x, -pivot.y * size.y, size.x, size.y);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(int axis, float size)
-        {
-            Vector2 s = sizeDelta;
-            if (axis == 0) s.x = size - (rect.width - s.x); else s.y = size - (rect.height - s.y);
-            sizeDelta = s;
         }
     }
 
