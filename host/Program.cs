@@ -26,6 +26,7 @@ public static class Program
         LoadScene();
         using (TextReader commands = script == null ? Console.In : new StreamReader(script))
             PlayerLoop.Run(commands);
+        PlatformCore.ShutdownCore();
         return 0;
     }
 
