@@ -44,13 +44,9 @@ public class AvatarTrackDialog : DialogController {
 		if(currentSlot != null) {
 			if (currentSlot.mWasScanned) {
 				if(currentSlot.mTrackActive) {
-					// A finished track sets no state, so no panel is changed and Update completes
-					// it through the timers.
-					if(DateTime.Compare(now,currentSlot.mTrackEnd) > 0) {
-					}
-					else {
-						State = AvatarTrackDialog.STATE_IN_PROGRESS;
-					}
+					// A finished track shows in progress too, and Update completes it through the
+					// timer, which has already reached the end.
+					State = AvatarTrackDialog.STATE_IN_PROGRESS;
 				}else {
 					State = AvatarTrackDialog.STATE_NEW_TRACK;
 				}
@@ -100,7 +96,7 @@ public class AvatarTrackDialog : DialogController {
 				break;
 			case STATE_NEW_TRACK:
 				// Entering the new-track state starts the track and persists it at once.
-				currentSlot.mTrackActive = true;
+				currentSlot.BeginAvatarTrack();
 				PlayerSaveDataManager.Instance.SavePlayerData();
 				newTrackTimer.Init(currentSlot.mTrackEnd);
 				newTrackPanel.SetActive(true);

@@ -85,6 +85,8 @@ public class StoreProductController : MonoBehaviour
 		price = cost;
 		openScale = transform.localScale;
 		nameText.text = productName.ToUpper();
+		// The tile is named after its product, so that a tap picks it from the others.
+		name = nameText.text;
 		priceText.text = cost.ToString("#,##0");
 		soldOverlay.SetActive(false);
 	}
