@@ -18,10 +18,13 @@ public class ClearDataConfirmation : MonoBehaviour {
     }
 
     /// <summary>
-    /// Clears the save and also resets the tutorial.
+    /// Clears the save and the progress held in memory, which the next save would write back, and
+    /// also resets the tutorial.
     /// </summary>
     public void OnConfirmClick() {
         SaveLoadManager.Instance.ClearSave();
+        PlayerSaveDataManager.Instance.Initialize();
+        PlayerSaveDataManager.Instance.LoadPlayerData();
         PlayerSaveDataManager.Instance.ResetTutorial();
         Close();
     }

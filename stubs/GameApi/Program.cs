@@ -38,7 +38,7 @@ public static class Program
                 response["game_username"] = "";
                 response["game_username_suffix"] = "";
             }
-            Console.WriteLine(context.Request.HttpMethod + " " + path + " -> " + (response == null ? 404 : 201));
+            Console.WriteLine(context.Request.HttpMethod + " " + path + " " + request.ToJsonString() + " -> " + (response == null ? 404 : 201));
             context.Response.StatusCode = response == null ? 404 : 201;
             byte[] body = Encoding.UTF8.GetBytes(response == null ? "{}" : response.ToJsonString());
             context.Response.ContentType = "application/json";

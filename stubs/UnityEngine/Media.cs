@@ -8,6 +8,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net.Http;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace UnityEngine
@@ -136,15 +137,18 @@ namespace UnityEngine
     }
 
     // A real HTTP request, started at construction: a POST of postData when it is given, else a GET.
+    // While one is in flight the player loop's frames take their real time, as on the device.
     public class WWW : CustomYieldInstruction
     {
         static readonly HttpClient sClient = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
+        internal static int sPending;
         volatile bool mDone;
         byte[] mBytes = new byte[0];
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
             Dictionary<string, string> h = headers == null ? new Dictionary<string, string>() : new Dictionary<string, string>(headers);
+            Interlocked.Increment(ref sPending);
             Task.Run(() => Send(url, postData, h));
         }
 
@@ -173,7 +177,7 @@ namespace UnityEngine
                 }
             }
             catch (Exception) { }
-            finally { mDone = true; }
+            finally { mDone = true; Interlocked.Decrement(ref sPending); }
         }
 
         public override bool keepWaiting { get { return !mDone; } }

@@ -30,6 +30,7 @@ namespace UnityEngine
 
         public static void Step()
         {
+            if (WWW.sPending > 0) System.Threading.Thread.Sleep((int)(Time.unscaledDeltaTime * 1000));
             Time.realtimeSinceStartup += Time.unscaledDeltaTime;
             Engine.Frame();
             for (int i = Input.sTouches.Count - 1; i >= 0; i--)
