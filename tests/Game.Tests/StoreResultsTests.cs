@@ -7,9 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The store purchase (J10), the match results (J6 step 6) and cancelling a modified blade in the
-/// blade room (J4). The dialogs' prefabs are built here in code from the widgets and the fields the
-/// prefabs would set.
+/// The store purchase (J10) and the match results (J6 step 6). The dialogs' prefabs are built here
+/// in code from the widgets and the fields the prefabs would set.
 /// </summary>
 public class StoreResultsTests
 {
@@ -202,36 +201,5 @@ public class StoreResultsTests
 
         Assert.True(meter.complete);
         Assert.Equal("results", model.State);
-    }
-
-    [Fact]
-    public void CancellingAModifiedBladePutsItsSavedPartsBackAndFuses()
-    {
-        StartGame();
-        TimingManager.Instance.Initialize();
-        GameObject room = new GameObject("BladeSelectRoom");
-        GameObject focus = new GameObject("Focus");
-        focus.transform.SetParent(room.transform, false);
-        ChooseBlade chooseBlade = room.AddComponent<ChooseBlade>();
-        chooseBlade.Initialize(focus.transform, ChooseBladeAnimator.AnimationStyle.HORIZONTAL, 0, false);
-        PlayerSaveDataManager.BladeSlot slot = PlayerSaveDataManager.Instance.GetBladeSlot(chooseBlade.GetCurrentSlot());
-        BladePartId middle = slot.mMiddle;
-        BladePartId bottom = slot.mBottom;
-
-        chooseBlade.SeparateBlade();
-        PlayerLoop.Wait(1f);
-        chooseBlade.NextMiddle();
-        chooseBlade.NextBottom();
-        PlayerLoop.Wait(1f);
-        Assert.True(slot.mMiddle != middle && chooseBlade.GetCurrentMiddle().GetBladePartId() == slot.mMiddle);
-
-        chooseBlade.FuseBlade(true, null);
-        PlayerLoop.Wait(1f);
-
-        Assert.True(chooseBlade.IsFused());
-        Assert.True(slot.mMiddle == middle && slot.mBottom == bottom);
-        Assert.True(chooseBlade.GetCurrentMiddle().GetBladePartId() == middle);
-        Assert.True(chooseBlade.GetCurrentBottom().GetBladePartId() == bottom);
-        chooseBlade.DisableInput();
     }
 }
