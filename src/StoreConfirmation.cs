@@ -99,7 +99,7 @@ public class StoreConfirmation : MonoBehaviour
 			BladePartId part = StoreModel.Instance.purchasedPart.GetBladePartId();
 			BladeConfiguration[] configurations = BladeManager.Instance.GetBladeConfigurations();
 
-			for (int i = 0; i < configurations.Length && top == null; i++)
+			for (int i = 0; i < configurations.Length && (object)top == null; i++)
 			{
 				if ((part.PartType == BladeManager.BladePartType.TOP && configurations[i].GetTopPartId().ObjectName == part.ObjectName)
 					|| (part.PartType == BladeManager.BladePartType.MIDDLE && configurations[i].GetMiddlePartId().ObjectName == part.ObjectName)
