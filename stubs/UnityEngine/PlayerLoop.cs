@@ -121,11 +121,16 @@ namespace UnityEngine
 
         public static bool Type(string name, string text)
         {
-            GameObject go = Named(name, g => g.GetComponent<InputField>() != null);
-            if (go == null) { Console.WriteLine("no active input field " + name); return false; }
-            InputField field = go.GetComponent<InputField>();
-            field.text = text;
-            field.onEndEdit.Invoke(text);
+            GameObject go = Named(name, g => g.GetComponent<InputField>() != null || g.GetComponent<Slider>() != null || g.GetComponent<Dropdown>() != null);
+            if (go == null) { Console.WriteLine("no active input field, slider or dropdown " + name); return false; }
+            if (go.GetComponent<Slider>() is Slider slider) slider.value = F(text);
+            else if (go.GetComponent<Dropdown>() is Dropdown dropdown) dropdown.value = (int)F(text);
+            else
+            {
+                InputField field = go.GetComponent<InputField>();
+                field.text = text;
+                field.onEndEdit.Invoke(text);
+            }
             Step();
             return true;
         }

@@ -138,8 +138,30 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable
     {
+        [Serializable] public class SliderEvent : UnityEvent<float> { }
+
+        [SerializeField] float m_MinValue;
+        [SerializeField] float m_MaxValue = 1f;
+        [SerializeField] bool m_WholeNumbers;
         [SerializeField] protected float m_Value;
-        public virtual float value { get { return m_Value; } set { m_Value = Mathf.Clamp01(value); } }
+        [SerializeField] SliderEvent m_OnValueChanged = new SliderEvent();
+
+        public float minValue { get { return m_MinValue; } set { m_MinValue = value; } }
+        public float maxValue { get { return m_MaxValue; } set { m_MaxValue = value; } }
+        public bool wholeNumbers { get { return m_WholeNumbers; } set { m_WholeNumbers = value; } }
+        public SliderEvent onValueChanged { get { return m_OnValueChanged; } set { m_OnValueChanged = value; } }
+        public virtual float value
+        {
+            get { return m_Value; }
+            set
+            {
+                float v = Mathf.Clamp(value, m_MinValue, m_MaxValue);
+                if (m_WholeNumbers) v = Mathf.RoundToInt(v);
+                if (v == m_Value) return;
+                m_Value = v;
+                if (Notifying) m_OnValueChanged.Invoke(v);
+            }
+        }
     }
 
     public class Dropdown : Selectable
