@@ -49,9 +49,8 @@ public class BattleState : BaseState {
                         PlayerSaveDataManager.Instance.SavePlayerData();
                         DialogManager.Instance.Hide("BattleDialog", null);
 						DialogManager.Instance.Hide("TutorialDialog", null);
-                        // Parameter 2 tells blade selection the first-battle tutorial was
-                        // finished.
-                        GameStateManager.Instance.SwitchToState(BaseState.StateType.CHOOSEBLADE, 2);
+                        // Back to the blade the tutorial was played with.
+                        GameStateManager.Instance.SwitchToState(BaseState.StateType.CHOOSEBLADE, -1);
                     } else if (scanUnlock) {
                         DialogManager.Instance.Hide("ScanTutorialDialog", null);                        
                         GameStateManager.Instance.SwitchToState(BaseState.StateType.SCAN_UNLOCK, 0);
