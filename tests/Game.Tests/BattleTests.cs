@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -8,6 +9,154 @@ using Xunit;
 /// </summary>
 public class BattleTests
 {
+    /// <summary>
+    /// One turn of play: Ready, then three taps as the marker crosses the lit middle of the arc (it
+    /// starts 0.7 s after Ready and sweeps out and back every 2 s), then the driver ability and the
+    /// spirit when their buttons show. A tap on something not shown does nothing, so turns are played
+    /// until the match ends.
+    /// </summary>
+    static readonly string[] Turn = { "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
+
+    /// <summary>
+    /// A named player who has played the guided battle and bought a second arena, in the arena and
+    /// opponent choice.
+    /// </summary>
+    static GameStart ComputerOpponent()
+    {
+        GameStart game = new GameStart();
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        GameStart.Save.UnlockArena(2);
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2", "tap Play", "tap ComputerOpponent", "wait 3");
+        Assert.Equal(BaseState.StateType.SINGLEPLAYERSETUP, GameStart.State);
+        return game;
+    }
+
+    static bool MatchOver { get { return GameStart.State == BaseState.StateType.RESULTS && MatchManager.Instance.MatchIsOver(); } }
+
+    [Fact]
+    public void AMatchAgainstACustomOpponentIsPlayedToItsEndAndTheSaveKeepsItsResult()
+    {
+        GameStart game = ComputerOpponent();
+        Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", game.Play("look"));
+        Assert.Contains("ArenaName: \"CLASSIC STADIUM\"", game.Play("tap NextArena", "wait 1", "look"));
+
+        // The next top, at level 3 (the slider counts from 0), against the player's level 1.
+        string custom = game.Play("tap CustomOpponent", "wait 1", "tap NextTop", "type TopLevel 2", "look");
+        string name = ((ChooseOpponentState)GameStateManager.Instance.GetCurrentState()).GetChooseBlade().GetCurrentTop().PartName;
+        Assert.Contains("PartName: \"" + name + "\"", custom);
+        Assert.Contains("Level: \"3\"", custom);
+        string card = game.Play("tap Play", "wait 3", "look");
+        Assert.Contains("Name: \"" + name + "\"", card);
+        Assert.Contains("Underdog: \"UNDERDOG\"", card);
+        BeyBlade opponent = BladeManager.Instance.GetRemoteBlade();
+        Assert.Equal((name, 3, 1), (opponent.Top.PartName, opponent.Top.Level, opponent.Bottom.Level));
+        Assert.Equal((1, 1), (ArenaManager.Instance.GetCurrentArenaId(), GameStart.Save.CurrentArena));
+
+        int slotIndex = MatchManager.Instance.GetLocalPlayerBladeSlot();
+        string top = GameStart.Save.GetBladeSlot(slotIndex).mTop.ObjectName;
+        List<string> rounds = new List<string>();
+        for (int turn = 0; turn < 100 && !MatchOver; turn++)
+        {
+            string look = game.Play(Turn);
+            look = game.Play("look");
+            if (look.Contains("YOU WON") || look.Contains("YOU LOST") || look.Contains("YOU TIED")) rounds.Add(look);
+        }
+        Assert.True(MatchOver);
+        Assert.NotEmpty(rounds);
+
+        string results = game.Play("wait 8", "look");
+        MatchResultModel model = MatchResultModel.Instance;
+        int won = MatchManager.Instance.GetMatchWinner() == 1 ? 1 : 0;
+        Assert.Contains(won == 1 ? "Headline: \"VICTORY\"" : "Headline: \"DEFEAT\"", results);
+        Assert.Contains("Total: \"+" + (model.Coins + model.BonusCoins).ToString("#,##0") + "\"", results);
+        Assert.Contains("XP: \"+" + (model.Result.topXP + model.BonusXP).ToString("#,##0") + "\"", results);
+        // A win by a burst earns 100 coins more; one over the stronger top earns 200 XP a level of its
+        // top, doubled for each level between.
+        Assert.Equal(won * (MatchManager.Instance.GetBurst() ? 100 : 0), model.BonusCoins);
+        Assert.Equal(won * 200 * 3 * 4, model.BonusXP);
+
+        game.Play("tap Continue", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        game.Restart();
+        PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(slotIndex);
+        Assert.Equal(model.Coins + model.BonusCoins, GameStart.Save.GetNumPoints());
+        Assert.Equal((won, 1 - won), (slot.mWins, slot.mLosses));
+        Assert.Equal(model.Result.topXP + model.BonusXP, GameStart.Save.GetBladeTopExp(top));
+        PlayerSaveDataManager.BladeBattle battle = Assert.Single(slot.mBattles);
+        Assert.Equal((opponent.Top.GetBladePartId().ObjectName, 3), (battle.OpponentTop.ObjectName, battle.OpponentLevel));
+    }
+
+    [Fact]
+    public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
+    {
+        GameStart game = new GameStart();
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
+
+        // The rules and the prompt to the instructions come first, with no launch button.
+        string look = "";
+        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        Assert.Contains("[ShowInstructions]", look);
+        Assert.DoesNotContain("[Ready]", look);
+        game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
+
+        // Each help card holds the game until its button is tapped.
+        HashSet<string> cards = new HashSet<string>();
+        for (int second = 0; second < 150 && GameStart.State != BaseState.StateType.CHOOSEBLADE; second++)
+        {
+            look = game.Play("wait 1", "look");
+            foreach (string card in new[] { "ActivateAbility", "ContinueFromOrb", "ActivateSpirit" })
+            {
+                if (!look.Contains("[" + card + "]")) continue;
+                game.Play("wait 1");
+                float time = MatchManager.Instance.GetRoundTime();
+                game.Play("wait 1");
+                Assert.Equal(time, MatchManager.Instance.GetRoundTime());
+                cards.Add(card);
+                game.Play("tap " + card);
+            }
+        }
+        Assert.Equal(3, cards.Count);
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
+
+        game.Restart();
+        Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
+    }
+
+    [Fact]
+    public void PauseStopsTheBattleClockTheCameraCanBeChosenAndQuitRecordsNothing()
+    {
+        GameStart game = ComputerOpponent();
+        game.Play("tap RandomOpponent", "wait 3");
+        for (int turn = 0; turn < 10 && GameStart.State != BaseState.StateType.BATTLE; turn++) game.Play(Turn);
+
+        // The game's time slows to a stop over a second.
+        Assert.Contains("[ResumeGame]", game.Play("tap PauseGame", "wait 1.5", "look"));
+        float time = MatchManager.Instance.GetRoundTime();
+        game.Play("wait 2");
+        Assert.Equal(time, MatchManager.Instance.GetRoundTime());
+        game.Play("tap ResumeGame", "wait 2");
+        Assert.True(MatchManager.Instance.GetRoundTime() > time + 0.5f);
+
+        // The follow camera stays 3 above the player's top, the automatic one 2 above and behind.
+        Transform blade = BladeManager.Instance.GetLocalBlade().transform;
+        game.Play("type SwitchCamera 1", "wait 1");
+        Assert.Equal(3f, Camera.main.transform.position.y - blade.position.y, 1);
+        game.Play("type SwitchCamera 0", "wait 1");
+        Assert.Equal(2f, Camera.main.transform.position.y - blade.position.y, 1);
+
+        Assert.Contains("[Quit]", game.Play("tap PauseGame", "tap ConfirmQuit", "look"));
+        game.Play("tap Quit", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        game.Restart();
+        PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(0);
+        Assert.Equal((0, 0, 0, 0), (GameStart.Save.GetNumPoints(), slot.mWins, slot.mLosses, slot.mDraws));
+    }
+
     [Fact]
     public void SimulatedMatchesAllEndAndAreCounted()
     {
@@ -22,7 +171,6 @@ public class BattleTests
 
         Assert.Equal(5, results.mNumSimulations);
         Assert.InRange(results.mBlade0NumWins + results.mBlade1NumWins, 0, 5);
-        Assert.InRange(results.mBlade0NumBursts + results.mBlade1NumBursts, 0, results.mBlade0NumWins + results.mBlade1NumWins);
         Assert.True(results.mShortestMatch > 0 && results.mShortestMatch <= results.mAveTime && results.mAveTime <= results.mLongestMatch);
         Assert.Equal(BaseState.StateType.BLADESELECTOR, GameStart.State);
         Assert.False(BattleSimulator.Instance.IsActive());

@@ -139,38 +139,6 @@ public class StoreResultsTests
     }
 
     [Fact]
-    public void ResultsShowTheCoinsAndXpRecordedForABurstWinOverAStrongerTop()
-    {
-        StartGame();
-        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-
-        BladeDescription mine = save.GetBladeDescription(0);
-        BladeDescription theirs = new BladeDescription(mine.Top, mine.Middle, mine.Bottom, 3, 3, 3);
-        BladeManager.Instance.SetLocalBlade(BladeManager.Instance.CreateBeyBlade(0, true, mine));
-        BladeManager.Instance.SetRemoteBlade(BladeManager.Instance.CreateBeyBlade(1, false, theirs));
-
-        int points = save.GetNumPoints();
-        int topXP = save.GetBladeTopExp(mine.Top.ObjectName);
-
-        // Two burst wins end the match.
-        MatchManager.Instance.NewMatch();
-        MatchManager.Instance.SetLocalPlayerBladeSlot(0);
-        MatchManager.Instance.RecordPlayer1Win(true);
-        MatchManager.Instance.RecordPlayer1Win(true);
-        MatchManager.Instance.RecordMatchResults();
-
-        MatchResultModel model = MatchResultModel.Instance;
-        model.Init();
-
-        Assert.Equal("battle_results_victory_headline", model.Result.headlineID);
-        Assert.Equal(PlayerSaveDataManager.kPointBonusForBurst, model.BonusCoins);
-        Assert.Equal(save.GetNumPoints() - points, model.Coins + model.BonusCoins);
-        Assert.True(model.BonusXP > 0);
-        Assert.Equal(save.GetBladeTopExp(mine.Top.ObjectName) - topXP, model.Result.topXP + model.BonusXP);
-        Assert.Equal(save.GetBladeTopExp(mine.Top.ObjectName), model.TopXP);
-    }
-
-    [Fact]
     public void AMeterThatCrossesALevelShowsTheLevelUpAndFinishesAfterIt()
     {
         PlayerLoop.Reset();
