@@ -10,12 +10,12 @@ using Xunit;
 public class BattleTests
 {
     /// <summary>
-    /// One turn of play: Ready, then three taps as the marker crosses the lit middle of the arc (it
-    /// starts 0.7 s after Ready and sweeps out and back every 2 s), then the driver ability and the
-    /// spirit when their buttons show. A tap on something not shown does nothing, so turns are played
-    /// until the match ends.
+    /// One turn of play: a short drag to aim, Ready, then three taps as the marker crosses the lit
+    /// middle of the arc (it starts 0.7 s after Ready and sweeps out and back every 2 s), then the
+    /// driver ability and the spirit when their buttons show. A tap on something not shown does
+    /// nothing, so turns are played until the match ends.
     /// </summary>
-    static readonly string[] Turn = { "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
+    static readonly string[] Turn = { "swipe 500 300 525 300 0.2", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
 
     /// <summary>
     /// A named player who has played the guided battle and bought a second arena, in the arena and
@@ -52,14 +52,15 @@ public class BattleTests
         BeyBlade opponent = BladeManager.Instance.GetRemoteBlade();
         Assert.Equal((name, 3, 1), (opponent.Top.PartName, opponent.Top.Level, opponent.Bottom.Level));
         Assert.Equal((1, 1), (ArenaManager.Instance.GetCurrentArenaId(), GameStart.Save.CurrentArena));
+        string rival = opponent.Top.GetBladePartId().ObjectName;
 
         int slotIndex = MatchManager.Instance.GetLocalPlayerBladeSlot();
         string top = GameStart.Save.GetBladeSlot(slotIndex).mTop.ObjectName;
         List<string> rounds = new List<string>();
         for (int turn = 0; turn < 100 && !MatchOver; turn++)
         {
-            string look = game.Play(Turn);
-            look = game.Play("look");
+            game.Play(Turn);
+            string look = game.Play("look");
             if (look.Contains("YOU WON") || look.Contains("YOU LOST") || look.Contains("YOU TIED")) rounds.Add(look);
         }
         Assert.True(MatchOver);
@@ -85,7 +86,7 @@ public class BattleTests
         Assert.Equal((won, 1 - won), (slot.mWins, slot.mLosses));
         Assert.Equal(model.Result.topXP + model.BonusXP, GameStart.Save.GetBladeTopExp(top));
         PlayerSaveDataManager.BladeBattle battle = Assert.Single(slot.mBattles);
-        Assert.Equal((opponent.Top.GetBladePartId().ObjectName, 3), (battle.OpponentTop.ObjectName, battle.OpponentLevel));
+        Assert.Equal((rival, 3), (battle.OpponentTop.ObjectName, battle.OpponentLevel));
     }
 
     [Fact]
@@ -120,6 +121,7 @@ public class BattleTests
         }
         Assert.Equal(3, cards.Count);
         Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        Assert.Contains("BladeName: \"BULWARK\"", game.Play("wait 1", "look"));
         Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
 
         game.Restart();
