@@ -68,8 +68,9 @@ public class BattleTests
 
         string results = game.Play("wait 8", "look");
         MatchResultModel model = MatchResultModel.Instance;
-        int won = MatchManager.Instance.GetMatchWinner() == 1 ? 1 : 0;
-        Assert.Contains(won == 1 ? "Headline: \"VICTORY\"" : "Headline: \"DEFEAT\"", results);
+        int? winner = MatchManager.Instance.GetMatchWinner();
+        int won = winner == 1 ? 1 : 0;
+        Assert.Contains("Headline: \"" + new[] { "DRAW", "VICTORY", "DEFEAT" }[winner ?? 0] + "\"", results);
         Assert.Contains("Total: \"+" + (model.Coins + model.BonusCoins).ToString("#,##0") + "\"", results);
         Assert.Contains("XP: \"+" + (model.Result.topXP + model.BonusXP).ToString("#,##0") + "\"", results);
         // A win by a burst earns 100 coins more; one over the stronger top earns 200 XP a level of its
@@ -83,7 +84,7 @@ public class BattleTests
         game.Restart();
         PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(slotIndex);
         Assert.Equal(model.Coins + model.BonusCoins, GameStart.Save.GetNumPoints());
-        Assert.Equal((won, 1 - won), (slot.mWins, slot.mLosses));
+        Assert.Equal((won, winner == 2 ? 1 : 0, winner == null ? 1 : 0), (slot.mWins, slot.mLosses, slot.mDraws));
         Assert.Equal(model.Result.topXP + model.BonusXP, GameStart.Save.GetBladeTopExp(top));
         PlayerSaveDataManager.BladeBattle battle = Assert.Single(slot.mBattles);
         Assert.Equal((rival, 3), (battle.OpponentTop.ObjectName, battle.OpponentLevel));
