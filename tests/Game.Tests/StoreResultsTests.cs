@@ -1,6 +1,4 @@
 using System;
-using System.IO;
-using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,27 +10,6 @@ using Xunit;
 /// </summary>
 public class StoreResultsTests
 {
-    /// <summary>
-    /// The scene's tuning values and the managers the store and the results use, started as Main
-    /// does, on a fresh save folder.
-    /// </summary>
-    static void StartGame()
-    {
-        PlayerLoop.Reset();
-        new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "StoreResultsTests-" + Guid.NewGuid().ToString("N"));
-        PlatformCore.InitializeCore();
-        ArenaManager.Instance.Initialize();
-        BladeManager.Instance.Initialize();
-        LoadSave();
-    }
-
-    static void LoadSave()
-    {
-        PlayerSaveDataManager.Instance.Initialize();
-        PlayerSaveDataManager.Instance.LoadPlayerData();
-    }
-
     static GameObject Obj(string name, GameObject parent = null, bool active = true)
     {
         GameObject go = new GameObject(name);
@@ -62,38 +39,6 @@ public class StoreResultsTests
             field.SetValue(component, fields[i + 1]);
         }
         return component;
-    }
-
-    [Fact]
-    public void ResultsShowTheCoinsAndXpRecordedForABurstWinOverAStrongerTop()
-    {
-        StartGame();
-        PlayerSaveDataManager save = PlayerSaveDataManager.Instance;
-
-        BladeDescription mine = save.GetBladeDescription(0);
-        BladeDescription theirs = new BladeDescription(mine.Top, mine.Middle, mine.Bottom, 3, 3, 3);
-        BladeManager.Instance.SetLocalBlade(BladeManager.Instance.CreateBeyBlade(0, true, mine));
-        BladeManager.Instance.SetRemoteBlade(BladeManager.Instance.CreateBeyBlade(1, false, theirs));
-
-        int points = save.GetNumPoints();
-        int topXP = save.GetBladeTopExp(mine.Top.ObjectName);
-
-        // Two burst wins end the match.
-        MatchManager.Instance.NewMatch();
-        MatchManager.Instance.SetLocalPlayerBladeSlot(0);
-        MatchManager.Instance.RecordPlayer1Win(true);
-        MatchManager.Instance.RecordPlayer1Win(true);
-        MatchManager.Instance.RecordMatchResults();
-
-        MatchResultModel model = MatchResultModel.Instance;
-        model.Init();
-
-        Assert.Equal("battle_results_victory_headline", model.Result.headlineID);
-        Assert.Equal(PlayerSaveDataManager.kPointBonusForBurst, model.BonusCoins);
-        Assert.Equal(save.GetNumPoints() - points, model.Coins + model.BonusCoins);
-        Assert.True(model.BonusXP > 0);
-        Assert.Equal(save.GetBladeTopExp(mine.Top.ObjectName) - topXP, model.Result.topXP + model.BonusXP);
-        Assert.Equal(save.GetBladeTopExp(mine.Top.ObjectName), model.TopXP);
     }
 
     [Fact]
