@@ -29,28 +29,77 @@ public class MenuTests
         BladeManager.Instance.ClearBlades();
     }
 
+    /// <summary>
+    /// One turn of a battle, as the battle tests play it: aim, Ready, three taps on the arc, the
+    /// ability and the spirit.
+    /// </summary>
+    static readonly string[] Turn = { "swipe 500 300 525 300 0.2", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
+
+    /// <summary>
+    /// The rows the history lists, in order: results, level-ups and burst marks.
+    /// </summary>
+    static string[] Rows(string history)
+    {
+        return history.Split('\n').Select(l => l.Trim())
+            .Where(l => l.StartsWith("Result:") || l.StartsWith("LevelUp:") || l.StartsWith("Burst:")).ToArray();
+    }
+
     [Fact]
-    public void HistoryListsTheTopsBattlesNewestFirstWithItsLevelUpAndPercentages()
+    public void HistoryListsTheMatchesPlayedNewestFirstFromTheRoomAndFromRecent()
+    {
+        GameStart game = new GameStart();
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        game.Play(EnterRoom);
+        for (int match = 0; match < 2; match++)
+        {
+            game.Play("tap Play", "tap ComputerOpponent", "wait 3", "tap RandomOpponent", "wait 3");
+            for (int turn = 0; turn < 100 && !MatchManager.Instance.MatchIsOver(); turn++)
+                game.Play(Turn);
+            game.Play("wait 8", "tap Continue", "wait 2");
+        }
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(MatchManager.Instance.GetLocalPlayerBladeSlot());
+        Assert.Equal(2, slot.mBattles.Count);
+        string[] labels = { "WIN", "WIN", "DRAW", "LOSS", "LOSS" };
+        string[] rows = slot.mBattles.SelectMany(b => b.Result == 1 || b.Result == 4
+            ? new[] { "Result: \"" + labels[b.Result] + "\"", "Burst: \"BURST\"" } : new[] { "Result: \"" + labels[b.Result] + "\"" }).ToArray();
+        int wins = slot.mBattles.Count(b => b.Result <= 1);
+        int bursts = slot.mBattles.Count(b => b.Result == 1);
+
+        string history = game.Play("tap ShowHistory", "wait 2", "look");
+        Assert.Equal(BaseState.StateType.BATTLE_HISTORY, GameStart.State);
+        Assert.Equal(rows, Rows(history));
+        Assert.Contains("BattleCount: \"LAST 2 BATTLES\"", history);
+        Assert.Contains("WinPercent: \"" + wins * 50 + "%\"", history);
+        Assert.Contains("BurstPercent: \"" + bursts * 50 + "%\"", history);
+        game.Play("tap CloseButton", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        history = game.Play("tap Play", "tap ComputerOpponent", "wait 3", "tap RecentOpponent", "wait 2", "look");
+        Assert.Equal(BaseState.StateType.BATTLE_HISTORY, GameStart.State);
+        Assert.Equal(rows, Rows(history));
+        game.Play("tap CloseButton", "wait 2");
+        Assert.Equal(BaseState.StateType.SINGLEPLAYERSETUP, GameStart.State);
+    }
+
+    [Fact]
+    public void HistoryPutsALevelUpRowWhereTheLevelRoseAndCountsOnlyBurstWinsInTheBurstPercentage()
     {
         GameStart game = new GameStart();
         int slot = GameStart.Save.GetBladeSlotIndex(1002);
         RecordMatch(slot, 2, 0, true, 5);   // a burst win over a level 5 top
-        RecordMatch(slot, 0, 3, false, 1);  // a loss
+        RecordMatch(slot, 0, 2, true, 1);   // a loss by a burst
         RecordMatch(slot, 3, 0, false, 5);  // a win, whose experience reaches level 2
         RecordMatch(slot, 3, 3, false, 1);  // both reach the end: a draw
 
         string history = game.Play(EnterRoom.Concat(new[] { "tap ShowHistory", "wait 2", "look" }).ToArray());
 
-        Assert.Equal(BaseState.StateType.BATTLE_HISTORY, GameStart.State);
+        Assert.Equal(new[] { "Result: \"DRAW\"", "LevelUp: \"2\"", "Result: \"WIN\"", "Result: \"LOSS\"", "Burst: \"BURST\"", "Result: \"WIN\"", "Burst: \"BURST\"" }, Rows(history));
         Assert.Contains("BattleCount: \"LAST 4 BATTLES\"", history);
         Assert.Contains("WinPercent: \"50%\"", history);
         Assert.Contains("BurstPercent: \"25%\"", history);
-        string[] rows = history.Split('\n').Select(l => l.Trim())
-            .Where(l => l.StartsWith("Result:") || l.StartsWith("LevelUp:") || l.StartsWith("Burst:")).ToArray();
-        Assert.Equal(new[] { "Result: \"DRAW\"", "LevelUp: \"2\"", "Result: \"WIN\"", "Result: \"LOSS\"", "Result: \"WIN\"", "Burst: \"BURST\"" }, rows);
-
-        game.Play("tap CloseButton", "wait 2");
-        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
     }
 
     [Fact]
