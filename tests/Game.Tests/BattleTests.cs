@@ -38,6 +38,10 @@ public class BattleTests
     public void AMatchAgainstACustomOpponentIsPlayedToItsEndAndTheSaveKeepsItsResult()
     {
         GameStart game = ComputerOpponent();
+        // The player's top is 100 XP short of level 2, which any result passes.
+        int slotIndex = GameStart.Save.CurrentBlade;
+        string top = GameStart.Save.GetBladeSlot(slotIndex).mTop.ObjectName;
+        GameStart.Save.GetBladeDatabase().AddExperiencePoints(top, BladeManager.BladePartType.TOP, 24900);
         Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", game.Play("look"));
         Assert.Contains("ArenaName: \"CLASSIC STADIUM\"", game.Play("tap NextArena", "wait 1", "look"));
 
@@ -54,8 +58,7 @@ public class BattleTests
         Assert.Equal((1, 1), (ArenaManager.Instance.GetCurrentArenaId(), GameStart.Save.CurrentArena));
         string rival = opponent.Top.GetBladePartId().ObjectName;
 
-        int slotIndex = MatchManager.Instance.GetLocalPlayerBladeSlot();
-        string top = GameStart.Save.GetBladeSlot(slotIndex).mTop.ObjectName;
+        Assert.Equal(slotIndex, MatchManager.Instance.GetLocalPlayerBladeSlot());
         List<string> rounds = new List<string>();
         for (int turn = 0; turn < 100 && !MatchOver; turn++)
         {
@@ -67,6 +70,9 @@ public class BattleTests
         Assert.NotEmpty(rounds);
 
         string results = game.Play("wait 8", "look");
+        // The top's meter passes level 2 and stops on the level-up screen until it is dismissed.
+        Assert.Contains("Level: \"2\"\n          Part: \"" + top.ToUpper() + "\"", results.Replace("\r", ""));
+        Assert.DoesNotContain("[LevelUpContinue]", game.Play("tap LevelUpContinue", "wait 8", "look"));
         MatchResultModel model = MatchResultModel.Instance;
         int? winner = MatchManager.Instance.GetMatchWinner();
         int won = winner == 1 ? 1 : 0;
@@ -85,7 +91,7 @@ public class BattleTests
         PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(slotIndex);
         Assert.Equal(model.Coins + model.BonusCoins, GameStart.Save.GetNumPoints());
         Assert.Equal((won, winner == 2 ? 1 : 0, winner == null ? 1 : 0), (slot.mWins, slot.mLosses, slot.mDraws));
-        Assert.Equal(model.Result.topXP + model.BonusXP, GameStart.Save.GetBladeTopExp(top));
+        Assert.Equal(24900 + model.Result.topXP + model.BonusXP, GameStart.Save.GetBladeTopExp(top));
         PlayerSaveDataManager.BladeBattle battle = Assert.Single(slot.mBattles);
         Assert.Equal((rival, 3), (battle.OpponentTop.ObjectName, battle.OpponentLevel));
     }

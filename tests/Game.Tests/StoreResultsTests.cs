@@ -7,8 +7,8 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// The store purchase (J10) and the match results (J6 step 6). The dialogs' prefabs are built here
-/// in code from the widgets and the fields the prefabs would set.
+/// The store purchase (J10). The dialog's prefab is built here
+/// in code from the widgets and the fields the prefab would set.
 /// </summary>
 public class StoreResultsTests
 {
@@ -135,39 +135,5 @@ public class StoreResultsTests
         LoadSave();
         Assert.Equal(50000, PlayerSaveDataManager.Instance.GetNumPoints());
         Assert.True(PlayerSaveDataManager.Instance.IsArenaUnlocked(arena.Id));
-    }
-
-    [Fact]
-    public void AMeterThatCrossesALevelShowsTheLevelUpAndFinishesAfterIt()
-    {
-        PlayerLoop.Reset();
-        MatchResultModel model = MatchResultModel.Instance;
-        model.State = "results";
-
-        GameObject partObj = new GameObject("Part");
-        BladeLayer part = partObj.AddComponent<BladeLayer>();
-        GameObject meterObj = Obj("Meter");
-        MatchResultsMeter meter = Add<MatchResultsMeter>(meterObj, "partNameText", Txt("Name", meterObj),
-            "levelText", Txt("Level", meterObj), "xpText", Txt("XP", meterObj),
-            "meterFill", Obj("Fill", meterObj).AddComponent<Image>());
-
-        // 20000 XP gained on the way to 30000 passes level 2 at 25000.
-        meter.Init(part, 20000, 30000);
-        meter.FillMeter(true);
-        PlayerLoop.Wait(2f);
-
-        Assert.Equal("levelUp", model.State);
-        Assert.Same(part, model.CurrentLevelUpPart);
-        Assert.Equal(2, model.CurrentLevelUpPartLevel);
-        Assert.False(meter.complete);
-
-        // Back from the level-up screen, the results screen refills the rest.
-        model.State = "results";
-        meter.BuildMeterTween();
-        meter.FillMeter(false);
-        PlayerLoop.Wait(2f);
-
-        Assert.True(meter.complete);
-        Assert.Equal("results", model.State);
     }
 }
