@@ -375,8 +375,8 @@ public class PlayerSaveDataManager
 
   /// <summary>
   /// A known configuration id does nothing. A new configuration whose top name matches an existing
-  /// slot replaces that slot's parts and records the variants. Anything else makes a new slot, and
-  /// the touched slot becomes current.
+  /// slot replaces that slot's parts and records the variants. Anything else records the variants
+  /// and makes a new slot, and the touched slot becomes current.
   /// </summary>
   public void AddBlade(BladeDescription description, bool wasScanned)
   {
@@ -405,6 +405,10 @@ public class PlayerSaveDataManager
         return;
       }
     }
+
+    mBladeDatabase.AddVariant(description.Top);
+    mBladeDatabase.AddVariant(description.Middle);
+    mBladeDatabase.AddVariant(description.Bottom);
 
     BladeSlot newSlot = new BladeSlot(description.Top, description.Middle, description.Bottom);
 

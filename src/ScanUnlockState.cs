@@ -12,7 +12,7 @@ public class ScanUnlockState : BaseState
 	/// </summary>
 	public override void StartState(int parameter)
 	{
-		DialogManager.Instance.Hide("TutorialDialog");
+		DialogManager.Instance.Hide("ScanTutorialDialog");
 		DialogManager.Instance.Show("ScanUnlockDialog");
 		MusicManager.Instance.Play("Theme_BattleRoundIntro", true);
 	}
