@@ -392,6 +392,10 @@ public class ScanBladeDialog : DialogController
 		UIManager.Instance.FadeIn(true, true, 1f);
 		
 		GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLE, 1);
+		// The blades are placed from the camera, which still holds the blade room's view: it is cut
+		// to the arena's launch view first.
+		CameraManager.Instance.SetCamera (BaseCamera.CameraType.ORBIT, ArenaManager.Instance.ArenaRoot.transform, null, 0.0f, new Vector3 (0.0f, 9.0f, 1.0f), new Vector3 (0.01f, 0.0f, 0.0f));
+		CameraManager.Instance.Update (0.0f);
 		CameraManager.Instance.SetCamera (BaseCamera.CameraType.FIRSTPERSON, BladeManager.Instance.GetLocalBlade().transform, BladeManager.Instance.GetRemoteBlade().transform,
 		                                  0.001f, new Vector3 (1.5f, 0.75f, 0f), new Vector3 (7f, 3.5f, 0f));
 		
