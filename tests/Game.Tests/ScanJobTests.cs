@@ -1,0 +1,81 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Scanning a top's marker (J11) and an arena's (J12) from the blade room, played from the start with
+/// the camera seeing a marker picture.
+/// </summary>
+public class ScanJobTests
+{
+    // The original ArUco words for the id bits 00, 01, 10, 11.
+    static readonly string[] Words = { "10000", "10111", "01001", "01110" };
+
+    /// <summary>
+    /// A 160 x 120 BMP file, white but for the marker of this id in the centre: 7 x 7 cells of 4
+    /// pixels, a black frame around five rows of two id bits each, highest first.
+    /// </summary>
+    static string Picture(int id)
+    {
+        string path = Path.Combine(Path.GetTempPath(), "marker-" + id + ".bmp");
+        using (BinaryWriter w = new BinaryWriter(File.Create(path)))
+        {
+            // The file header ("BM", size, offset) and a 24-bit info header.
+            w.Write((ushort)0x4D42);
+            foreach (int v in new[] { 54 + 160 * 120 * 3, 0, 54, 40, 160, 120, 0x180001, 0, 160 * 120 * 3, 0, 0, 0, 0 })
+                w.Write(v);
+            // Rows run bottom first; the marker's rows 0..6 are the picture's rows 46..73 from the top.
+            for (int y = 119; y >= 0; y--)
+            {
+                for (int x = 0; x < 160; x++)
+                {
+                    int i = (y - 46) >> 2, j = (x - 66) >> 2;
+                    bool black = i >= 0 && j >= 0 && i < 7 && j < 7
+                        && (i == 0 || j == 0 || i == 6 || j == 6 || Words[(id >> (2 * (5 - i))) & 3][j - 1] == '0');
+                    byte grey = black ? (byte)20 : (byte)235;
+                    w.Write(new[] { grey, grey, grey });
+                }
+            }
+        }
+        return path;
+    }
+
+    /// <summary>
+    /// From the title into the blade room (naming the player on a first run) and on to the scan
+    /// screen.
+    /// </summary>
+    static void OpenScan(GameStart game)
+    {
+        bool named = GameStart.Save.HasUserName();
+        game.Play("tap TapScreen", "wait 1");
+        if (!named) game.Play("tap SaveButton");
+        game.Play("wait 2", "tap ScanBlade", "wait 2");
+    }
+
+    [Fact]
+    public void ALockedTopsMarkerShowsItsPartsAndAfterTheScanBattleTheTopIsSavedAsScanned()
+    {
+        GameStart game = new GameStart();
+        OpenScan(game);
+        Assert.Contains("Layer: \"DRIFT\"", game.Play("camera " + Picture(1003 - 1), "wait 4", "look"));
+        Assert.Equal(new[] { "Drift", "Wheel", "Glide" }, System.Array.ConvertAll(new[] { "LayerContainer", "DiskContainer", "DriverContainer" },
+            c => GameObject.Find("BladePartsIntro(Clone)").transform.Find(c).GetChild(0).name));
+
+        game.Play("tap Continue");
+        Assert.Equal(BaseState.StateType.BATTLE, GameStart.State);
+        // The blades start inside the stadium's bowl (radius 8), not where the blade room stood.
+        Assert.InRange(BladeManager.Instance.GetLocalBlade().transform.position.magnitude, 1f, 8f);
+        Assert.Contains("PUSH THE SPIRIT BUTTON", game.Play("wait 5", "look"));
+        string unlock = game.Play("tap ActivateSpirit", "wait 8", "look");
+        Assert.Equal(BaseState.StateType.SCAN_UNLOCK, GameStart.State);
+        Assert.DoesNotContain("[ActivateSpirit]", unlock);
+        game.Play("tap Continue", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        game.Restart();
+        int slot = GameStart.Save.GetBladeSlotIndex(1003);
+        Assert.True(slot >= 0 && GameStart.Save.GetBladeSlot(slot).mWasScanned);
+        OpenScan(game);
+        Assert.Contains("[DismissAlreadyScanned]", game.Play("camera " + Picture(1003 - 1), "wait 2", "look"));
+    }
+}
