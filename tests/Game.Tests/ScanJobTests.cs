@@ -42,22 +42,21 @@ public class ScanJobTests
 
     /// <summary>
     /// From the title into the blade room (naming the player on a first run) and on to the scan
-    /// screen.
+    /// screen, whose camera sees the marker of this id (the camera's picture outlives a restart).
     /// </summary>
-    static void OpenScan(GameStart game)
+    static string OpenScan(GameStart game, int id)
     {
         bool named = GameStart.Save.HasUserName();
-        game.Play("tap TapScreen", "wait 1");
+        game.Play("camera " + Picture(id), "tap TapScreen", "wait 1");
         if (!named) game.Play("tap SaveButton");
-        game.Play("wait 2", "tap ScanBlade", "wait 2");
+        return game.Play("wait 2", "tap ScanBlade", "wait 4", "look");
     }
 
     [Fact]
     public void ALockedTopsMarkerShowsItsPartsAndAfterTheScanBattleTheTopIsSavedAsScanned()
     {
         GameStart game = new GameStart();
-        OpenScan(game);
-        Assert.Contains("Layer: \"DRIFT\"", game.Play("camera " + Picture(1003 - 1), "wait 4", "look"));
+        Assert.Contains("Layer: \"DRIFT\"", OpenScan(game, 1003 - 1));
         Assert.Equal(new[] { "Drift", "Wheel", "Glide" }, System.Array.ConvertAll(new[] { "LayerContainer", "DiskContainer", "DriverContainer" },
             c => GameObject.Find("BladePartsIntro(Clone)").transform.Find(c).GetChild(0).name));
 
@@ -75,7 +74,25 @@ public class ScanJobTests
         game.Restart();
         int slot = GameStart.Save.GetBladeSlotIndex(1003);
         Assert.True(slot >= 0 && GameStart.Save.GetBladeSlot(slot).mWasScanned);
-        OpenScan(game);
-        Assert.Contains("[DismissAlreadyScanned]", game.Play("camera " + Picture(1003 - 1), "wait 2", "look"));
+        Assert.Contains("[DismissAlreadyScanned]", OpenScan(game, 1003 - 1));
+    }
+
+    [Fact]
+    public void ALockedArenasMarkerUnlocksItAfterTheShowcaseLaunchAsTheCurrentArena()
+    {
+        GameStart game = new GameStart();
+        Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", OpenScan(game, 2 - 1));
+
+        game.Play("tap Continue", "wait 3", "tap DismissScanInstructions", "tap ShowInstructions", "wait 1.2",
+            "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 6");
+        Assert.Equal(BaseState.StateType.LAUNCH, GameStart.State);
+        Assert.True(DialogManager.Instance.mActiveDialogs.ContainsKey("ScanArenaUnlockDialog"));
+        Assert.Equal((2, 2), (ArenaManager.Instance.GetCurrentArenaId(), GameStart.Save.CurrentArena));
+        game.Play("tap Continue", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+
+        game.Restart();
+        Assert.True(GameStart.Save.IsArenaUnlocked(2));
+        Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", game.Play("tap TapScreen", "wait 2", "tap Play", "tap ComputerOpponent", "wait 3", "look"));
     }
 }
