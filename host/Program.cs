@@ -1,6 +1,7 @@
 // The start: plays the engine's part of loading the scene (the Main object and the scene-only
 // GameTuningValues), then runs the player loop on commands from standard input or a script file.
 //   dotnet run --project host -- [--data DIR] [--api URL] [--port N] [--script FILE]
+// With --port the instance plays with another, and its frames take their real time.
 using System;
 using System.IO;
 using UnityEngine;
@@ -17,7 +18,7 @@ public static class Program
             {
                 case "--data": Application.persistentDataPath = Path.GetFullPath(args[i + 1]); break;
                 case "--api": DataManager.BaseURL = args[i + 1]; break;
-                case "--port": NetworkConnectionManager.s_Port = int.Parse(args[i + 1]); break;
+                case "--port": NetworkConnectionManager.s_Port = int.Parse(args[i + 1]); PlayerLoop.realTime = true; break;
                 case "--script": script = args[i + 1]; break;
                 default: Console.Error.WriteLine("unknown option " + args[i]); return 2;
             }

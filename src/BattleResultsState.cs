@@ -80,8 +80,6 @@ public class BattleResultsState : BaseState {
 	/// local one as an exhibit.
 	/// </summary>
 	void FadeOutComplete() {
-		NetworkConnectionManager.Instance.Disconnect();
-
         BeyBlade remoteBlade = BladeManager.Instance.GetRemoteBlade();
         remoteBlade.SetState(BeyBlade.BeyBladeState.INACTIVE);
         remoteBlade.gameObject.SetActive(false);
@@ -126,6 +124,8 @@ public class BattleResultsState : BaseState {
 		MusicManager.Instance.Play("Theme_General", true);
 		
 		DialogManager.Instance.Show("MatchResultsDialog", null);
+		// Ended after the results dialog opens, which offers no rematch after a multiplayer match.
+		NetworkConnectionManager.Instance.Disconnect();
 	}
 
 }

@@ -402,14 +402,15 @@ public class MultiplayerLounge : MonoBehaviour
 			ChooseBlade chooseBlade = ((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).GetChooseBlade();
 
 			NetworkConnectionManager.Instance.StartServer();
-			// Broadcast payload is name, top name and level separated by commas, with the game
-			// mode number appended directly after the level, with no separator.
+			// Broadcast payload is name, top name, level and the game mode number, separated by
+			// commas; the list reads the first three.
 			Utility.s_StringBuilder.Length = 0;
 			Utility.s_StringBuilder.Append(PlayerSaveDataManager.Instance.UserName);
 			Utility.s_StringBuilder.Append(",");
 			Utility.s_StringBuilder.Append(chooseBlade.GetCurrentTop().PartName);
 			Utility.s_StringBuilder.Append(",");
 			Utility.s_StringBuilder.Append(PlayerSaveDataManager.Instance.GetBladeSlotTopPartLevel(chooseBlade.GetCurrentSlot()));
+			Utility.s_StringBuilder.Append(",");
 			Utility.s_StringBuilder.Append((int)(NetworkConnectionManager.GameMode.Multiplayer));
 			NetworkConnectionManager.Instance.StartServerBroadcast(Utility.s_StringBuilder.ToString());
 			

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine's player loop, the touch screen and the display: runs frames of 1/60 s
 // of simulated time and takes the commands wait, tap, type, touch, move, release, swipe, key, camera,
-// look and quit (one a line) from the start or from the tests.
+// look and quit (one a line) from the start or from the tests. An instance that plays with another
+// (realTime) gives each frame its real time, so that both keep pace.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -16,6 +17,9 @@ namespace UnityEngine
     {
         internal static bool sQuit;
         internal static int sExceptions;
+        public static bool realTime;
+        static readonly System.Diagnostics.Stopwatch sClock = System.Diagnostics.Stopwatch.StartNew();
+        static double sDue;
 
         public static void Reset()
         {
@@ -24,13 +28,15 @@ namespace UnityEngine
             Input.sKeysDown.Clear();
             Time.timeScale = 1f;
             Time.realtimeSinceStartup = 0f;
+            realTime = false;
             sQuit = false;
             sExceptions = 0;
         }
 
         public static void Step()
         {
-            if (WWW.sPending > 0) System.Threading.Thread.Sleep((int)(Time.unscaledDeltaTime * 1000));
+            if (realTime) Pace();
+            else if (WWW.sPending > 0) System.Threading.Thread.Sleep((int)(Time.unscaledDeltaTime * 1000));
             Time.realtimeSinceStartup += Time.unscaledDeltaTime;
             Engine.Frame();
             for (int i = Input.sTouches.Count - 1; i >= 0; i--)
@@ -41,6 +47,17 @@ namespace UnityEngine
                 Input.sTouches[i] = t;
             }
             Input.sKeysDown.Clear();
+        }
+
+        /// <summary>
+        /// Waits until this frame is due; a frame late by more than a quarter second starts the count again.
+        /// </summary>
+        static void Pace()
+        {
+            sDue += Time.unscaledDeltaTime;
+            double wait = sDue - sClock.Elapsed.TotalSeconds;
+            if (wait > 0) System.Threading.Thread.Sleep((int)(wait * 1000));
+            else if (wait < -0.25) sDue = sClock.Elapsed.TotalSeconds;
         }
 
         public static void Wait(float seconds)

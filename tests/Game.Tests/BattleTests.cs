@@ -15,7 +15,7 @@ public class BattleTests
     /// driver ability and the spirit when their buttons show. A tap on something not shown does
     /// nothing, so turns are played until the match ends.
     /// </summary>
-    static readonly string[] Turn = { "swipe 500 300 525 300 0.2", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
+    internal static readonly string[] Turn = { "swipe 500 300 525 300 0.2", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap", "wait 0.8", "tap ActivateAbility1", "tap ActivateSpirit" };
 
     /// <summary>
     /// A named player who has played the guided battle and bought a second arena, in the arena and
@@ -32,7 +32,7 @@ public class BattleTests
         return game;
     }
 
-    static bool MatchOver { get { return GameStart.State == BaseState.StateType.RESULTS && MatchManager.Instance.MatchIsOver(); } }
+    internal static bool MatchOver { get { return GameStart.State == BaseState.StateType.RESULTS && MatchManager.Instance.MatchIsOver(); } }
 
     [Fact]
     public void AMatchAgainstACustomOpponentIsPlayedToItsEndAndTheSaveKeepsItsResult()
