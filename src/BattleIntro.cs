@@ -222,6 +222,11 @@ public class BattleIntro : BaseState {
             mState = IntroState.Finsihed;
             FadeOutComplete();
 		}
+		// The other player's switch to the launch can end the state during the fade-out, whose
+		// callback the launch's fade then replaces, so the versus card is hidden here too.
+		if (DialogManager.Instance.mActiveDialogs.ContainsKey("IntroDialog")) {
+			DialogManager.Instance.Hide("IntroDialog", null);
+		}
 	}
 	
 	void FadeInComplete() {

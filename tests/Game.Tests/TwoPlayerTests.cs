@@ -97,6 +97,48 @@ public class TwoPlayerTests
         }
     }
 
+    [Fact]
+    public void AJoinerWhoLeavesTheLoungeOrWhoseHostHasGoneIsBackInTheBladeRoom()
+    {
+        GameStart game = new GameStart();
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        // A bare listener stands for a host that never answers.
+        TcpListener host = new TcpListener(IPAddress.Loopback, 0);
+        host.Start();
+        int savedPort = NetworkConnectionManager.s_Port;
+        NetworkConnectionManager.s_Port = ((IPEndPoint)host.LocalEndpoint).Port;
+        string code = NetworkConnectionManager.Instance.GetGameId();
+        NetworkConnectionManager.s_Port = savedPort;
+        string[] join = { "tap Play", "tap TwoPlayers", "tap EnterCode", "tap CodeField", "type CodeField " + code, "tap EnterCodeButton", "wait 1", "look" };
+        try
+        {
+            Assert.Contains("[LeaveLounge]", game.Play(join));
+            Socket link = host.AcceptSocket();
+            string room = game.Play("tap LeaveLounge", "wait 1", "look");
+            Assert.Contains("[Play]", room);
+            Assert.DoesNotContain("[LeaveLounge]", room);
+            // The joiner's details came first, then the end of the link.
+            link.ReceiveTimeout = 5000;
+            while (link.Receive(new byte[1024]) > 0) { }
+            Assert.False(NetworkConnectionManager.Instance.IsMultiplayer());
+
+            Assert.Contains("[LeaveLounge]", game.Play(join));
+            host.AcceptSocket().Close();
+            string prompt = game.Play("wait 1", "look");
+            Assert.Contains("Headline: \"CONNECTION FAILED\"", prompt);
+            Assert.DoesNotContain("[LeaveLounge]", prompt);
+            Assert.Contains("[Play]", game.Play("tap CloseErrorPrompt", "look"));
+            Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        }
+        finally
+        {
+            NetworkConnectionManager.Instance.Disconnect();
+            host.Stop();
+        }
+    }
+
     static void Send(Process process, params string[] commands)
     {
         foreach (string line in commands) process.StandardInput.WriteLine(line);
