@@ -112,5 +112,7 @@ public class AITests
         Assert.False(local.IsSpiritActive());
         Assert.Equal(BeyBlade.BeyBladeState.ACTIVE, local.GetState());
         Assert.Equal(BeyBlade.BeyBladeState.ACTIVE, remote.GetState());
+        // The move hits the rival.
+        Assert.True(remote.Attributes.GetHitPoints() < BladeAttributes.k_healthCap);
     }
 }

@@ -223,25 +223,4 @@ public class BladeTests
         Assert.Equal(attack, (float)mLocal.Attributes.Attack, 5);
         Assert.Equal(agility, (float)mLocal.Attributes.Agility, 5);
     }
-
-    [Fact]
-    public void SpiritMovePlaysItsScenarioAndHitsTheRival()
-    {
-        ProjectileManager.Instance.Initialize();
-        AIBrain.Instance.StartMatch();
-        mLocal.Attributes.AddSpirit(1.0f);
-        NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.ACTIVATE_ABILITY_MESSAGE_ID,
-            new ActivateAbilityMessage(mLocal.Id, (int)ActivateAbilityMessage.ABILITYTYPE.SPIRIT), true);
-        Assert.True(mLocal.IsSpiritActive());
-        Assert.Equal(0.0f, mLocal.Attributes.GetSpirit());
-
-        for (int i = 0; i < 1000 && mLocal.IsSpiritActive(); i++)
-        {
-            Step(1);
-            ProjectileManager.Instance.Update(k_Step);
-        }
-        Assert.False(mLocal.IsSpiritActive());
-        Assert.True(mRemote.Attributes.GetHitPoints() < BladeAttributes.k_healthCap);
-        Assert.Equal(BladeAttributes.k_healthCap, mLocal.Attributes.GetHitPoints(), 5);
-    }
 }

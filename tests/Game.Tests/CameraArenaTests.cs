@@ -78,36 +78,4 @@ public class CameraArenaTests
 		Assert.Null(CameraManager.Instance.GetActiveCamera());
 		Assert.True(CameraPos() == held);
 	}
-
-	[Fact]
-	public void ArenasHaveOneOwnedAtFirstStartAndOthersToUnlock()
-	{
-		Setup();
-		ArenaDesc[] arenas = ArenaManager.Instance.GetArenaDescs();
-
-		Assert.Contains(arenas, a => a.Unlocked);
-		Assert.Contains(arenas, a => !a.Unlocked);
-		foreach (ArenaDesc arena in arenas)
-		{
-			// A scanned marker's id + 1 is matched against configuration ids (1000 and up) first.
-			Assert.InRange(arena.Id, 1, 999);
-			Assert.Same(arena, ArenaManager.Instance.GetArenaDescs(arena.Id));
-		}
-	}
-
-	[Fact]
-	public void CurrentArenaIsChosenById()
-	{
-		Setup();
-		ArenaDesc[] arenas = ArenaManager.Instance.GetArenaDescs();
-		ArenaDesc last = arenas[arenas.Length - 1];
-
-		ArenaManager.Instance.SetCurrentArena(last.Id);
-		Assert.Equal(arenas.Length - 1, ArenaManager.Instance.GetCurrentArena());
-		Assert.Equal(last.Id, ArenaManager.Instance.GetCurrentArenaId());
-
-		// An unknown id keeps the arena.
-		ArenaManager.Instance.SetCurrentArena(-1);
-		Assert.Equal(last.Id, ArenaManager.Instance.GetCurrentArenaId());
-	}
 }

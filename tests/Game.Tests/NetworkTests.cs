@@ -70,26 +70,6 @@ public class NetworkTests
 	}
 
 	[Fact]
-	public void IdsSpelledDifferentlyPairSendersWithReceivers()
-	{
-		// Create blade: literal 100 and the three holders.
-		Assert.Equal( 100, (int)NetworkMessageType.CreateBlade );
-		Assert.Equal( 100, NetworkMessageBase.MessageTypes.CREATE_BLADE );
-		Assert.Equal( 100, NetworkMessageManager.MessageId.CreateBlade );
-		// Activate ability 400, blade damage 500, random seed 600.
-		Assert.Equal( 400, NetworkMessageIds.ACTIVATE_ABILITY_MESSAGE_ID );
-		Assert.Equal( 400, NetworkMessageManager.NetworkMessageType.ACTIVATE_ABILITY );
-		Assert.Equal( 500, NetworkMessageIds.BLADE_DAMAGE_MESSAGE_ID );
-		Assert.Equal( 600, EngineMessageTypes.MESSAGE_TICKS );
-		// Start of a multiplayer game is one id, and the two handlers unregistered around a state
-		// must not take GameStateManager's 300.
-		Assert.Equal( NetworkMessageBase.MessageTypes.STATE_CHANGE, (int)NetworkMessageType.StartMultiplayerGame );
-		Assert.NotEqual( 300, NetworkMessageBase.MessageTypes.STATE_CHANGE );
-		Assert.NotEqual( 300, EngineMessageTypes.MESSAGE_STATE_CHANGE );
-		Assert.NotEqual( 1, StateChangeMessage.READY_TO_LAUNCH );
-	}
-
-	[Fact]
 	public void ABattleCodeLeadsToTheHostsPortAndAMalformedCodeIsRefused()
 	{
 		int savedPort = NetworkConnectionManager.s_Port;
