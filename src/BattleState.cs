@@ -155,9 +155,9 @@ public class BattleState : BaseState {
 				mState = 2;
 				mTime = 0;			
 			} else {
-                BaseState.StateType nextState = scanUnlock ? BaseState.StateType.SCAN_UNLOCK : BaseState.StateType.RESULTS;
-				GameStateManager.Instance.SwitchToState(nextState, 0);
-				mState = 3;
+				// With no burst to wait out, the next update moves on as it does after one.
+				mState = 2;
+				mTime = k_ExplodeTime;
 			}
 			AIBrain.Instance.PlayEndRoundScenario();
 		} else {

@@ -157,11 +157,10 @@ public class BezierSpline : MonoBehaviour
     private void FinalCalculations()
     {
         // Each segment adds its start knot first, then the subdivided samples in order; the path
-        // list therefore stays ordered along the curve.
+        // list therefore stays ordered along the curve. A second Initialize starts a new list.
+        path.Clear();
         for (int i = 0; i < knots.Length - 1; i++)
         {
-            // path is never cleared here, so calling Initialize a second time appends a second run
-            // of samples to the first.
             path.Add(new PathPart(i, knots[i], 0f));
 
             //time between 0 and 1 for this segment of the spline; 0 is knot p1, 1 is knot p2
@@ -189,6 +188,7 @@ public class BezierSpline : MonoBehaviour
     //Gizmos doesn't work in the editor, but does during play
     void OnDrawGizmos()
     {
+        if (knots == null) return;
         var arenaManager = ArenaManager.Instance;
         Gizmos.color = Color.black;
         //draw path

@@ -174,7 +174,7 @@ public class BladeCollider
                     // normal, so it moves away, and the original speed is then put back.
                     if (Vector3.Dot(blade1Vel, from1To2) > 0.0f)
                     {
-                        blade1Vel = -2 * Vector3.Dot(blade1Vel, from1To2) * from1To2 - blade1Vel;
+                        blade1Vel = -2 * Vector3.Dot(blade1Vel, from1To2) * from1To2 + blade1Vel;
                     }
                     blade1Vel *= perpLength1;
                 }
@@ -196,7 +196,7 @@ public class BladeCollider
                         // This flips from1To2 for the rest of the method, so the remote top
                         // reflects about the opposite direction.
                         from1To2 *= -1;
-                        blade2Vel = -2 * Vector3.Dot(blade2Vel, from1To2) * from1To2 - blade2Vel;                        
+                        blade2Vel = -2 * Vector3.Dot(blade2Vel, from1To2) * from1To2 + blade2Vel;                        
                     }
                     blade2Vel *= perpLength2;
                 }

@@ -12,6 +12,7 @@ public class ChooseBladesState : BaseState
     private int mPreviousSlot;
 
     public bool mPlaySelected;
+    public bool mTournamentSelected;
     public bool mMultiplayerSelected;
     public bool mShowHistorySelected;
     public bool mShowStoreSelected;
@@ -35,6 +36,13 @@ public class ChooseBladesState : BaseState
             mPlaySelected = false;
 
             UIManager.Instance.FadeOut(true, true, 2.0f, FadeOutFinished);
+        }
+
+        if (mTournamentSelected && mChooseBlade != null && mChooseBlade.IsFused())
+        {
+            mTournamentSelected = false;
+
+            UIManager.Instance.FadeOut(true, true, 0.25f, FadeOutForTournamentFinished);
         }
 
         if (mMultiplayerSelected && mChooseBlade != null && mChooseBlade.IsFused())
@@ -343,10 +351,6 @@ public class ChooseBladesState : BaseState
         }
     }
 
-    /// <summary>
-    /// This reuses mPlaySelected, so if fusing is still running, Update finishes with the normal
-    /// play fade and not the tournament one.
-    /// </summary>
     public void ShowTournaments()
     {
         PlayerSaveDataManager.Instance.CurrentBlade = mChooseBlade.GetCurrentSlot();
@@ -357,7 +361,7 @@ public class ChooseBladesState : BaseState
         else
         {
             mChooseBlade.FuseBlade(true, null);
-            mPlaySelected = true;
+            mTournamentSelected = true;
         }
     }
 

@@ -507,7 +507,7 @@ public class RipMiniGame : DialogController
 				// equals CIRCLE_INTRO + CELL_INTRO_START, which is 0.6.
 				float cellFadeInStep = Mathf.Clamp01((introTimer - CELL_INTRO_START) / (CIRCLE_INTRO + CELL_INTRO_START)) * cells.Count * (1.0f / 2.0f);
 
-				int pivot = cells.Count / 2;
+				float pivot = cells.Count / 2.0f;
 
 				for (int i = 0; i < cells.Count; i++)
 				{
@@ -717,9 +717,8 @@ public class RipMiniGame : DialogController
 		// back.
 		float adjustedPosition = position < 0.5f ? position * 2.0f : 1.0f - (position - 0.5f) * 2.0f;
 		
-		// At exactly position 0.5, adjustedPosition is 1 and the index equals CellCount, one past
-		// the end. SetIndicator and Tap index the list with it directly.
-		int closestIndex = Mathf.FloorToInt(adjustedPosition * CellCount);
+		// At exactly position 0.5, adjustedPosition is 1, which is the last cell.
+		int closestIndex = Mathf.Min(Mathf.FloorToInt(adjustedPosition * CellCount), CellCount - 1);
 
 		return closestIndex;
 	}

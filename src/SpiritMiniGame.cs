@@ -246,7 +246,7 @@ public class SpiritMiniGame : DialogController
 	void Update ()
 	{
 		// Speed is in degrees per second. Decreasing the angle spins the dot clockwise.
-		angle -= Time.fixedDeltaTime * currentSpeed;
+		angle -= Time.deltaTime * currentSpeed;
 		angle = angle % 360f;
 		dotRect.localEulerAngles = new Vector3(0, 0, angle);
 

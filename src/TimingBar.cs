@@ -72,7 +72,7 @@ public class TimingBar : Minigame {
 			if (i >= MaxPosition) index += MaxCells;
 			// The max cell goes into the list just before cell MaxPosition, so list index
 			// MaxPosition is the perfect cell and the list holds CellCount + 1 entries.
-			if (i == MaxPosition) cells.Add(new Cell(MaxCell, 1.0f, (float)index / total, 0));
+			if (i == MaxPosition) cells.Add(new Cell(MaxCell, 1.0f, (float)i / total, 0));
 
 			int distance = i - MaxPosition;
 			float power = 0.5f;
@@ -202,6 +202,7 @@ public class TimingBar : Minigame {
 
 	public void Reset() {
 		clicked = false;
+		waitingForTap = false;
 		time = 0.0f;
 		wait = 0.0f;
 		score = 0.0f;

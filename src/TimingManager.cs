@@ -101,6 +101,8 @@ public class TimingManager
 			// Duration grows with the size of the change. E.g. going from 1.0 to 0.25 with speed 1
 			// takes 0.75 s, and with speed 2 takes 1.5 s.
 			mTimeMultiplierTransitionLength = Mathf.Abs( newTimeMultiplierTargetValue - mCurrentTarget ) * newMTimeMultiplierTargetValue;
+			// Too short a transition to blend over takes the target at once.
+			if (mTimeMultiplierTransitionLength <= 0.001f) mTimeMultiplier = newTimeMultiplierTargetValue;
 			mCurrentTarget = newTimeMultiplierTargetValue;
 		}
 		

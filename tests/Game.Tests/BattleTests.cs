@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -183,5 +184,85 @@ public class BattleTests
         Assert.True(results.mShortestMatch > 0 && results.mShortestMatch <= results.mAveTime && results.mAveTime <= results.mLongestMatch);
         Assert.Equal(BaseState.StateType.BLADESELECTOR, GameStart.State);
         Assert.False(BattleSimulator.Instance.IsActive());
+    }
+
+    [Fact]
+    public void TheGuidedBattleWonWithoutABurstIsSavedAndEndsInTheBladeRoom()
+    {
+        GameStart game = new GameStart();
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
+        for (int second = 0; second < 30 && !game.Play("wait 1", "look").Contains("[ContinueFromRules]"); second++) { }
+        game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
+        for (int second = 0; second < 30 && GameStart.State != BaseState.StateType.BATTLE; second++) game.Play("wait 1");
+
+        // A hit that takes the rival's hit points and no burst points: it spins out whole.
+        BeyBlade local = BladeManager.Instance.GetLocalBlade(), remote = BladeManager.Instance.GetRemoteBlade();
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.BLADE_DAMAGE_MESSAGE_ID,
+            new BladeDamageMessage(local.Id, 0f, 0f, remote.Id, 2f * BladeAttributes.k_healthCap, 0f, Vector3.zero), true);
+        for (int second = 0; second < 30 && GameStart.State == BaseState.StateType.BATTLE; second++)
+            game.Play("wait 1", "tap ActivateAbility", "tap ContinueFromOrb", "tap ActivateSpirit");
+        Assert.False(remote.IsExploding);
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
+    }
+
+    [Fact]
+    public void TheLaunchMeterRevealsEveryCellAndItsMarkerTurnsOnTheLastCell()
+    {
+        GameStart game = ComputerOpponent();
+        game.Play("tap RandomOpponent");
+        for (int second = 0; second < 10 && !game.Play("wait 1", "look").Contains("[Ready]"); second++) { }
+        // A sweep out and back in half a second reaches its turn on a frame's end.
+        RipMiniGame meter = (RipMiniGame)DialogManager.Instance.mActiveDialogs["RipMiniGame"];
+        meter.CycleTime = 0.5f;
+        int faults = PlayerLoop.sExceptions;
+        game.Play("swipe 500 300 525 300 0.2", "tap Ready", "wait 2");
+        Assert.Equal(faults, PlayerLoop.sExceptions);
+        foreach (Transform cell in meter.CellTemplate.transform.parent)
+            if (cell.gameObject != meter.CellTemplate) Assert.Equal(1f, cell.GetComponent<Flicker>().MaxValue);
+    }
+
+    /// <summary>
+    /// A bar minigame, built as its view would hold it: a cell template and the max cell, each with
+    /// its flicker, border, indicator and hit mark.
+    /// </summary>
+    static TimingBar Bar()
+    {
+        GameObject root = new GameObject("TimingBar");
+        TimingBar bar = root.AddComponent<TimingBar>();
+        GameObject[] cells = { new GameObject("CellTemplate"), new GameObject("MaxCell") };
+        foreach (GameObject cell in cells)
+        {
+            cell.AddComponent<RectTransform>().SetParent(root.transform, false);
+            cell.AddComponent<Flicker>();
+            foreach (string name in new[] { "Border", "Indicator", "Hit" }) new GameObject(name).AddComponent<Image>().transform.SetParent(cell.transform, false);
+        }
+        bar.CellTemplate = cells[0];
+        bar.MaxCell = cells[1];
+        bar.Background = new GameObject("Background").AddComponent<Image>();
+        bar.TutorialPrompt = new GameObject("TutorialPrompt");
+        bar.PerfectFeedback = new GameObject("PerfectFeedback");
+        bar.EarlyFeedback = new GameObject("EarlyFeedback");
+        bar.LateFeedback = new GameObject("LateFeedback");
+        return bar;
+    }
+
+    [Fact]
+    public void TheBarMinigameAfterItsTutorialRoundRunsOutItsClockInTheNextRound()
+    {
+        GameStart game = new GameStart();
+        TimingBar bar = Bar();
+        // The tutorial round holds the clock on the max cell until the tap.
+        game.Play("wait 3.5");
+        Assert.Equal(0f, bar.GetScore());
+        bar.Click();
+        Assert.Equal(1f, bar.GetScore());
+        Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.BarMinigame));
+
+        // The next round, untapped, ends when its time is up with the lit cell's score.
+        bar.Reset();
+        game.Play("wait 3.5");
+        Assert.True(bar.GetScore() > 0f);
     }
 }

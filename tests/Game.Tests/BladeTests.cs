@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -222,5 +223,45 @@ public class BladeTests
         Step(60);
         Assert.Equal(attack, (float)mLocal.Attributes.Attack, 5);
         Assert.Equal(agility, (float)mLocal.Attributes.Agility, 5);
+    }
+
+    [Fact]
+    public void ASplineInitializedAgainFollowsOnlyItsNewKnots()
+    {
+        Vector2[] knots = { new Vector2(0f, 0f), new Vector2(2f, 2f), new Vector2(4f, 0f) };
+        BezierSpline fresh = new GameObject("Fresh").AddComponent<BezierSpline>();
+        fresh.Initialize(knots, new Vector2(0f, 1f));
+        BezierSpline again = new GameObject("Again").AddComponent<BezierSpline>();
+        again.Initialize(new[] { new Vector2(0f, 0f), new Vector2(-3f, 1f) }, new Vector2(-1f, 0f));
+        again.Initialize(knots, new Vector2(0f, 1f));
+
+        Assert.Equal(fresh.GetDistance(), again.GetDistance(), 4);
+        Vector2 half = again.GetPointAtTime(0.5f);
+        Assert.Equal(fresh.GetPointAtTime(0.5f).x, half.x, 3);
+        Assert.Equal(fresh.GetPointAtTime(0.5f).y, half.y, 3);
+    }
+
+    [Fact]
+    public void TheSpiritMinigamesDotTurnsItsSpeedInDegreesEachSecond()
+    {
+        SpiritMiniGame game = new GameObject("SpiritMiniGame").AddComponent<SpiritMiniGame>();
+        game.Dot = new GameObject("Dot").AddComponent<Image>();
+        game.Area1 = new GameObject("Area1").AddComponent<Image>();
+        game.Area2 = new GameObject("Area2").AddComponent<Image>();
+        game.Area3 = new GameObject("Area3").AddComponent<Image>();
+        game.Area4 = new GameObject("Area4").AddComponent<Image>();
+
+        // Half a second at the starting speed of 200 degrees a second, clockwise.
+        for (int frame = 0; frame < 30; frame++) PlayerLoop.Step();
+        Assert.Equal(-100f, Mathf.DeltaAngle(0f, game.Dot.rectTransform.localEulerAngles.z), 1);
+    }
+
+    [Fact]
+    public void ATimeChangeWithNoTransitionTakesItsMultiplierAtOnce()
+    {
+        TimingManager timing = new TimingManager();
+        timing.ModifyTime(0.5f, 0.0f);
+        timing.Update(k_Step);
+        Assert.Equal(0.5f, timing.GetMultiplier());
     }
 }

@@ -227,4 +227,13 @@ public class MenuTests
         game.Play("tap TapScreen", "wait 2");
         Assert.Equal(first, Tournament(game));
     }
+
+    [Fact]
+    public void TheTournamentChosenWhileTheTopStillFusesOpensTheTournament()
+    {
+        GameStart game = new GameStart();
+        game.Play(EnterRoom);
+        game.Play("tap ModifyBlade", "wait 1", "tap Save", "tap Play", "tap Tournament", "wait 4");
+        Assert.Equal(BaseState.StateType.TOURNAMENTMENU, GameStart.State);
+    }
 }
