@@ -285,6 +285,7 @@ public class BeyBlade : MonoBehaviour
         mModelComponent.Destroy();
         mExplodeComponent.Destroy();
         mEffectComponent.Destroy();
+        Object.Destroy(mSpiritAbility);
     }
 
     public void Reset()

@@ -31,6 +31,8 @@ public class HitTracker : MonoBehaviour {
 		lastBurstHitPoints = null;
 		counter = 0;
 		damage = 0;
+		burstCounter = 0;
+		burstDamage = 0;
 		firstBurst = true;
 		damageCanvas = Damage.GetComponent<CanvasGroup>();
 		burstDamageCanvas = BurstDamage.GetComponent<CanvasGroup>();

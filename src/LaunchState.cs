@@ -216,6 +216,12 @@ public class LaunchState : BaseState
             //Make GameObjects Unparented, then destroy them. 
             //Ensures that during destroy all adjacent RectTransforms are safely updated. 
             mLauncher.transform.SetParent(null);
+            if (mLaunchArcRenderer != null)
+            {
+                // The arc's mesh and line material were made for this launcher alone.
+                MonoBehaviour.Destroy(mLaunchArcRenderer.GetComponent<MeshFilter>().sharedMesh);
+                MonoBehaviour.Destroy(mLaucherLineMat);
+            }
             MonoBehaviour.Destroy(mLauncher);
             mLauncher = null;
             DialogManager.Instance.Hide("RipMiniGame");

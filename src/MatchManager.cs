@@ -60,8 +60,7 @@ public class MatchManager
         currentWin = (currentWin == null) ? 1 : (int?)null;
         burst = winByBurst;
 
-        // This counts every win, burst or not.
-        player1BurstWins++;
+        if (winByBurst) player1BurstWins++;
 
         if (player1Wins >= 3)
             SetMatchWinner(1);
@@ -72,7 +71,7 @@ public class MatchManager
         player2Wins = Mathf.Min(player2Wins + (winByBurst ? 2 : 1), 3);
         currentWin = (currentWin == null) ? 2 : (int?)null;
         burst = winByBurst;
-        player2BurstWins++;
+        if (winByBurst) player2BurstWins++;
 
         if (player2Wins >= 3)
             SetMatchWinner(2);

@@ -5,6 +5,7 @@ public class StaminaBuff : BaseBuff
     private BeyBlade mBlade ;
     private Effect mEffect ;
     int mStaminaControlId = -1 ;
+    int mAgilityControlId = -1 ;
 
     public override void ApplyBuff(BeyBlade blade, float strength, float duration)
     {
@@ -13,7 +14,7 @@ public class StaminaBuff : BaseBuff
 
         mStaminaControlId = mBlade.Attributes.Stamina.PushControlValue(1.0f, mLife);
 
-        mBlade.Attributes.Agility.PushControlValue(1.0f * strength, mLife) ;
+        mAgilityControlId = mBlade.Attributes.Agility.PushControlValue(1.0f * strength, mLife) ;
 
         mEffect = blade.EffectComponent.AddEffect("VFX/Buffs/StaminaEffect", true);
     }
@@ -23,6 +24,7 @@ public class StaminaBuff : BaseBuff
         if (mEffect != null)
         {
             mBlade.Attributes.Stamina.PopControlValue(mStaminaControlId);
+            mBlade.Attributes.Agility.PopControlValue(mAgilityControlId);
 
             mEffect.Stop( false );
             mBlade.EffectComponent.RemoveEffect(mEffect);
