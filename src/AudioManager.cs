@@ -189,7 +189,7 @@ public class AudioManager
         for (PlayingCue playingCue = mActiveCues; playingCue != null; playingCue = playingCue.mNext)
         {
             // Stops only the first match from the head, which is the newest playback of that name.
-            if (playingCue.Cue.Name == cueName)
+            if (playingCue.Cue != null && playingCue.Cue.Name == cueName)
             {
                 playingCue.Stop();
                 break;
@@ -353,7 +353,7 @@ public class AudioManager
     {
         for (PlayingCue playingCue = mActiveCues; playingCue != null; playingCue = playingCue.mNext)
         {
-            if (playingCue.Cue.Name == name)
+            if (playingCue.Cue != null && playingCue.Cue.Name == name)
             {
                 return true;
             }
@@ -431,8 +431,10 @@ public class AudioManager
         
         public void Play(AudioCue cue, GameObject gameObject, int delay, bool critical)
         {
-            // Cleared first so a cue that fails a check below keeps no earlier cue.
+            // Cleared first so a cue that fails a check below keeps no earlier cue, and is finished
+            // so that Update moves it off the active list.
             mCue = null;
+            mState = PlayingCueState.Finished;
 
             if (cue.mClipDescs == null || cue.mClipDescs.Length == 0)
             {
@@ -481,6 +483,7 @@ public class AudioManager
 
             mVolumeModifier = 1.0f;
             mPitchModifier = 1.0f;
+            mNumClipsPlayed = 0;
             mDelay = delay;
             mState = PlayingCueState.Waiting;
 
@@ -509,6 +512,12 @@ public class AudioManager
             if (mCue.mEndClip != -1)
             {
                 numClips--;
+            }
+
+            // With no clips between the start and end clips, only those can play.
+            if (numClips == 0)
+            {
+                mLoopCount = Mathf.Min(mLoopCount, mCue.mClipDescs.Length);
             }
 
             mShuffledClips = new int[numClips];
@@ -540,7 +549,7 @@ public class AudioManager
 
             if (mGameObject != null)
             {
-                mAudioGameObject.transform.localPosition = mGameObject.transform.localPosition;
+                mAudioGameObject.transform.position = mGameObject.transform.position;
             }
             
             // Runs with zero time so a delay of 0 or less starts at once within this call.
@@ -593,7 +602,7 @@ public class AudioManager
         {
             if (mGameObject != null)
             {
-                mAudioGameObject.transform.localPosition = mGameObject.transform.localPosition;
+                mAudioGameObject.transform.position = mGameObject.transform.position;
             }
             
             // Seconds become whole milliseconds; leftover fractions of a millisecond are lost.

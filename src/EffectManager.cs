@@ -29,7 +29,9 @@ public class EffectManager
     {
         get
         {
-            if (s_Instance == null)
+            // A root destroyed with its scene takes the pooled instances with it, so the manager
+            // starts again.
+            if (s_Instance == null || s_Instance.EffectsRoot == null)
             {
                 s_Instance = new EffectManager();
             }

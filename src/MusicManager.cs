@@ -9,7 +9,7 @@ public class MusicManager : MonoBehaviour
     private MusicTrack currTrack;
    
 	private bool _mute;
-	private float _volume;
+	private float _volume = 1.0f;
 
 	// Singleton
 	public static MusicManager Instance
@@ -44,7 +44,8 @@ public class MusicManager : MonoBehaviour
 
         go.transform.SetParent(transform);
         currTrack = go.AddComponent<MusicTrack>();
-        // Set before Init and Play so the starting target volume follows the mute state.
+        // Set before Init and Play so the starting target volume follows the volume and mute state.
+        currTrack.Volume = _volume;
         currTrack.Mute = _mute;
 
         Debug.Log("playing music track: " + trackID + " mute: " + _mute);
@@ -58,6 +59,8 @@ public class MusicManager : MonoBehaviour
         if(currTrack != null)
         {
             currTrack.Stop(crossFade);
+            // The stopped track fades out on its own; the next Play starts the music again.
+            currTrack = null;
         }
     }
 
@@ -69,8 +72,7 @@ public class MusicManager : MonoBehaviour
 		} 
 		set
 		{
-			// Only the current track gets the value, and Mute later overwrites the track's volume
-			// with 0 or 1.
+			// Only the current track gets the value; a new track gets it when it starts.
 			_volume = value;
 			if(currTrack != null)
             {

@@ -8,6 +8,8 @@ public class MusicTrack : MonoBehaviour
     private bool _mute;
     private bool _stopped;
     private float _volume = 1.0f;
+    // The volume last set while not muted, which unmuting brings back.
+    private float _unmutedVolume = 1.0f;
     private bool _crossFade = true;
 
     public void Init(string id, AudioClip clip)
@@ -78,8 +80,7 @@ public class MusicTrack : MonoBehaviour
             }
             else
             {
-                // Unmuting sets the target to full, whatever volume came before.
-                Volume = 1;
+                Volume = _unmutedVolume;
             }
         }
     }
@@ -93,6 +94,10 @@ public class MusicTrack : MonoBehaviour
         set
         {
             _volume = value;
+            if (!_mute)
+            {
+                _unmutedVolume = value;
+            }
         }
     }
 

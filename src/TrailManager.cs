@@ -50,7 +50,7 @@ public class TrailManager
             mGameObject = GameObject.Instantiate( prefab ) as GameObject;
             mMesh = mGameObject.GetComponent<MeshFilter>();
             mMesh.sharedMesh = new Mesh();
-            // Fixed large bounds keep the trail from being culled while its vertices move.
+            // Large bounds until BuildMesh fits them to the trail's vertices.
             mMesh.sharedMesh.bounds = new Bounds( Vector3.zero, new Vector3( 20, 20, 20 ) );
 
             MeshRenderer renderer = mGameObject.GetComponent<MeshRenderer>();
@@ -76,6 +76,9 @@ public class TrailManager
             mUvs = new Vector2[mMaxPoints * 4];
             mColors = new Color32[mMaxPoints * 4];
             mIndicies = new int[mMaxPoints * 6];
+            // A reused mesh still holds the last use's triangles, which may index past the new,
+            // smaller vertex arrays.
+            mMesh.sharedMesh.Clear();
 
             mGameObject.SetActive( true );
             mETime = 0.0f;
@@ -224,7 +227,8 @@ public class TrailManager
             mMesh.sharedMesh.uv = mUvs;
             mMesh.sharedMesh.colors32 = mColors;
             mMesh.sharedMesh.SetIndices( mIndicies, MeshTopology.Triangles, 0 );
-            mMesh.sharedMesh.bounds = new Bounds( Vector3.zero, new Vector3( 20, 20, 20 ) );
+            // The vertices are in world space, so the bounds follow them wherever the trail is.
+            mMesh.sharedMesh.RecalculateBounds();
         }
 
         //----------------------------------------------------------------------

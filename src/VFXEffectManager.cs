@@ -75,6 +75,9 @@ public class VFXEffectManager
             mVFXParentObject = new GameObject("VFX").transform;
             mActiveEmitters = null;
             mInactiveEmitters = null;
+            // Pooled meshes and transforms lived under the old root and went with it.
+            mMeshes = null;
+            mTransforms = null;
             mEmitterDescs = new Dictionary<string, VFXEmitterDesc>();
             mMaterials = new Dictionary<string, Material>();
             mInitialized = true;
@@ -496,6 +499,17 @@ public class VFXEffectManager
             else
             {
                 emitterIter1.Finish();
+
+                // A finish callback that plays an effect pushes it in front of the head; the new
+                // emitters stay listed and the one before this emitter becomes its trailer.
+                if (emitterIter1 == emitterIter2 && mActiveEmitters != emitterIter1)
+                {
+                    emitterIter2 = mActiveEmitters;
+                    while (emitterIter2.Next != emitterIter1)
+                    {
+                        emitterIter2 = emitterIter2.Next;
+                    }
+                }
 
                 if (emitterIter1 != emitterIter2)
                 {

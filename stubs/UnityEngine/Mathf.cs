@@ -195,6 +195,11 @@ namespace UnityEngine
 
         public Bounds(Vector3 center, Vector3 size) { m_Center = center; m_Extents = size * 0.5f; }
         public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
+        public bool Contains(Vector3 point)
+        {
+            Vector3 d = point - m_Center;
+            return Math.Abs(d.x) <= m_Extents.x && Math.Abs(d.y) <= m_Extents.y && Math.Abs(d.z) <= m_Extents.z;
+        }
 
         public override string ToString() { return "Center: " + m_Center + ", Extents: " + m_Extents; }
     }

@@ -200,6 +200,16 @@ namespace UnityEngine
         }
         public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
         public void MarkDynamic() { }
+        public void RecalculateBounds()
+        {
+            Vector3 min = mVertices.Length > 0 ? mVertices[0] : Vector3.zero, max = min;
+            foreach (Vector3 v in mVertices)
+            {
+                min = new Vector3(Math.Min(min.x, v.x), Math.Min(min.y, v.y), Math.Min(min.z, v.z));
+                max = new Vector3(Math.Max(max.x, v.x), Math.Max(max.y, v.y), Math.Max(max.z, v.z));
+            }
+            bounds = new Bounds((min + max) * 0.5f, max - min);
+        }
         public void Clear()
         {
             mVertices = new Vector3[0]; mNormals = new Vector3[0]; mUv = new Vector2[0]; mColors = new Color[0]; mColors32 = new Color32[0];
