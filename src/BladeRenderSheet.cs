@@ -199,7 +199,7 @@ public class BladeRenderSheet : MonoBehaviour {
 
 		float topPos			= pos + (-topLowerTop);
 
-		float adjust			= (pos + (mTop.TopBound-topLowerTop))*0.6f;
+		float adjust			= (pos + (mTop.TopBound * mTop.transform.localScale.y-topLowerTop))*0.6f;
 
 		mTop.transform.localPosition			= new Vector3(0, topPos-adjust, 0);
 		mMiddle.transform.localPosition			= new Vector3(0, middlePos-adjust, 0);

@@ -30,10 +30,13 @@ public class FrameCamera : BaseCamera
 		float dist = 0;
 		GetCenter(ref center, ref fromOneToTwo, ref dist);
 		
-		// Starts the yaw from where the live camera already is.
+		// Starts the yaw and the distance from where the live camera already is.
 		Vector3 cameraFwd = GetCameraVec(center);
 		
 		mCurrentRotation = GetVectorAngle(cameraFwd);
+		Vector3 toCamera = mCamera.position - center;
+		toCamera.y = 0;
+		mCurrentDist = toCamera.magnitude;
     }
 	
     public override void GetPositionAndRotation( float dTime, ref Vector3 pos, ref Quaternion rotation, ref float roll ) 

@@ -13,6 +13,8 @@ public class RenderEffect : MonoBehaviour
 	float mLightAnimTime;
 	Color mLightColor = Color.white;
 	float mLightIntensity = 1.0f;
+	// Set by SetLightToDark until the next intro, so a flash on the dark light ends dark.
+	bool mLightDark;
 
 	Color mLightFlashColor = Color.white;
 	float mLightFlashIntensity = 1.0f;
@@ -58,7 +60,7 @@ public class RenderEffect : MonoBehaviour
 			{
 				mAnimState = 2;
 				MainLight.color = mLightColor;
-				MainLight.intensity = mLightIntensity;
+				MainLight.intensity = mLightDark ? 0.0f : mLightIntensity;
 			}
 			else
 			{
@@ -66,7 +68,7 @@ public class RenderEffect : MonoBehaviour
 				// the lerp range before fading.
 				float t = 5.0f * (1.0f-mLightAnimTime) * Mathf.Sin(mLightAnimTime * 2.0f * 3.141592f );
 				MainLight.color = Color.Lerp(mLightColor, mLightFlashColor, t);
-				MainLight.intensity = Mathf.Lerp(mLightIntensity, mLightFlashIntensity, t);
+				MainLight.intensity = Mathf.Lerp(mLightDark ? 0.0f : mLightIntensity, mLightFlashIntensity, t);
 			}
 		}
 	}	
@@ -112,12 +114,14 @@ public class RenderEffect : MonoBehaviour
 	{
 		MainLight.intensity = 0.0f;
 		mAnimState = 0;
+		mLightDark = true;
 	}
 	public void PlayLightIntro( float duration )
 	{
 		mAnimState = 1;
 		mLightAnimTime = 0;
 		MainLight.intensity = 0.0f;
+		mLightDark = false;
 		
 		mLightIntroAnimDuration = duration;
 	}
@@ -125,9 +129,11 @@ public class RenderEffect : MonoBehaviour
 	public void SetLightColor(Color color)
 	{
 		MainLight.color = color;
+		mLightColor = color;
 	}
 	public void SetLightColorToDefault()
 	{
 		MainLight.color = DefaultLightColor;
+		mLightColor = DefaultLightColor;
 	}
 }

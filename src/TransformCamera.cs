@@ -112,6 +112,9 @@ public class TransformCamera : BaseCamera
 		{
 			mPos = pos;
 			ConvertEulerToQuaternion(ref mRot, rot);
+			mFOV = FOV;
+			// Ends a blend still running, so it cannot overwrite the new pose.
+			mMoveDuration = 0f;
 		}
 		else
 		{
@@ -137,6 +140,7 @@ public class TransformCamera : BaseCamera
 			mPos = pos;
 			mRot = rot;
 			mFOV = FOV;
+			mMoveDuration = 0f;
 		}
 		else
 		{

@@ -78,4 +78,60 @@ public class CameraArenaTests
 		Assert.Null(CameraManager.Instance.GetActiveCamera());
 		Assert.True(CameraPos() == held);
 	}
+
+	[Fact]
+	public void FrameCameraStartsFromTheDistanceOfTheView()
+	{
+		Setup();
+		CameraManager.Instance.SetCamera(BaseCamera.CameraType.LOOKAT, null, null, 0, new Vector3(0, 2, -10), Vector3.zero);
+		RunCamera(kStep);
+		Transform one = new GameObject("One").transform, two = new GameObject("Two").transform;
+		one.position = new Vector3(-1, 0, 0);
+		two.position = new Vector3(1, 0, 0);
+
+		CameraManager.Instance.SetCamera(BaseCamera.CameraType.FRAME, one, two, 0, Vector3.zero, Vector3.zero);
+		RunCamera(kStep);
+		Vector3 pos = CameraPos();
+		Assert.True(new Vector3(pos.x, 0, pos.z).magnitude > 9.0f);
+	}
+
+	[Fact]
+	public void TransformCameraMovedAtOnceDuringABlendStaysWhereItWasPut()
+	{
+		Setup();
+		Vector3 a = new Vector3(0, 2, -10);
+		Vector3 b = new Vector3(10, 4, 0);
+		CameraManager.Instance.SetCamera(BaseCamera.CameraType.TRANSFORM, null, null, 0, a, Vector3.zero);
+		TransformCamera camera = (TransformCamera)CameraManager.Instance.GetActiveCamera();
+
+		camera.MoveCamera(b, Quaternion.identity, 50, 1.0f, TransformCamera.LerpType.LINEAR);
+		RunCamera(0.5f);
+		camera.MoveCamera(a, Quaternion.identity, 50, 0, TransformCamera.LerpType.LINEAR);
+		RunCamera(1.0f);
+		Assert.True(CameraPos() == a);
+
+		camera.MoveCamera(b, Vector3.zero, 50, 1.0f, TransformCamera.LerpType.LINEAR);
+		RunCamera(0.5f);
+		camera.MoveCamera(a, Vector3.zero, 50, 0, TransformCamera.LerpType.LINEAR);
+		RunCamera(1.0f);
+		Assert.True(CameraPos() == a);
+	}
+
+	[Fact]
+	public void LightFlashEndsOnTheColourAndDarknessSetBeforeIt()
+	{
+		Setup();
+		RenderEffect effect = Camera.main.GetComponent<RenderEffect>();
+		PlayerLoop.Wait(kStep);
+
+		effect.SetLightColor(new Color(1, 0, 0));
+		effect.PlayLightFlash(Color.white, 3.0f, 0.5f);
+		PlayerLoop.Wait(1);
+		Assert.Equal(new Color(1, 0, 0), effect.MainLight.color);
+
+		effect.SetLightToDark();
+		effect.PlayLightFlash(Color.white, 3.0f, 0.5f);
+		PlayerLoop.Wait(1);
+		Assert.Equal(0.0f, effect.MainLight.intensity);
+	}
 }
