@@ -79,7 +79,7 @@ public abstract class NetworkVariableBase
 					mOldestFrame = frame;
 				}
 				frame.mOlder = mNewestFrame.mOlder;
-				mNewestFrame.mNewer = mUnusedFrames;
+				mNewestFrame.mOlder = mUnusedFrames;
 				mUnusedFrames = mNewestFrame;
 				mNewestFrame = frame;
 			}
@@ -212,12 +212,22 @@ public abstract class NetworkVariableBase
 
 								correction.mOlder = mUnusedFrames;
 								mUnusedFrames = correction;
+								iterFrame.mAuthoritive = true;
 							}
 
 							// The incoming frame goes back to the pool; the existing frame keeps
-							// its place in the list and its flag.
+							// its place in the list, now authoritative.
 							frame.mOlder = mUnusedFrames;
 							mUnusedFrames = frame;
+							return;
+						}
+						else if ( iterFrame.mFrameNumber < frame.mFrameNumber )
+						{
+							// insert it here: after=iter
+							frame.mNewer = iterFrame.mNewer;
+							frame.mOlder = iterFrame;
+							iterFrame.mNewer = frame;
+							frame.mNewer.mOlder = frame;
 							return;
 						}
 

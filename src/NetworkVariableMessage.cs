@@ -45,7 +45,7 @@ public class NetworkVariableMessage : NetworkMessageBase
 		WriteInt( mVariableId, data, ref offset );
 		if ( mVariable != null )
 		{
-			WriteInt( mVariable.mNewestFrame.mFrameNumber, data, ref offset );
+			WriteInt( mFrameNum, data, ref offset );
 			mVariable.WriteData( data, ref offset, mFrameNum );
 		}
 	}

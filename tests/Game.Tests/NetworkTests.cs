@@ -108,6 +108,48 @@ public class NetworkTests
 		}
 	}
 
+	[Fact]
+	public void AVariablesFramesStayRightWhenReplacedSentCorrectedOrFilledIn()
+	{
+		// The authority sets frame 5 twice; the frames it takes from its pool afterwards are not live ones.
+		NetworkVaiableVector3 authority = new NetworkVaiableVector3( 0.1f );
+		authority.SetValue( new Vector3( 16, 0, 0 ), 4 );
+		authority.SetValue( new Vector3( 25, 0, 0 ), 5 );
+		authority.SetValue( new Vector3( 25, 1, 0 ), 5 );
+		for ( int frame = 6; frame <= 8; frame++ ) authority.SetValue( new Vector3( frame * frame, 0, 0 ), frame );
+		Assert.Equal( new Vector3( 49, 0, 0 ), authority.GetValue( 7 ) );
+		Assert.Equal( new Vector3( 64, 0, 0 ), authority.GetValue( 8 ) );
+
+		// The frame before the newest is sent under its own number.
+		NetworkVariableMessage received = null;
+		NetworkVariableManager.Instance.RegisterNetworkVariable( authority, kTestId, true );
+		NetworkMessageManager.Instance.RegisterMessageHandler( kTestId, new NetworkVariableMessage(), m => received = (NetworkVariableMessage)m );
+		try
+		{
+			NetworkMessageManager.Instance.SendMessage( kTestId, new NetworkVariableMessage( kTestId, 7 ), true );
+			Assert.Equal( 7, received.mFrame.mFrameNumber );
+			Assert.Equal( new Vector3( 49, 0, 0 ), ( (NetworkVaiableVector3.Frame)received.mFrame ).mValue );
+		}
+		finally
+		{
+			NetworkMessageManager.Instance.UnregisterMessageHandler( kTestId );
+			NetworkVariableManager.Instance.UnregisterNetworkVariable( authority );
+		}
+
+		// A client's prediction corrected by the remote frame of its number counts as authoritative,
+		// so the frames before it are cleaned; a remote frame between two predictions is kept.
+		NetworkVaiableVector3 client = new NetworkVaiableVector3( 0.1f );
+		client.mAuthority = false;
+		for ( int frame = 4; frame <= 8; frame += 2 ) client.SetValue( new Vector3( frame, 0, 0 ), frame );
+		client.AddRemoteFrame( new NetworkVaiableVector3.Frame { mFrameNumber = 6, mValue = new Vector3( 6, 1, 0 ) } );
+		Assert.Equal( new Vector3( 8, 1, 0 ), client.GetValue( 8 ) );
+		client.CleanOldFrames( 7 );
+		Assert.Equal( 6, client.mLastAuthoritiveFrameNumber );
+		Assert.Null( client.GetFrame( 4 ) );
+		client.AddRemoteFrame( new NetworkVaiableVector3.Frame { mFrameNumber = 7, mValue = new Vector3( 7, 5, 0 ) } );
+		Assert.Equal( new Vector3( 7, 5, 0 ), client.GetValue( 7 ) );
+	}
+
 	private static void AssertSameFields( object expected, object actual )
 	{
 		Assert.IsType( expected.GetType(), actual );
