@@ -1700,7 +1700,7 @@ public class PlayerSaveDataManager
           if (count > 0)
           {
             for (int index = 0; index < count; ++index)
-              mUnlockedArenaIds.Add(br.ReadInt32());
+              UnlockArena(br.ReadInt32());
           }
         }
       }

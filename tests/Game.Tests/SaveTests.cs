@@ -87,4 +87,22 @@ public class SaveTests : IDisposable
         Assert.Equal(9, back.boss.TopLevel);
         Assert.Equal(new[] { "Wolf", "Bull" }, Array.ConvertAll(back.opponents, o => o.Top.ObjectName));
     }
+
+    [Fact]
+    public void UnlockedArenasSurviveManyStarts()
+    {
+        PlayerSaveDataManager.Arenas arenas = new PlayerSaveDataManager.Arenas();
+        arenas.UnlockArena(1);
+        arenas.UnlockArena(2);
+        arenas.Save();
+        // Each start unlocks the default arena, then loads the saved ids, and saves them again.
+        for (int start = 0; start < 300; start++)
+        {
+            arenas = new PlayerSaveDataManager.Arenas();
+            arenas.UnlockArena(1);
+            arenas.Load();
+            arenas.Save();
+        }
+        Assert.True(arenas.IsArenaUnlocked(2));
+    }
 }
