@@ -293,6 +293,8 @@ public class InputManager
 		InputEventHandler handler = mEventHandlers;
 		while(handler != null)
 		{
+			// The next node is read first, as a callback may remove its own handler.
+			InputEventHandler next = handler.mNext;
 			if (handler.mType == type)
 			{
 				if (mTouchActiveFrame >= handler.mFrame)
@@ -301,7 +303,7 @@ public class InputManager
 				}
 			}
 			
-			handler = handler.mNext;
+			handler = next;
 		}
 	}
 }

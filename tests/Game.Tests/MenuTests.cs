@@ -227,4 +227,17 @@ public class MenuTests
         game.Play("tap TapScreen", "wait 2");
         Assert.Equal(first, Tournament(game));
     }
+
+    [Fact]
+    public void AHandlerThatRemovesItselfOnATapLeavesTheOthersToHearIt()
+    {
+        GameStart game = new GameStart();
+        int taps = 0, oneShots = 0;
+        InputManager.InputEventHandlerDelegate oneShot = null;
+        oneShot = pos => { oneShots++; InputManager.Instance.RemoveEventHandler(oneShot); };
+        InputManager.Instance.AddEventHandler(InputManager.InputEventType.TAPPED, pos => taps++);
+        InputManager.Instance.AddEventHandler(InputManager.InputEventType.TAPPED, oneShot);
+        for (int i = 0; i < 2; i++) game.Play("touch 500 700", "wait 0.1", "release", "wait 0.1");
+        Assert.Equal((2, 1), (taps, oneShots));
+    }
 }
