@@ -982,6 +982,8 @@ public class BladeManager
 	public List<BladeDescription> SortBladesAccordingToType(List<BladeDescription> descs)
 	{
 		List<BladeDescription> retVal = new List<BladeDescription>();
+		// The groups are taken out of a copy, so the caller's list is left as it was.
+		descs = new List<BladeDescription>(descs);
 		
 		int[] attack = new int[descs.Count];
 		int[] defense = new int[descs.Count];

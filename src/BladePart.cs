@@ -49,6 +49,7 @@ public class BladePart : MonoBehaviour
 
     private BladeVariant[] mVariants;
     private int mCurrentVariant;
+    private int mCurrentVariantIndex;
 
     private bool mInitialized = false;
 
@@ -156,6 +157,7 @@ public class BladePart : MonoBehaviour
             {
                 if (mVariants[i].Id == id)
                 {
+                    mCurrentVariantIndex = i;
                     if (null != mVariants[i].Materials && mVariants[i].Materials.Length > 0)
                     {
                         mCurrentVariant = id;
@@ -191,6 +193,7 @@ public class BladePart : MonoBehaviour
         }
 
         mCurrentVariant = 0;
+        mCurrentVariantIndex = 0;
     }
 
     public BladeVariant[] GetVariants()
@@ -222,14 +225,14 @@ public class BladePart : MonoBehaviour
     }
 
     /// <summary>
-    /// Falls back to white when the current variant is past the end of the variant array. Needs
+    /// The colours of the variant SetVariant chose; white when there are no variants. Needs
     /// Initialize to have run first.
     /// </summary>
     public Color GetMainColor()
     {
-        if (mCurrentVariant < mVariants.Length)
+        if (mCurrentVariantIndex < mVariants.Length)
         {
-            return mVariants[mCurrentVariant].MainColor;
+            return mVariants[mCurrentVariantIndex].MainColor;
         }
 
         return Color.white;
@@ -237,9 +240,9 @@ public class BladePart : MonoBehaviour
 
     public Color GetReflectColor()
     {
-        if (mCurrentVariant < mVariants.Length)
+        if (mCurrentVariantIndex < mVariants.Length)
         {
-            return mVariants[mCurrentVariant].ReflectColor;
+            return mVariants[mCurrentVariantIndex].ReflectColor;
         }
 
         return Color.white;
@@ -247,9 +250,9 @@ public class BladePart : MonoBehaviour
 
     public Color GetSwatchColor()
     {
-        if (mCurrentVariant < mVariants.Length)
+        if (mCurrentVariantIndex < mVariants.Length)
         {
-            return mVariants[mCurrentVariant].SwatchColor;
+            return mVariants[mCurrentVariantIndex].SwatchColor;
         }
 
         return Color.white;

@@ -223,4 +223,22 @@ public class BladeTests
         Assert.Equal(attack, (float)mLocal.Attributes.Attack, 5);
         Assert.Equal(agility, (float)mLocal.Attributes.Agility, 5);
     }
+
+    [Fact]
+    public void APartsColoursAreThoseOfTheVariantChosenByItsId()
+    {
+        BladePart part = new GameObject("Part").AddComponent<BladePart>();
+        BladeVariant cyan = part.gameObject.AddComponent<BladeVariant>();
+        cyan.Id = 2;
+        cyan.MainColor = cyan.ReflectColor = cyan.SwatchColor = Color.cyan;
+        BladeVariant gray = part.gameObject.AddComponent<BladeVariant>();
+        gray.Id = -1;
+        gray.MainColor = gray.ReflectColor = gray.SwatchColor = Color.gray;
+        part.Initialize();
+
+        part.SetVariant(2);
+        Assert.Equal((Color.cyan, Color.cyan, Color.cyan), (part.GetMainColor(), part.GetReflectColor(), part.GetSwatchColor()));
+        part.SetVariant(-1);
+        Assert.Equal((Color.gray, Color.gray, Color.gray), (part.GetMainColor(), part.GetReflectColor(), part.GetSwatchColor()));
+    }
 }
