@@ -96,7 +96,10 @@ public class DataManager
         yield return www;
     }
 
-    public static IEnumerator CreateConfiguration(BladeDescription description)
+    /// <summary>
+    /// Gives onCreated the id the server made for the configuration, or -1 when the request failed.
+    /// </summary>
+    public static IEnumerator CreateConfiguration(BladeDescription description, Action<int> onCreated)
     {
         var request = new ConfigurationRequest
         {
@@ -116,6 +119,13 @@ public class DataManager
 
         yield return www;
 
+        if (!string.IsNullOrEmpty(www.error))
+        {
+            onCreated(-1);
+            yield break;
+        }
+
         var response = JsonUtility.FromJson<ConfigurationResponse>(www.text);
+        onCreated(response.id);
     }
 }

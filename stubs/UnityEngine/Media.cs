@@ -144,6 +144,7 @@ namespace UnityEngine
         internal static int sPending;
         volatile bool mDone;
         byte[] mBytes = new byte[0];
+        string mError;
 
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
@@ -152,7 +153,7 @@ namespace UnityEngine
             Task.Run(() => Send(url, postData, h));
         }
 
-        // A failed request leaves the body empty.
+        // A failed request leaves the body empty; it, or an answer with an error status, sets error.
         async Task Send(string url, byte[] postData, Dictionary<string, string> headers)
         {
             try
@@ -173,15 +174,19 @@ namespace UnityEngine
                         foreach (var kv in contentHeaders) req.Content.Headers.TryAddWithoutValidation(kv.Key, kv.Value);
                     }
                     using (HttpResponseMessage resp = await sClient.SendAsync(req).ConfigureAwait(false))
+                    {
                         mBytes = await resp.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+                        if (!resp.IsSuccessStatusCode) mError = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                    }
                 }
             }
-            catch (Exception) { }
+            catch (Exception e) { mError = e.Message; }
             finally { mDone = true; Interlocked.Decrement(ref sPending); }
         }
 
         public override bool keepWaiting { get { return !mDone; } }
         public byte[] bytes { get { return mDone ? mBytes : new byte[0]; } }
+        public string error { get { return mDone ? mError : null; } }
         public string text
         {
             get

@@ -1,3 +1,7 @@
+using System.Collections;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -64,5 +68,28 @@ public class TitleTests
         Assert.False(GameStart.Save.HasUserName());
         Assert.DoesNotContain("[SettingsButton]", game.Play("look"));
         Assert.Contains("[FirstWord]", game.Play("tap TapScreen", "wait 1", "look"));
+    }
+
+    [Fact]
+    public void AConfigurationTheApiNeverGetsIsReportedAsFailed()
+    {
+        new GameStart();
+        TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+        closed.Start();
+        string savedURL = DataManager.BaseURL;
+        DataManager.BaseURL = "http://127.0.0.1:" + ((IPEndPoint)closed.LocalEndpoint).Port + "/";
+        closed.Stop();
+        int id = 0;
+        try
+        {
+            IEnumerator call = DataManager.CreateConfiguration(GameStart.Save.GetBladeDescription(0), created => id = created);
+            while (call.MoveNext())
+                while (call.Current is WWW && ((WWW)call.Current).keepWaiting) Thread.Sleep(10);
+        }
+        finally
+        {
+            DataManager.BaseURL = savedURL;
+        }
+        Assert.Equal(-1, id);
     }
 }
