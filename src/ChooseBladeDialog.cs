@@ -125,13 +125,13 @@ public class ChooseBladeDialog : DialogController
       mIconsInitialized = false;
 
       tutorialState = TutorialState.None;
-      // Must run before gestures are enabled; a tutorial page switches them off again, and the
-      // enable below is skipped because the flag is already false only when no page is shown.
+      // A tutorial page switches gestures off; with no page shown they are switched on.
       NextTutorialPage();
 
       // Input is enabled last so handlers are not registered while the screen is still being
-      // built.
-      InputEnabled = true;
+      // built, and only when no tutorial page covers the screen.
+      if(tutorialState == TutorialState.None)
+         InputEnabled = true;
 
       Entered();
    }
@@ -247,11 +247,11 @@ public class ChooseBladeDialog : DialogController
             value--;       
          
          // A count of one is this screen itself; any further dialog on top disables gesture input,
-         // and dropping back to one re-enables it. The backing field stores the raw count, so the
-         // adjustment only affects this decision.
+         // and dropping back to one re-enables it unless a tutorial page is shown. The backing
+         // field stores the raw count, so the adjustment only affects this decision.
          if(value > 1)
             InputEnabled = false;
-         else 
+         else if(tutorialState == TutorialState.None)
             InputEnabled = true;
       }
    }
@@ -621,6 +621,7 @@ public class ChooseBladeDialog : DialogController
          stats.Close();
          model.State = "modifyBlade";
          modifyIcons.Reset();
+         ((ChooseBladesState) GameStateManager.Instance.GetCurrentState()).GetChooseBlade().GetCurrentStats(mModifiedBladeStats);
          UpdateModifyIcons();
          headline.HidePanel();
          middlePartSelector.Open();

@@ -27,6 +27,17 @@ public class BladeRoomTests
 
     static bool Shown(BladeRoomTypeIcon icon) { return icon.mIcon.color.a == 1f; }
 
+    /// <summary>
+    /// The save of a player past the guided battle, whose room shows no tour page, with the first
+    /// top chosen.
+    /// </summary>
+    static void PastTheTour()
+    {
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        GameStart.Save.CurrentBlade = 0;
+    }
+
     [Fact]
     public void NextAndPreviousStepThroughTheSavedTopsAndTheStatsAndTypeFollow()
     {
@@ -34,6 +45,7 @@ public class BladeRoomTests
         // A third top, as bought in the store, after the two a first run holds.
         BladeConfiguration drift = System.Array.Find(BladeManager.Instance.GetBladeConfigurations(), c => c.Id == 1003);
         GameStart.Save.AddBlade(new BladeDescription(drift.GetTopPartId(), drift.GetMiddlePartId(), drift.GetBottomPartId(), 1, 1, 1) { Id = 1003 }, false);
+        PastTheTour();
         Assert.Contains("BladeName: \"BULWARK\"", EnterRoom(game));
         float defense = Meter("Defense");
         Assert.Equal(BladeRoomModel.Instance.CurrentBlade.stats.Defense, defense, 3);
@@ -58,6 +70,7 @@ public class BladeRoomTests
     public void ACustomisedTopIsSavedAndComesBackAfterARestart()
     {
         GameStart game = new GameStart();
+        PastTheTour();
         // The top's second colour, as bought in the store.
         GameStart.Save.GetBladeDatabase().AddVariant(new BladePartId("Bulwark", 1, BladeManager.BladePartType.TOP));
         EnterRoom(game);
@@ -84,6 +97,7 @@ public class BladeRoomTests
     public void CancelOrBackWhileModifyingPutsTheSavedPartsBack()
     {
         GameStart game = new GameStart();
+        PastTheTour();
         EnterRoom(game);
         PlayerSaveDataManager.BladeSlot slot = GameStart.Save.GetBladeSlot(0);
 
@@ -125,5 +139,23 @@ public class BladeRoomTests
         Assert.Equal(BaseState.StateType.LAUNCH, GameStart.State);
         Assert.True(((LaunchState)GameStateManager.Instance.GetCurrentState()).IsInTutorial());
         Assert.Equal("Bulwark", BladeManager.Instance.GetLocalBlade().Top.GetBladePartId().ObjectName);
+    }
+
+    [Fact]
+    public void SwipesAndTapsDoNothingUnderATourPageAndModifyShowsTheTopsType()
+    {
+        GameStart game = new GameStart();
+        string look = EnterRoom(game);
+        Assert.Contains("WelcomeTutorial: \"WELCOME\"", look);
+        Assert.Contains("BladeName: \"BULWARK\"", game.Play("swipe 700 400 300 400 0.3", "wait 1", "touch 512 350", "wait 0.1", "release", "wait 1", "look"));
+        Assert.Equal("chooseBlade", BladeRoomModel.Instance.State);
+
+        // Past the tour, the modify view opened first thing shows the top's own type.
+        game.Restart();
+        PastTheTour();
+        EnterRoom(game);
+        game.Play("tap ModifyBlade", "wait 1");
+        BladeRoomTypeIconGroup icons = Dialog.transform.Find("ModifyStats/ModifyIcons").GetComponent<BladeRoomTypeIconGroup>();
+        Assert.True(Shown(icons.DefenseIcon) && !Shown(icons.BalancedIcon));
     }
 }
