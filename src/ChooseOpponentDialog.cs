@@ -280,10 +280,10 @@ public class ChooseOpponentDialog : DialogController
 		// Converts the screen point into the swipe zone's local space, whose origin is its pivot.
 		RectTransformUtility.ScreenPointToLocalPointInRectangle(swipeZone, new Vector2(x, y), UIManager.Instance.UICamera, out localPoint);
 
-		// The split uses half the zone height each way from the pivot, so a pivot-centred zone has
-		// a middle band covering its whole height.
-		float swipeTopSplit = swipeZone.sizeDelta.y/2.0f;
-		float swipeBottomSplit = -swipeZone.sizeDelta.y/2.0f;
+		// The splits sit a sixth of the zone height each way from the pivot, so a pivot-centred zone
+		// is cut into three equal bands: top, middle and bottom.
+		float swipeTopSplit = swipeZone.sizeDelta.y/6.0f;
+		float swipeBottomSplit = -swipeZone.sizeDelta.y/6.0f;
 		
 		// Swipes outside the zone's horizontal half-width are ignored.
 		if(Mathf.Abs(localPoint.x) > swipeZone.sizeDelta.x/2.0f)

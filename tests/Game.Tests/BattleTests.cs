@@ -97,6 +97,25 @@ public class BattleTests
     }
 
     [Fact]
+    public void ASwipeOverTheUpperMiddleOrLowerThirdOfTheOpponentZoneChangesItsTopMiddleOrBottom()
+    {
+        GameStart game = ComputerOpponent();
+        game.Play("tap CustomOpponent", "wait 1");
+        ChooseBlade opponent = ((ChooseOpponentState)GameStateManager.Instance.GetCurrentState()).GetChooseBlade();
+        System.Func<string[]> parts = () => new[] { opponent.GetCurrentTop().PartName, opponent.GetCurrentMiddle().PartName, opponent.GetCurrentBottom().PartName };
+
+        // The zone is 100 high around the screen's centre (384 up).
+        foreach (int part in new[] { 0, 1, 2 })
+        {
+            string[] before = parts();
+            game.Play("swipe 530 " + (424 - 40 * part) + " 330 " + (424 - 40 * part) + " 0.3", "wait 1");
+            string[] after = parts();
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(i == part, before[i] != after[i]);
+        }
+    }
+
+    [Fact]
     public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
     {
         GameStart game = new GameStart();
