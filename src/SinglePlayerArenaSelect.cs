@@ -143,6 +143,8 @@ public class SinglePlayerArenaSelect : MonoBehaviour {
         arenaNameCanvasGroup.alpha = 0;
         arenaName.text = arenaDescription.ArenaName.ToUpper();
         currentArena = arenaDescription;
+        // Forgets the width so Update restarts the reveal even for a name as wide as the last.
+        currentArenaNameWidth = -1f;
     }
 
     float currentArenaNameWidth;

@@ -116,6 +116,16 @@ public class BattleTests
     }
 
     [Fact]
+    public void TheNextArenasNameShowsAfterItsReveal()
+    {
+        GameStart game = ComputerOpponent();
+        Transform arenas = DialogManager.Instance.mActiveDialogs["SinglePlayerDialog"].transform.Find("ArenaSelect");
+        // Both names are laid out alike, the second as wide as the first.
+        Assert.Contains("ArenaName: \"CLASSIC STADIUM\"", game.Play("tap NextArena", "wait 1", "look"));
+        Assert.Equal(1f, arenas.Find("NameMask").GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
     public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
     {
         GameStart game = new GameStart();
