@@ -77,7 +77,7 @@ public class JoinMultiplayerGame : MonoBehaviour {
         }
 
         List<NetworkConnectionManager.AvailableHost> hosts = NetworkConnectionManager.Instance.GetAvailableHosts();
-        if(lastHostCount != hosts.Count) {
+        if(hosts != null && lastHostCount != hosts.Count) {
             Debug.Log("HOST COUNT CHANGED TO: " + hosts.Count);
             lastHostCount = hosts.Count;
         }
@@ -107,6 +107,7 @@ public class JoinMultiplayerGame : MonoBehaviour {
                     panel = mBattles[i];
                     panel.Clear();
                     mBattles.Remove(panel);
+                    Destroy(panel.gameObject);
                     i--;
                 }
             }

@@ -2,7 +2,8 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Arena name header whose mask widens with a tween whenever the rendered text width changes.
+/// Arena name header whose mask widens with a tween whenever the arena or the rendered text width
+/// changes.
 /// </summary>
 public class MultiplayerLoungeArenaSelect : MonoBehaviour
 {
@@ -58,6 +59,8 @@ public class MultiplayerLoungeArenaSelect : MonoBehaviour
 		arenaNameCanvasGroup.alpha = 0;
 		arenaName.text = arenaDescription.ArenaName.ToUpper();
 		currentArena = arenaDescription;
+		// Forgets the width so Update restarts the reveal even for a name as wide as the last.
+		currentArenaNameWidth = -1f;
 	}
 
 	public void Update()

@@ -139,6 +139,78 @@ public class TwoPlayerTests
         }
     }
 
+    [Fact]
+    public void TheHostsLoungeShowsTheNextArenasNameAfterItsReveal()
+    {
+        GameStart game = new GameStart();
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        GameStart.Save.UnlockArena(2);
+        int savedPort = NetworkConnectionManager.s_Port;
+        NetworkConnectionManager.s_Port = FreePort();
+        try
+        {
+            string lounge = game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2", "tap Play", "tap TwoPlayers", "tap CreateGame", "wait 1",
+                "tap NextArena", "wait 1", "look");
+            Assert.Contains("Arena: \"CLASSIC STADIUM\"", lounge);
+            Assert.Equal(1f, GameObject.Find("MultiplayerLounge").transform.Find("ArenaSelect/Headline").GetComponent<CanvasGroup>().alpha);
+        }
+        finally
+        {
+            NetworkConnectionManager.Instance.Disconnect();
+            NetworkConnectionManager.s_Port = savedPort;
+        }
+    }
+
+    [Fact]
+    public void AFoundGameWhoseHostHasGoneLeavesTheListWhileAnotherStays()
+    {
+        GameStart game = new GameStart();
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
+        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
+        // Two bare discovery sockets stand for two hosts that answer each probe with a port and
+        // their player's name, top and level.
+        System.Collections.Generic.List<Socket> hosts = new System.Collections.Generic.List<Socket>();
+        for (int port = 47800; port < 47808 && hosts.Count < 2; port++)
+        {
+            Socket socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+            try { socket.Bind(new IPEndPoint(IPAddress.Loopback, port)); hosts.Add(socket); }
+            catch (SocketException) { socket.Close(); }
+        }
+        Action<int> answer = count =>
+        {
+            for (int i = 0; i < count; i++)
+                while (hosts[i].Available > 0)
+                {
+                    EndPoint from = new IPEndPoint(IPAddress.Loopback, 0);
+                    hosts[i].ReceiveFrom(new byte[16], ref from);
+                    byte[] name = Encoding.UTF8.GetBytes("Host" + i + ",STORM,1");
+                    byte[] reply = new byte[4 + name.Length];
+                    BitConverter.GetBytes(50001 + i).CopyTo(reply, 0);
+                    name.CopyTo(reply, 4);
+                    hosts[i].SendTo(reply, from);
+                }
+        };
+        try
+        {
+            game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2", "tap Play", "tap TwoPlayers");
+            for (int step = 0; step < 4; step++) { game.Play("wait 0.5"); answer(2); }
+            MultiplayerBattlePanel[] panels = GameObject.Find("JoinMultiplayerGame").GetComponentsInChildren<MultiplayerBattlePanel>();
+            Assert.Equal(2, panels.Length);
+
+            MultiplayerBattlePanel gone = Array.Find(panels, p => p.Host.mPort == 50002);
+            for (int step = 0; step < 10; step++) { game.Play("wait 0.5"); answer(1); }
+            Assert.True(gone == null);
+            Assert.Contains("Host0", game.Play("look"));
+            Assert.Single(GameObject.Find("JoinMultiplayerGame").GetComponentsInChildren<MultiplayerBattlePanel>());
+        }
+        finally
+        {
+            NetworkConnectionManager.Instance.StopSearchingForServer();
+            foreach (Socket socket in hosts) socket.Close();
+        }
+    }
+
     static void Send(Process process, params string[] commands)
     {
         foreach (string line in commands) process.StandardInput.WriteLine(line);
