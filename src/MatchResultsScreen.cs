@@ -156,11 +156,11 @@ public class MatchResultsScreen : MonoBehaviour {
     }
 
     /// <summary>
-    /// Rebuilds and refills the current meter, unless it is complete, after the level-up screen
-    /// returns.
+    /// Rebuilds and refills the current meter, unless it is complete or every meter has filled,
+    /// after the level-up screen returns.
     /// </summary>
     public void OnReturnFromLevelUp() {
-        if (!meters[currentFillingMeter].complete) {
+        if (currentFillingMeter < meters.Count && !meters[currentFillingMeter].complete) {
             meters[currentFillingMeter].BuildMeterTween();
             meters[currentFillingMeter].FillMeter(false);
         }

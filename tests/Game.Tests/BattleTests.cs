@@ -126,6 +126,31 @@ public class BattleTests
     }
 
     [Fact]
+    public void ALevelUpOfTheBottomReachedJustAsTheLastMeterFillsReturnsToTheResults()
+    {
+        GameStart game = ComputerOpponent();
+        string bottom = GameStart.Save.GetBladeSlot(GameStart.Save.CurrentBlade).mBottom.ObjectName;
+        game.Play("tap RandomOpponent", "wait 3");
+        for (int turn = 0; turn < 100 && !MatchOver; turn++)
+            foreach (string command in Turn) if (!MatchOver) game.Play(command);
+        // Before the results show, the bottom is put where the match's XP took it exactly to level
+        // 2, as a bottom that short of it before the match would be.
+        GameStart.Save.GetBladeDatabase().AddExperiencePoints(bottom, BladeManager.BladePartType.BOTTOM, 25000 - GameStart.Save.GetBladeBottomExp(bottom));
+
+        Assert.Contains("[LevelUpContinue]", game.Play("wait 8", "look"));
+        Assert.Equal(bottom, MatchResultModel.Instance.CurrentLevelUpPart.GetBladePartId().ObjectName);
+        // The game's log (what the start prints) tells of no fault on the way back to the results.
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { Assert.Contains("[Continue]", game.Play("tap LevelUpContinue", "wait 2", "look")); }
+        finally { System.Console.SetOut(console); }
+        Assert.DoesNotContain("Exception", log.ToString());
+        game.Play("tap Continue", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+    }
+
+    [Fact]
     public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
     {
         GameStart game = new GameStart();
