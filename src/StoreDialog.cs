@@ -76,6 +76,7 @@ public class StoreDialog : DialogController
 		
 		PlayerSaveDataManager.StoreList storeList
 			= PlayerSaveDataManager.Instance.GetStoreItemList();
+		bool newList = true;
 
 		// A store already marked sold out is rebuilt on every entry, so new stock appears as soon
 		// as anything has become locked again.
@@ -88,6 +89,10 @@ public class StoreDialog : DialogController
 		{
 			storeList.ClearList();
 			CreateNewStoreList(storeList);
+		}
+		else
+		{
+			newList = false;
 		}
 
 		BuildStoreItems(storeList);
@@ -109,9 +114,12 @@ public class StoreDialog : DialogController
 		}
 		else
 		{
-			// The sale start is reset to now only when the store is not sold out. The next-stock
-			// reminder is rescheduled from that time.
-			UpdateStoreTimer(storeList, currentTime);
+			// The sale start is set to now only for a new list that is not sold out, so a week runs
+			// from when the stock was made. The next-stock reminder is rescheduled from that time.
+			if(newList)
+			{
+				UpdateStoreTimer(storeList, currentTime);
+			}
 			this.productContainer.transform.localPosition = new Vector3(0f, -100f, 0f);
 		}
 		

@@ -135,6 +135,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void AVisitWithinTheWeekKeepsTheStockAndTheWeeksStart()
+    {
+        GameStart game = new GameStart();
+        game.Play(EnterRoom.Concat(new[] { "tap Store", "wait 2", "tap CloseButton", "wait 2" }).ToArray());
+        PlayerSaveDataManager.StoreList list = GameStart.Save.GetStoreItemList();
+        string[] stock = list.mItems.Where(i => i != null).Select(i => i.mPartName + i.mVariant + ":" + i.mCost).ToArray();
+
+        // The stock was made six days ago; a visit now still shows it, with the week counted from then.
+        list.TimeSaleStart = System.DateTime.Now.AddDays(-6);
+        System.DateTime made = list.TimeSaleStart;
+        game.Play("tap Store", "wait 2");
+        Assert.Equal(stock, list.mItems.Where(i => i != null).Select(i => i.mPartName + i.mVariant + ":" + i.mCost).ToArray());
+        Assert.Equal(made, list.TimeSaleStart);
+    }
+
+    [Fact]
     public void ABoughtColourVariantIsPutOnTheTopsThatUseItAndABoughtArenaBecomesTheCurrentOne()
     {
         GameStart game = new GameStart();
