@@ -91,10 +91,10 @@ public class TournamentProgressDialog : DialogController
 			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-toX, height), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
 		} else {
 			// Starts the container at the last (boss) card so the intro pans back across the whole
-			// row to the first card.
+			// row to the first card's centre, where a load at place 1 starts.
 			float fromX = (cardWidth + cardSpacer * 2)* (opps.Count-1) + (cardWidth/2);
 			CardContainer.anchoredPosition = new Vector2(-fromX, height);
-			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-(cardWidth+(cardSpacer*2))/2, height), 1f, EaseMode.InOut, EaseType.Quadratic, startTime: 1f);
+			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-(cardWidth/2), height), 1f, EaseMode.InOut, EaseType.Quadratic, startTime: 1f);
 			cards[0].Reveal(1.75f);
 			cards[0].gameObject.AnimateScaleTo(new Vector3(1,1,1), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:1.5f);
 		}

@@ -224,6 +224,35 @@ public class MenuTests
     }
 
     [Fact]
+    public void TheProgressIntroEndsOnTheFirstCardWhereTheNextPlacesPanStarts()
+    {
+        new GameStart();
+        // The progress view as its fields need it: a card with its texts, marks and spirit icons.
+        TournamentCard card = new GameObject("Card").AddComponent<TournamentCard>();
+        foreach (System.Reflection.FieldInfo field in typeof(TournamentCard).GetFields())
+        {
+            GameObject part = new GameObject(field.Name);
+            part.transform.SetParent(card.transform, false);
+            if (field.FieldType == typeof(SpiritIcon)) part.SetActive(false);
+            field.SetValue(card, field.FieldType == typeof(GameObject) ? part : (object)part.AddComponent(field.FieldType));
+        }
+        TournamentProgressDialog progress = new GameObject("Progress").AddComponent<TournamentProgressDialog>();
+        progress.CardPrefab = card;
+        progress.CardContainer = new GameObject("Cards").AddComponent<RectTransform>();
+        progress.Title = new GameObject("Title").AddComponent<UnityEngine.UI.Text>();
+        progress.Counter = new GameObject("Counter").AddComponent<UnityEngine.UI.Text>();
+        Tournament tournament = TournamentManager.Instance.GetWeeklyTournament();
+
+        progress.LoadTournament(tournament, 0);
+        PlayerLoop.Wait(3);
+        float end = progress.CardContainer.anchoredPosition.x;
+        progress.LoadTournament(tournament, 1);
+        // The first card's centre is half a card (244) in.
+        Assert.Equal(-122f, end, 1);
+        Assert.Equal(end, progress.CardContainer.anchoredPosition.x, 1);
+    }
+
+    [Fact]
     public void TheWeeklyTournamentIsTheSameOnASecondVisitAndAfterARestart()
     {
         GameStart game = new GameStart();
