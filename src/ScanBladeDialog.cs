@@ -124,7 +124,7 @@ public class ScanBladeDialog : DialogController
 
 	/// <summary>
 	/// Clears the camera and detection state so the next Enter finds and initialises a camera
-	/// again.
+	/// again, and releases the parts intro and the frame buffers this entry made.
 	/// </summary>
 	public override void Exit(bool terminate)
 	{
@@ -134,7 +134,16 @@ public class ScanBladeDialog : DialogController
 			webCamTexture.Stop();
 		}
 		webCamTexture = null;
+		if (isInitialized)
+		{
+			rgbaMat.release();
+			GameObject.Destroy (texture);
+		}
 		isInitialized = false;
+		if (partsIntro != null)
+		{
+			GameObject.Destroy (partsIntro.gameObject);
+		}
 
 		configurations = null;
 		detectedConfiguration = null;

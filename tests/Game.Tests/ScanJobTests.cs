@@ -95,4 +95,14 @@ public class ScanJobTests
         Assert.True(GameStart.Save.IsArenaUnlocked(2));
         Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", game.Play("tap TapScreen", "wait 2", "tap Play", "tap ComputerOpponent", "wait 3", "look"));
     }
+
+    [Fact]
+    public void TheScanScreenLeftByBackLeavesNoPartsShowcaseBehind()
+    {
+        GameStart game = new GameStart();
+        Assert.Contains("Layer: \"DRIFT\"", OpenScan(game, 1003 - 1));
+        game.Play("tap Back", "wait 1", "tap ScanBlade", "wait 1", "tap Back", "wait 1");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        Assert.Null(GameObject.Find("BladePartsIntro(Clone)"));
+    }
 }
