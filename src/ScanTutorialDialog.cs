@@ -48,7 +48,7 @@ public class ScanTutorialDialog : DialogController
 		
 		// pauseToken guards against stacking more time-scale changes while the prompt is up;
 		// activatedSpirit stops it reopening afterwards.
-		if (!activatedSpirit && pauseToken == null && BladeManager.Instance.GetLocalBlade().Attributes.GetSpirit() >= 1.0f)
+		if (!activatedSpirit && pauseToken == null && rb != null && BladeManager.Instance.GetLocalBlade().Attributes.GetSpirit() >= 1.0f)
 		{
 			pushButtonPrompt.SetActive(true);
 			CameraManager.Instance.SetCamera (BaseCamera.CameraType.FIRSTPERSON, BladeManager.Instance.GetLocalBlade().transform, BladeManager.Instance.GetRemoteBlade().transform,
@@ -82,6 +82,12 @@ public class ScanTutorialDialog : DialogController
 	public override void Exit (bool terminate)
 	{
 		base.Exit (terminate);
+		
+		// A prompt still up gives back its pause, so game time runs again after the tutorial.
+		if (pauseToken != null) {
+			pauseToken.Dispose ();
+			pauseToken = null;
+		}
 		
 		Exited ();
 	}

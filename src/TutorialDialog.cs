@@ -169,6 +169,12 @@ public class TutorialDialog : DialogController
 	public override void Exit(bool terminate)
 	{
 		base.Exit(terminate);
+		// A help panel still up gives back its pause, so game time runs again after the tutorial.
+		if(pauseToken != null)
+		{
+			pauseToken.Dispose();
+			pauseToken = null;
+		}
 		Exited();
 	}
 }

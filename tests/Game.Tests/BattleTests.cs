@@ -190,6 +190,25 @@ public class BattleTests
     }
 
     [Fact]
+    public void GameTimeRunsAgainAfterTheGuidedBattleEndsWithAHelpCardUp()
+    {
+        GameStart game = new GameStart();
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
+        string look = "";
+        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
+        for (int second = 0; second < 60 && !look.Contains("[ActivateAbility]") && !look.Contains("[ActivateSpirit]"); second++) look = game.Play("wait 1", "look");
+        Assert.Contains("[Activate", look);
+
+        // The battle ends as it does on a burst: the help's dialog is hidden and the room shows.
+        DialogManager.Instance.Hide("TutorialDialog", null);
+        GameStateManager.Instance.SwitchToState(BaseState.StateType.CHOOSEBLADE, -1);
+        game.Play("wait 2");
+        Assert.Equal(1f, TimingManager.Instance.GetMultiplier());
+    }
+
+    [Fact]
     public void PauseStopsTheBattleClockTheCameraCanBeChosenAndQuitRecordsNothing()
     {
         GameStart game = ComputerOpponent();

@@ -105,4 +105,17 @@ public class ScanJobTests
         Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
         Assert.Null(GameObject.Find("BladePartsIntro(Clone)"));
     }
+
+    [Fact]
+    public void GameTimeRunsAgainAfterTheScanBattleEndsWithTheSpiritPromptUp()
+    {
+        GameStart game = new GameStart();
+        OpenScan(game, 1003 - 1);
+        Assert.Contains("PUSH THE SPIRIT BUTTON", game.Play("tap Continue", "wait 5", "look"));
+        // The battle ends as it does on a burst: the prompt's dialog is hidden and the unlock shows.
+        DialogManager.Instance.Hide("ScanTutorialDialog", null);
+        GameStateManager.Instance.SwitchToState(BaseState.StateType.SCAN_UNLOCK, 0);
+        game.Play("wait 2");
+        Assert.Equal(1f, TimingManager.Instance.GetMultiplier());
+    }
 }
