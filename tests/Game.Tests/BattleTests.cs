@@ -150,16 +150,25 @@ public class BattleTests
         Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
     }
 
+    /// <summary>
+    /// A first run through the tour into the guided battle, up to its rules; returns what they show.
+    /// </summary>
+    static string GuidedBattleRules(GameStart game)
+    {
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
+        string look = "";
+        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        return look;
+    }
+
     [Fact]
     public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
     {
         GameStart game = new GameStart();
-        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
-        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
 
         // The rules and the prompt to the instructions come first, with no launch button.
-        string look = "";
-        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        string look = GuidedBattleRules(game);
         Assert.Contains("[ShowInstructions]", look);
         Assert.DoesNotContain("[Ready]", look);
         game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
@@ -193,10 +202,7 @@ public class BattleTests
     public void GameTimeRunsAgainAfterTheGuidedBattleEndsWithAHelpCardUp()
     {
         GameStart game = new GameStart();
-        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
-        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
-        string look = "";
-        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        string look = GuidedBattleRules(game);
         game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
         for (int second = 0; second < 60 && !look.Contains("[ActivateAbility]") && !look.Contains("[ActivateSpirit]"); second++) look = game.Play("wait 1", "look");
         Assert.Contains("[Activate", look);
