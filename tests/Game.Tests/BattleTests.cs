@@ -98,15 +98,78 @@ public class BattleTests
     }
 
     [Fact]
+    public void ASwipeOverTheUpperMiddleOrLowerThirdOfTheOpponentZoneChangesItsTopMiddleOrBottom()
+    {
+        GameStart game = ComputerOpponent();
+        game.Play("tap CustomOpponent", "wait 1");
+        ChooseBlade opponent = ((ChooseOpponentState)GameStateManager.Instance.GetCurrentState()).GetChooseBlade();
+        System.Func<string[]> parts = () => new[] { opponent.GetCurrentTop().PartName, opponent.GetCurrentMiddle().PartName, opponent.GetCurrentBottom().PartName };
+
+        // The zone is 100 high around the screen's centre (384 up).
+        foreach (int part in new[] { 0, 1, 2 })
+        {
+            string[] before = parts();
+            game.Play("swipe 530 " + (424 - 40 * part) + " 330 " + (424 - 40 * part) + " 0.3", "wait 1");
+            string[] after = parts();
+            for (int i = 0; i < 3; i++)
+                Assert.Equal(i == part, before[i] != after[i]);
+        }
+    }
+
+    [Fact]
+    public void TheNextArenasNameShowsAfterItsReveal()
+    {
+        GameStart game = ComputerOpponent();
+        Transform arenas = DialogManager.Instance.mActiveDialogs["SinglePlayerDialog"].transform.Find("ArenaSelect");
+        // Both names are laid out alike, the second as wide as the first.
+        Assert.Contains("ArenaName: \"CLASSIC STADIUM\"", game.Play("tap NextArena", "wait 1", "look"));
+        Assert.Equal(1f, arenas.Find("NameMask").GetComponent<CanvasGroup>().alpha);
+    }
+
+    [Fact]
+    public void ALevelUpOfTheBottomReachedJustAsTheLastMeterFillsReturnsToTheResults()
+    {
+        GameStart game = ComputerOpponent();
+        string bottom = GameStart.Save.GetBladeSlot(GameStart.Save.CurrentBlade).mBottom.ObjectName;
+        game.Play("tap RandomOpponent", "wait 3");
+        for (int turn = 0; turn < 100 && !MatchOver; turn++)
+            foreach (string command in Turn) if (!MatchOver) game.Play(command);
+        // Before the results show, the bottom is put where the match's XP took it exactly to level
+        // 2, as a bottom that short of it before the match would be.
+        GameStart.Save.GetBladeDatabase().AddExperiencePoints(bottom, BladeManager.BladePartType.BOTTOM, 25000 - GameStart.Save.GetBladeBottomExp(bottom));
+
+        Assert.Contains("[LevelUpContinue]", game.Play("wait 8", "look"));
+        Assert.Equal(bottom, MatchResultModel.Instance.CurrentLevelUpPart.GetBladePartId().ObjectName);
+        // The game's log (what the start prints) tells of no fault on the way back to the results.
+        System.IO.StringWriter log = new System.IO.StringWriter();
+        System.IO.TextWriter console = System.Console.Out;
+        System.Console.SetOut(log);
+        try { Assert.Contains("[Continue]", game.Play("tap LevelUpContinue", "wait 2", "look")); }
+        finally { System.Console.SetOut(console); }
+        Assert.DoesNotContain("Exception", log.ToString());
+        game.Play("tap Continue", "wait 2");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+    }
+
+    /// <summary>
+    /// A first run through the tour into the guided battle, up to its rules; returns what they show.
+    /// </summary>
+    static string GuidedBattleRules(GameStart game)
+    {
+        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
+        string look = "";
+        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        return look;
+    }
+
+    [Fact]
     public void TheGuidedBattleEndsInTheBladeRoomWithTheFirstBattleSaved()
     {
         GameStart game = new GameStart();
-        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
-        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
 
         // The rules and the prompt to the instructions come first, with no launch button.
-        string look = "";
-        for (int second = 0; second < 30 && !look.Contains("[ContinueFromRules]"); second++) look = game.Play("wait 1", "look");
+        string look = GuidedBattleRules(game);
         Assert.Contains("[ShowInstructions]", look);
         Assert.DoesNotContain("[Ready]", look);
         game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
@@ -134,6 +197,22 @@ public class BattleTests
 
         game.Restart();
         Assert.True(GameStart.Save.HasCompletedTutorialPart(TutorialFlags.FirstBattle));
+    }
+
+    [Fact]
+    public void GameTimeRunsAgainAfterTheGuidedBattleEndsWithAHelpCardUp()
+    {
+        GameStart game = new GameStart();
+        string look = GuidedBattleRules(game);
+        game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
+        for (int second = 0; second < 60 && !look.Contains("[ActivateAbility]") && !look.Contains("[ActivateSpirit]"); second++) look = game.Play("wait 1", "look");
+        Assert.Contains("[Activate", look);
+
+        // The battle ends as it does on a burst: the help's dialog is hidden and the room shows.
+        DialogManager.Instance.Hide("TutorialDialog", null);
+        GameStateManager.Instance.SwitchToState(BaseState.StateType.CHOOSEBLADE, -1);
+        game.Play("wait 2");
+        Assert.Equal(1f, TimingManager.Instance.GetMultiplier());
     }
 
     [Fact]

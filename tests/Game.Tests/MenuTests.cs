@@ -135,6 +135,22 @@ public class MenuTests
     }
 
     [Fact]
+    public void AVisitWithinTheWeekKeepsTheStockAndTheWeeksStart()
+    {
+        GameStart game = new GameStart();
+        game.Play(EnterRoom.Concat(new[] { "tap Store", "wait 2", "tap CloseButton", "wait 2" }).ToArray());
+        PlayerSaveDataManager.StoreList list = GameStart.Save.GetStoreItemList();
+        string[] stock = list.mItems.Where(i => i != null).Select(i => i.mPartName + i.mVariant + ":" + i.mCost).ToArray();
+
+        // The stock was made six days ago; a visit now still shows it, with the week counted from then.
+        list.TimeSaleStart = System.DateTime.Now.AddDays(-6);
+        System.DateTime made = list.TimeSaleStart;
+        game.Play("tap Store", "wait 2");
+        Assert.Equal(stock, list.mItems.Where(i => i != null).Select(i => i.mPartName + i.mVariant + ":" + i.mCost).ToArray());
+        Assert.Equal(made, list.TimeSaleStart);
+    }
+
+    [Fact]
     public void ABoughtColourVariantIsPutOnTheTopsThatUseItAndABoughtArenaBecomesTheCurrentOne()
     {
         GameStart game = new GameStart();
@@ -205,6 +221,35 @@ public class MenuTests
         game.Play("tap BackButton", "wait 2");
         Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
         return opponents + " opponents\n" + string.Join("\n", look.Split('\n').Where(l => !l.Contains("Days") && !l.Contains("Hours") && !l.Contains("Minutes") && !l.Contains("Seconds")));
+    }
+
+    [Fact]
+    public void TheProgressIntroEndsOnTheFirstCardWhereTheNextPlacesPanStarts()
+    {
+        new GameStart();
+        // The progress view as its fields need it: a card with its texts, marks and spirit icons.
+        TournamentCard card = new GameObject("Card").AddComponent<TournamentCard>();
+        foreach (System.Reflection.FieldInfo field in typeof(TournamentCard).GetFields())
+        {
+            GameObject part = new GameObject(field.Name);
+            part.transform.SetParent(card.transform, false);
+            if (field.FieldType == typeof(SpiritIcon)) part.SetActive(false);
+            field.SetValue(card, field.FieldType == typeof(GameObject) ? part : (object)part.AddComponent(field.FieldType));
+        }
+        TournamentProgressDialog progress = new GameObject("Progress").AddComponent<TournamentProgressDialog>();
+        progress.CardPrefab = card;
+        progress.CardContainer = new GameObject("Cards").AddComponent<RectTransform>();
+        progress.Title = new GameObject("Title").AddComponent<UnityEngine.UI.Text>();
+        progress.Counter = new GameObject("Counter").AddComponent<UnityEngine.UI.Text>();
+        Tournament tournament = TournamentManager.Instance.GetWeeklyTournament();
+
+        progress.LoadTournament(tournament, 0);
+        PlayerLoop.Wait(3);
+        float end = progress.CardContainer.anchoredPosition.x;
+        progress.LoadTournament(tournament, 1);
+        // The first card's centre is half a card (244) in.
+        Assert.Equal(-122f, end, 1);
+        Assert.Equal(end, progress.CardContainer.anchoredPosition.x, 1);
     }
 
     [Fact]

@@ -95,4 +95,27 @@ public class ScanJobTests
         Assert.True(GameStart.Save.IsArenaUnlocked(2));
         Assert.Contains("ArenaName: \"VOLCANO STADIUM\"", game.Play("tap TapScreen", "wait 2", "tap Play", "tap ComputerOpponent", "wait 3", "look"));
     }
+
+    [Fact]
+    public void TheScanScreenLeftByBackLeavesNoPartsShowcaseBehind()
+    {
+        GameStart game = new GameStart();
+        Assert.Contains("Layer: \"DRIFT\"", OpenScan(game, 1003 - 1));
+        game.Play("tap Back", "wait 1", "tap ScanBlade", "wait 1", "tap Back", "wait 1");
+        Assert.Equal(BaseState.StateType.CHOOSEBLADE, GameStart.State);
+        Assert.Null(GameObject.Find("BladePartsIntro(Clone)"));
+    }
+
+    [Fact]
+    public void GameTimeRunsAgainAfterTheScanBattleEndsWithTheSpiritPromptUp()
+    {
+        GameStart game = new GameStart();
+        OpenScan(game, 1003 - 1);
+        Assert.Contains("PUSH THE SPIRIT BUTTON", game.Play("tap Continue", "wait 5", "look"));
+        // The battle ends as it does on a burst: the prompt's dialog is hidden and the unlock shows.
+        DialogManager.Instance.Hide("ScanTutorialDialog", null);
+        GameStateManager.Instance.SwitchToState(BaseState.StateType.SCAN_UNLOCK, 0);
+        game.Play("wait 2");
+        Assert.Equal(1f, TimingManager.Instance.GetMultiplier());
+    }
 }
