@@ -25,6 +25,8 @@ public class AITests
         new GameObject("GameTuningValues").AddComponent<GameTuningValues>();
         new GameObject("Main").AddComponent<Main>();
         PlayerLoop.Step();
+        // The game seeds its random numbers from the clock; the match is played on a fixed seed.
+        Random.seed = 0;
 
         local = BladeManager.Instance.CreateBeyBlade(0, true, BladeManager.Instance.GetRandomBlade(1));
         remote = BladeManager.Instance.CreateBeyBlade(1, true, BladeManager.Instance.GetRandomBlade(1));
