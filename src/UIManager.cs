@@ -141,8 +141,8 @@ public class UIManager {
 
 	public void Update(float dTime)
 	{
-		// A fade runs from 1 to 0 (in) or 0 to 1 (out) and is clamped at the end; the callback
-		// fires once and is then cleared, so a later fade needs a fresh delegate.
+		// A fade runs from 1 to 0 (in) or 0 to 1 (out) and is clamped at the end; the callback is
+		// cleared before it fires once, so a fade it starts keeps its own delegate.
 		if(mFadeState != FadeState.INACTIVE){
 			bool fadeComplete = false;
 
@@ -173,8 +173,9 @@ public class UIManager {
 			}
 
 			if(fadeComplete == true && mFadeCompleteDelegate != null){
-				mFadeCompleteDelegate();
+				FadeCompleteDelegate fadeCompleteDelegate = mFadeCompleteDelegate;
 				mFadeCompleteDelegate = null;
+				fadeCompleteDelegate();
 			}
 		}
 		

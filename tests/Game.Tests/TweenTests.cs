@@ -63,4 +63,14 @@ public class TweenTests
         Assert.True(largest > 1.05f);
         Assert.Equal(1f, ball.transform.localScale.x);
     }
+
+    [Fact]
+    public void AFadeStartedWhenAnotherEndsCallsItsOwnCallback()
+    {
+        new GameStart();
+        bool faded = false;
+        UIManager.Instance.FadeOut(true, true, 0.2f, () => UIManager.Instance.FadeIn(true, true, 0.2f, () => faded = true));
+        PlayerLoop.Wait(1);
+        Assert.True(faded);
+    }
 }
