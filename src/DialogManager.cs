@@ -61,7 +61,7 @@ public class DialogManager
 
     /// <summary>
     /// mModalCount goes up per modal shown by ShowUI and down per modal hidden or removed through
-    /// Hide and Remove. HideAll and RemoveAll do not decrement it.
+    /// Hide, Remove, HideAll and RemoveAll.
     /// </summary>
     public bool ModalActive
     {
@@ -265,8 +265,8 @@ public class DialogManager
 
     #region ui
     /// <summary>
-    /// Reuse order: active, then parked inactive, then a new instance. Only a new instance adds to
-    /// the modal count, so showing a parked modal panel again does not count it.
+    /// Reuse order: active, then parked inactive, then a new instance. A parked modal panel shown
+    /// again adds to the modal count, as a new instance does.
     /// </summary>
     DialogController ShowUI(string name, System.Action completeCallback)
     {
@@ -282,6 +282,7 @@ public class DialogManager
             DialogController dc = mInactiveDialogs[name];
 			mInactiveDialogs.Remove(name);
             mActiveDialogs.Add(name, dc);
+			mModalCount += dc.Modal ? 1 : 0;
 			
 			dc.EnterCompleteAction = completeCallback;
 			dc.Enter();
@@ -461,6 +462,7 @@ public class DialogManager
     {
         foreach(DialogController dc in mActiveDialogs.Values)
         {
+			mModalCount -= dc.Modal ? 1 : 0;
 			dc.Exit(false);
         }
     }
@@ -469,6 +471,7 @@ public class DialogManager
 	{
 		foreach(DialogController dc in mActiveDialogs.Values)
 		{
+			mModalCount -= dc.Modal ? 1 : 0;
 			dc.Exit(true);
 		}
 	}

@@ -227,4 +227,21 @@ public class MenuTests
         game.Play("tap TapScreen", "wait 2");
         Assert.Equal(first, Tournament(game));
     }
+
+    [Fact]
+    public void AModalDialogCountsEachTimeItIsShownAndHideAllLeavesNoneActive()
+    {
+        GameStart game = new GameStart();
+        DialogController history = DialogManager.Instance.mDialogs["BattleHistory"].GetComponent<DialogController>();
+        history.Modal = true;
+        try
+        {
+            string[] open = { "tap ShowHistory", "wait 2" }, close = { "tap CloseButton", "wait 2" };
+            game.Play(EnterRoom.Concat(open).Concat(close).Concat(open).Concat(close).Concat(open).ToArray());
+            Assert.True(DialogManager.Instance.ModalActive);
+            DialogManager.Instance.HideAll();
+            Assert.False(DialogManager.Instance.ModalActive);
+        }
+        finally { history.Modal = false; }
+    }
 }
