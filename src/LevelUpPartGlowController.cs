@@ -27,9 +27,10 @@ public class LevelUpPartGlowController : MonoBehaviour
 
 		scaleTween = new BasicTween(0.6f, 1, 0.75f, new EaseFuntion(Ease.QuartEaseOut), fuse);
 		glow.transform.localScale = new Vector3(scaleTween.value, scaleTween.value, 1);
-		scaleTween.AddEventListener("complete",onOpenComplete);
+		alphaTween.AddEventListener("complete",onOpenComplete);
 		
 		_open = true;
+		_openComplete = false;
 	}
 
 	//----------------------------------------
@@ -40,7 +41,7 @@ public class LevelUpPartGlowController : MonoBehaviour
 		_open = false;
 		_openComplete = false;
 	
-		if(scaleTween != null) scaleTween.RemoveEventListener("complete",onOpenComplete);
+		if(alphaTween != null) alphaTween.RemoveEventListener("complete",onOpenComplete);
 	}
 
 	//----------------------------------------
@@ -48,7 +49,7 @@ public class LevelUpPartGlowController : MonoBehaviour
 	//----------------------------------------
 	public void Update()
 	{
-		// Updates stop once the 0.75s scale finishes, so the alpha stays wherever it had reached.
+		// Updates stop once the 2s fade, which ends after the 0.75s scale, finishes.
 		if (_open && !_openComplete)
 		{
 			float a = alphaTween.Update();
@@ -61,7 +62,7 @@ public class LevelUpPartGlowController : MonoBehaviour
 
 	private void onOpenComplete()
 	{
-		scaleTween.RemoveEventListener("complete",onOpenComplete);
+		alphaTween.RemoveEventListener("complete",onOpenComplete);
 		_openComplete = true;
 	}	
 }

@@ -31,9 +31,10 @@ public class SpiritThumbSetter : MonoBehaviour {
         }
 
         // Clearing the last name forces the next Update to reload, even if the icon name has not
-        // changed while disabled.
+        // changed while disabled; the image stays transparent while there is no icon.
         this.lastIconName = null;
         this.image.sprite = null;
+        this.image.color = new Color(0f, 0f, 0f, 0f);
         this.Update();
     }
 

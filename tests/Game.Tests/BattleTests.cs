@@ -184,4 +184,35 @@ public class BattleTests
         Assert.Equal(BaseState.StateType.BLADESELECTOR, GameStart.State);
         Assert.False(BattleSimulator.Instance.IsActive());
     }
+
+    [Fact]
+    public void TheLevelUpGlowFadesFullyInAndDoesSoAgainWhenOpenedOnceMore()
+    {
+        GameStart game = ComputerOpponent();
+        string top = GameStart.Save.GetBladeSlot(GameStart.Save.CurrentBlade).mTop.ObjectName;
+        GameStart.Save.GetBladeDatabase().AddExperiencePoints(top, BladeManager.BladePartType.TOP, 24900);
+        game.Play("tap RandomOpponent", "wait 3");
+        for (int turn = 0; turn < 100 && !MatchOver; turn++) game.Play(Turn);
+        Assert.Contains("[LevelUpContinue]", game.Play("wait 8", "look"));
+
+        // The 2 s fade starts 0.25 s after the 0.75 s scale and ends at full alpha.
+        LevelUpPartGlowController glow = DialogManager.Instance.mActiveDialogs["MatchResultsDialog"].transform.Find("LevelUp/Glow").GetComponent<LevelUpPartGlowController>();
+        CanvasGroup group = glow.GetComponent<CanvasGroup>();
+        game.Play("wait 3");
+        Assert.Equal(1f, group.alpha);
+        glow.Open(0.25f);
+        game.Play("wait 3");
+        Assert.Equal(1f, group.alpha);
+    }
+
+    [Fact]
+    public void ASpiritThumbWithNoTopToShowStaysClear()
+    {
+        new GameStart();
+        GameObject thumb = new GameObject("Spirit");
+        UnityEngine.UI.Image image = thumb.AddComponent<UnityEngine.UI.Image>();
+        thumb.AddComponent<SpiritThumbSetter>();
+        PlayerLoop.Step();
+        Assert.Equal(0f, image.color.a);
+    }
 }
