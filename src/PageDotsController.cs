@@ -44,13 +44,15 @@ public class PageDotsController : MonoBehaviour {
 			dots.Add(dot);
 		}
 
-		// Listener
-		eventTrigger = GetComponent<EventTrigger>();
-		EventTrigger.Entry onClick = new EventTrigger.Entry();
-		onClick.eventID = EventTriggerType.PointerClick;
-		// A new click listener is added on every Init call.
-		onClick.callback.AddListener( ( data ) => { OnClick((PointerEventData)data); } );
-		eventTrigger.triggers.Add(onClick);
+		// Listener, added by the first Init only, so a click is handled once however often the
+		// dots are rebuilt.
+		if(eventTrigger == null) {
+			eventTrigger = GetComponent<EventTrigger>();
+			EventTrigger.Entry onClick = new EventTrigger.Entry();
+			onClick.eventID = EventTriggerType.PointerClick;
+			onClick.callback.AddListener( ( data ) => { OnClick((PointerEventData)data); } );
+			eventTrigger.triggers.Add(onClick);
+		}
 
 		// Resize
 		RectTransform rect = GetComponent<RectTransform>();
