@@ -53,8 +53,9 @@ public class AnimatedText : Text
         {
             if( m_MaxCharacters < text.Length )
             {
-                // Each character is one quad of four vertices, so 3 characters give 12 vertices.
-                vertCount = (int)m_MaxCharacters*4;
+                // Each character is one quad of four vertices, so 3 characters give 12 vertices;
+                // never more than were generated, as markup or truncation emit no quads.
+                vertCount = Mathf.Min(vertCount, (int)m_MaxCharacters*4);
             }
         }
 

@@ -62,6 +62,10 @@ public class BladeDisplay : MonoBehaviour {
 		preview.gameObject.SetActive(true);
 	}
 
+	void OnDestroy() {
+		if(preview != null) Destroy(preview.gameObject);
+	}
+
 	public void Load(BladeLayer layerPrefab, BladeDisk diskPrefab, BladeDriver driverPrefab) {
 		preview.Load(layerPrefab, diskPrefab, driverPrefab);
 		// Zero scale hides the new parts until the next Update sizes them to the rect.

@@ -22,7 +22,7 @@ public class BladePreview : MonoBehaviour {
 
 	public void Load(BladeLayer layerPrefab, BladeDisk diskPrefab, BladeDriver driverPrefab) {
 		// Sum of the three parts' values; drives spin speed in Update.
-		agility = layerPrefab.Attack + diskPrefab.Agility + driverPrefab.Agility;
+		agility = layerPrefab.Agility + diskPrefab.Agility + driverPrefab.Agility;
 		TotalHeight = layerPrefab.Height + diskPrefab.Height + driverPrefab.Height;
 		Name = layerPrefab.name + diskPrefab.name + driverPrefab.name;
 

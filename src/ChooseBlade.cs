@@ -629,14 +629,14 @@ public class ChooseBlade : MonoBehaviour
           // shown.
           PlayerSaveDataManager.Instance.GetBladeSlot( mCurrentSlot ).mMiddle = mOriginalMiddle;
           mDescriptions[mCurrentSlot].Middle = mOriginalMiddle;
-          mBladeAnimator.ShowNextMiddle( mOriginalMiddle, ChooseBladeAnimator.RotationDir.CLOCKWISE, mIsPlayerBlade, true );
+          mBladeAnimator.ShowNextMiddle( mOriginalMiddle, ChooseBladeAnimator.RotationDir.CLOCKWISE, true, mIsPlayerBlade );
         }
 
         if( !mBladeAnimator.IsBottomMotionActive() && mBladeAnimator.GetCurrentBottomId() != mOriginalBottom )
         {
           PlayerSaveDataManager.Instance.GetBladeSlot( mCurrentSlot ).mBottom = mOriginalBottom;
           mDescriptions[mCurrentSlot].Bottom = mOriginalBottom;
-          mBladeAnimator.ShowNextBottom( mOriginalBottom, ChooseBladeAnimator.RotationDir.COUNTERCLOCKWISE, mIsPlayerBlade, true );
+          mBladeAnimator.ShowNextBottom( mOriginalBottom, ChooseBladeAnimator.RotationDir.COUNTERCLOCKWISE, true, mIsPlayerBlade );
         }
 
         // Revert mode ends only once both ids match the originals. The fuse itself then happens on
@@ -916,6 +916,16 @@ public class ChooseBlade : MonoBehaviour
     mSolidGlowShader = Shader.Find( "Red/SolidGlow" );
 
     mSolidGlowMaterials = new List<Material>();
+    for( int m = 0; m < meshes.Length; ++m )
+    {
+      for( int i = 0; i < meshes[m].materials.Length; ++i )
+      {
+        if( meshes[m].materials[i].shader == mSolidGlowShader )
+        {
+          mSolidGlowMaterials.Add( meshes[m].materials[i] );
+        }
+      }
+    }
   }
 
   private void PlayGlowAnim( bool dim )

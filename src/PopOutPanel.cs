@@ -51,6 +51,7 @@ public class PopOutPanel : MonoBehaviour {
 		transition = new BasicTween(transform.localScale.x, closeScale, closeEaseDuration + durationOffset, closeEase, fuse);
 		transition.AddEventListener("complete", OnCloseComplete);
 		transform.localScale = new Vector3(transition.value, transition.value, 1);
+		openning = false;
 
 		animating = true;
 	}

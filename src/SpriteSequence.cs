@@ -96,7 +96,7 @@ public class SpriteSequence : MonoBehaviour
 		if (Application.isEditor && !Application.isPlaying)
 		{
 			SetImageEnabled(true);
-			SetFrame(0);
+			if (this.frames > 0) SetFrame(0);
 			return;
 		}
 

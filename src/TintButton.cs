@@ -22,7 +22,7 @@ public class TintButton : MonoBehaviour {
 	}
 	
 	public void OnPress() {
-		buttonImage.color = Color.white;
+		buttonImage.color = tintColor;
 		canvasGroup.alpha = 1.0f;
 	}
 	
