@@ -294,4 +294,21 @@ public class MenuTests
         for (int i = 0; i < 2; i++) game.Play("touch 500 700", "wait 0.1", "release", "wait 0.1");
         Assert.Equal((2, 1), (taps, oneShots));
     }
+
+    [Fact]
+    public void AModalDialogCountsEachTimeItIsShownAndHideAllLeavesNoneActive()
+    {
+        GameStart game = new GameStart();
+        DialogController history = DialogManager.Instance.mDialogs["BattleHistory"].GetComponent<DialogController>();
+        history.Modal = true;
+        try
+        {
+            string[] open = { "tap ShowHistory", "wait 2" }, close = { "tap CloseButton", "wait 2" };
+            game.Play(EnterRoom.Concat(open).Concat(close).Concat(open).Concat(close).Concat(open).ToArray());
+            Assert.True(DialogManager.Instance.ModalActive);
+            DialogManager.Instance.HideAll();
+            Assert.False(DialogManager.Instance.ModalActive);
+        }
+        finally { history.Modal = false; }
+    }
 }
