@@ -158,36 +158,4 @@ public class BladeRoomTests
         BladeRoomTypeIconGroup icons = Dialog.transform.Find("ModifyStats/ModifyIcons").GetComponent<BladeRoomTypeIconGroup>();
         Assert.True(Shown(icons.DefenseIcon) && !Shown(icons.BalancedIcon));
     }
-
-    [Fact]
-    public void ATapOnTheLoungesPageDotsMovesOneArenaWhenTheLoungeIsOpenedAgain()
-    {
-        GameStart game = new GameStart();
-        GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
-        GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
-        GameStart.Save.UnlockArena(2);
-        GameStart.Save.UnlockArena(3);
-        GameStart.Save.CurrentArena = 3;
-        EnterRoom(game);
-        System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-        free.Start();
-        int savedPort = NetworkConnectionManager.s_Port;
-        NetworkConnectionManager.s_Port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-        free.Stop();
-        try
-        {
-            string[] host = { "tap Play", "tap TwoPlayers", "tap CreateGame", "wait 1" };
-            game.Play(host);
-            game.Play("tap LeaveLounge", "wait 1");
-            game.Play(host);
-            string second = System.Text.RegularExpressions.Regex.Match(game.Play("tap PrevArena", "look"), "Arena: \".*\"").Value;
-            // From the third arena, a tap left of its dot goes back to the second.
-            Assert.Contains(second, game.Play("tap NextArena", "tap PageDots", "look"));
-        }
-        finally
-        {
-            NetworkConnectionManager.Instance.Disconnect();
-            NetworkConnectionManager.s_Port = savedPort;
-        }
-    }
 }

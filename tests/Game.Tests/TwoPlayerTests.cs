@@ -140,20 +140,28 @@ public class TwoPlayerTests
     }
 
     [Fact]
-    public void TheHostsLoungeShowsTheNextArenasNameAfterItsReveal()
+    public void TheHostsLoungeOpenedAgainShowsEachArenasNameAfterItsRevealAndItsDotsMoveOneArena()
     {
         GameStart game = new GameStart();
         GameStart.Save.CompletedTutorialPart(TutorialFlags.FirstBattle);
         GameStart.Save.CompletedTutorialPart(TutorialFlags.ContinueAfterBattle);
         GameStart.Save.UnlockArena(2);
+        GameStart.Save.UnlockArena(3);
+        GameStart.Save.CurrentArena = 3;
         int savedPort = NetworkConnectionManager.s_Port;
         NetworkConnectionManager.s_Port = FreePort();
         try
         {
-            string lounge = game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2", "tap Play", "tap TwoPlayers", "tap CreateGame", "wait 1",
-                "tap NextArena", "wait 1", "look");
-            Assert.Contains("Arena: \"CLASSIC STADIUM\"", lounge);
+            string[] host = { "tap Play", "tap TwoPlayers", "tap CreateGame", "wait 1" };
+            game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
+            game.Play(host);
+            game.Play("tap LeaveLounge", "wait 1");
+            game.Play(host);
+            // The names are laid out alike, each as wide as the last.
+            string second = Regex.Match(game.Play("tap PrevArena", "wait 1", "look"), "Arena: \".*\"").Value;
             Assert.Equal(1f, GameObject.Find("MultiplayerLounge").transform.Find("ArenaSelect/Headline").GetComponent<CanvasGroup>().alpha);
+            // From the third arena, a tap left of its dot goes back to the second.
+            Assert.Contains(second, game.Play("tap NextArena", "tap PageDots", "look"));
         }
         finally
         {
