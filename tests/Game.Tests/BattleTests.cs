@@ -269,9 +269,7 @@ public class BattleTests
     public void TheGuidedBattleWonWithoutABurstIsSavedAndEndsInTheBladeRoom()
     {
         GameStart game = new GameStart();
-        game.Play("tap TapScreen", "wait 1", "tap SaveButton", "wait 2");
-        for (int page = 0; page < 7; page++) game.Play("tap NextTutorialPage");
-        for (int second = 0; second < 30 && !game.Play("wait 1", "look").Contains("[ContinueFromRules]"); second++) { }
+        GuidedBattleRules(game);
         game.Play("tap ContinueFromRules", "tap ShowInstructions", "tap Ready", "wait 1.2", "tap Tap", "wait 1", "tap Tap", "wait 1", "tap Tap");
         for (int second = 0; second < 30 && GameStart.State != BaseState.StateType.BATTLE; second++) game.Play("wait 1");
 
