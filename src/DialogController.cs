@@ -34,7 +34,7 @@ public class DialogController : MonoBehaviour {
     {
         get 
         {
-            return (Vector3)gameObject.GetComponent<RectTransform>().anchoredPosition;
+            return gameObject.GetComponent<RectTransform>().anchoredPosition;
         }
     }
 

@@ -332,18 +332,18 @@ public class DialogManager
     {
         Debug.Log("Sorting ActiveUIs");
 
-        	List<DialogController> orderedDialogGo = new List<DialogController>();
+        	List<DialogController> orderedDialogs = new List<DialogController>();
         	
-        	foreach(DialogController go in mActiveDialogs.Values)
+        	foreach(DialogController dialog in mActiveDialogs.Values)
         	{
-        		Debug.Log(go.Name);
+        		Debug.Log(dialog.Name);
         		
         		int orderIndex = 0;
-        		for(int i = 0; i < orderedDialogGo.Count; i++)
+        		for(int i = 0; i < orderedDialogs.Count; i++)
         		{
-        			if(go.SortingOrder >= orderedDialogGo[i].SortingOrder)
+        			if(dialog.SortingOrder >= orderedDialogs[i].SortingOrder)
         			{
-        				Debug.Log(go.Name + ": " + go.SortingOrder + " goes after " + orderedDialogGo[i].Name + ": " + orderedDialogGo[i].SortingOrder);
+        				Debug.Log(dialog.Name + ": " + dialog.SortingOrder + " goes after " + orderedDialogs[i].Name + ": " + orderedDialogs[i].SortingOrder);
         				orderIndex = i + 1;
         			}
         			else
@@ -354,24 +354,24 @@ public class DialogManager
         		
         		if(orderIndex == 0)
         		{
-        			Debug.Log(go.Name + ": " + go.SortingOrder + " Is the lowest Sorting order so far.");
+        			Debug.Log(dialog.Name + ": " + dialog.SortingOrder + " Is the lowest Sorting order so far.");
         		}
         		
-        		if(orderIndex >= orderedDialogGo.Count)
+        		if(orderIndex >= orderedDialogs.Count)
         		{
-        			orderedDialogGo.Add(go);
+        			orderedDialogs.Add(dialog);
         		}
         		else
         		{
-        			orderedDialogGo.Insert(orderIndex, go);
+        			orderedDialogs.Insert(orderIndex, dialog);
         		}
         	}
         	
         	Debug.Log("ORDER:");
-        	for(int i = 0; i < orderedDialogGo.Count; i++)
+        	for(int i = 0; i < orderedDialogs.Count; i++)
         	{
-        		Debug.Log(i + " - " + orderedDialogGo[i].Name);
-        		orderedDialogGo[i].gameObject.transform.SetAsLastSibling();
+        		Debug.Log(i + " - " + orderedDialogs[i].Name);
+        		orderedDialogs[i].gameObject.transform.SetAsLastSibling();
         	}
     }
 
@@ -496,8 +496,7 @@ public class DialogManager
         PrintDialogs();
         if (mActiveDialogs.ContainsKey(name))
         {
-            T dc = mActiveDialogs[name] as T;
-            return dc;
+            return mActiveDialogs[name] as T;
         }
         Debug.LogWarning("Error - could not get UI: " + name);
         return null;
