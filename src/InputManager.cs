@@ -39,7 +39,7 @@ public class InputManager
 	private bool mSwipHandled;
 	private Vector2 mInputPos;
 	private Vector3 mTouchedActivatedPos;
-	private Vector2 mInputDelta;
+	private Vector2 mLastInputPos;
 	private InputEventHandler mEventHandlers;
 	private InputEventHandler mUnusedEventHandlers;
 	
@@ -69,7 +69,7 @@ public class InputManager
     {
         mFrame++;
         // Keeps last frame's position so GetAxisDelta gives per frame movement.
-        mInputDelta = mInputPos;
+        mLastInputPos = mInputPos;
         mInputPos = GetInputPos();
 
         bool inputIsDown = IsTouchOrMouseActive();
@@ -81,7 +81,7 @@ public class InputManager
         {
             // Resetting the previous position on press stops the first delta jumping from where
             // the pointer last was.
-            mInputDelta = mInputPos;
+            mLastInputPos = mInputPos;
             mTouchedActivatedPos = mInputPos;
             mTouchActive = true;
             mSwipHandled = false;
@@ -170,7 +170,7 @@ public class InputManager
 	{
 		if (mTouchActive)
 		{
-			return mInputPos - mInputDelta;
+			return mInputPos - mLastInputPos;
 		}
 		
 		return Vector2.zero;

@@ -374,9 +374,9 @@ public class JobQueue
 			count = mBackgroundThreadWaitingJobs.Count;
 			for (int i = 0; i < count; ++i)
 			{
-				bool oldValue = mBackgroundThreadWaitingJobs[i].HasDependency;
+				bool hadDependency = mBackgroundThreadWaitingJobs[i].HasDependency;
 				mBackgroundThreadWaitingJobs[i].ClearDependency(job);
-				if (oldValue && !mBackgroundThreadWaitingJobs[i].HasDependency)
+				if (hadDependency && !mBackgroundThreadWaitingJobs[i].HasDependency)
 				{
 					wakeBackgroundThread = true;
 				}

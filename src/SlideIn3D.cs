@@ -30,10 +30,10 @@ public class SlideIn3D : MonoBehaviour {
 	{
 		// Progress is 0 during the delay and then rises to 1 over time seconds; easing above 1
 		// starts slow.
-		float x = Mathf.Clamp01((counter-delay) / time);
-		x = Mathf.Pow(x, easing);
+		float progress = Mathf.Clamp01((counter-delay) / time);
+		progress = Mathf.Pow(progress, easing);
 
-		transform.localPosition = Vector3.Lerp(fromPosition, toPosition, x);
+		transform.localPosition = Vector3.Lerp(fromPosition, toPosition, progress);
 	}
 	
 	void Update () 

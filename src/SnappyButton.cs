@@ -118,8 +118,8 @@ public class SnappyButton : MonoBehaviour {
 	{
 		// The tween yields a single scale factor, applied to x and y only; z stays at 1.
 		if (scaleTween != null && !scaleTween.IsComplete) {
-			float pct = scaleTween.Update ();
-			container.transform.localScale = new Vector3 (pct, pct, 1);
+			float scale = scaleTween.Update ();
+			container.transform.localScale = new Vector3 (scale, scale, 1);
 		}
 
 		// Runs every frame so the hit area follows text that changes size.

@@ -90,11 +90,11 @@ public class UIManager {
 			mScreenFlashMaterial = mScreenFlashImage.material;
 			mScreenFlashMaterial.SetColor("_MainColor", new Color(1f, 1f, 1f, 0f));
 			
-			Canvas myCan = mScreenFlashImageObj.AddComponent<Canvas>();
-			myCan.overrideSorting = true;
+			Canvas canvas = mScreenFlashImageObj.AddComponent<Canvas>();
+			canvas.overrideSorting = true;
 			// Order 101 keeps the flash above the front fade (100), so a flash still shows over a
 			// black screen.
-			myCan.sortingOrder = 101;
+			canvas.sortingOrder = 101;
 		}
 		
 		// Create backFade Image
@@ -110,11 +110,11 @@ public class UIManager {
 		mBackFadeImage = mBackFadeImageObj.AddComponent<Image>();
 		mBackFadeImage.color = Color.black;
 		
-		Canvas myCan = mBackFadeImageObj.AddComponent<Canvas>();
-		myCan.overrideSorting = true;
+		Canvas canvas = mBackFadeImageObj.AddComponent<Canvas>();
+		canvas.overrideSorting = true;
 		// Order -100 puts the world fade behind every dialog, so the world can go dark while the
 		// UI stays visible.
-		myCan.sortingOrder = -100;
+		canvas.sortingOrder = -100;
 		}
 		
  			
@@ -131,10 +131,10 @@ public class UIManager {
 		mFrontFadeImage = mFrontFadeImageObj.AddComponent<Image>();
 		mFrontFadeImage.color = Color.black;
 
-		Canvas myCan = mFrontFadeImageObj.AddComponent<Canvas>();
-		myCan.overrideSorting = true;
+		Canvas canvas = mFrontFadeImageObj.AddComponent<Canvas>();
+		canvas.overrideSorting = true;
 		// Order 100 puts this fade over dialogs, so a UI fade covers everything except the flash.
-		myCan.sortingOrder = 100;
+		canvas.sortingOrder = 100;
 		}
 	}
 		
@@ -191,8 +191,8 @@ public class UIManager {
 				// The alpha starts at 0, peaks at 1 when the time is 2/3, and is back to 0.5 by
 				// time 1. With a 0.3 s flash, the peak comes at 0.2 s, and the colour is then
 				// cleared to transparent.
-				float sin = Mathf.Sin(-Mathf.PI/2+ mScreenFlashTime*1.5f*Mathf.PI )*0.5f + 0.5f;
-				mScreenFlashMaterial.SetColor("_MainColor", new Color(mScreenFlashColor.r, mScreenFlashColor.g, mScreenFlashColor.b, sin));
+				float alpha = Mathf.Sin(-Mathf.PI/2+ mScreenFlashTime*1.5f*Mathf.PI )*0.5f + 0.5f;
+				mScreenFlashMaterial.SetColor("_MainColor", new Color(mScreenFlashColor.r, mScreenFlashColor.g, mScreenFlashColor.b, alpha));
 			}
 		}
 	}
