@@ -95,11 +95,11 @@ public class PageDotsController : MonoBehaviour {
 		if(Mathf.Abs(distance) > sensitivity) {
 			if(distance > 1f) {
 				if(currDot < arenaDescriptions.Length - 1) {
-					Dispatch.DispatchEvent("next");
+					Dispatch.DispatchEvent(EventDispatcher.NEXT);
 				}
 			} else {	// < 0
 				if(currDot != 0) {
-					Dispatch.DispatchEvent("prev");
+					Dispatch.DispatchEvent(EventDispatcher.PREV);
 				}
 			}
 		}

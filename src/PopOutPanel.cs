@@ -32,7 +32,7 @@ public class PopOutPanel : MonoBehaviour {
 		gameObject.GetComponent<CanvasGroup>().alpha = 0;
 
 		transition = new BasicTween(closeScale, openScale, openEaseDuration + durationOffset, openEase, fuse);
-		transition.AddEventListener("complete", OnOpenComplete);
+		transition.AddEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
 		transform.localScale = new Vector3(transition.value, transition.value, 1);
 		openning = true;
 
@@ -49,7 +49,7 @@ public class PopOutPanel : MonoBehaviour {
 
 		// Starts from the current scale, so closing partway through an open does not jump.
 		transition = new BasicTween(transform.localScale.x, closeScale, closeEaseDuration + durationOffset, closeEase, fuse);
-		transition.AddEventListener("complete", OnCloseComplete);
+		transition.AddEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
 		transform.localScale = new Vector3(transition.value, transition.value, 1);
 		openning = false;
 
@@ -86,7 +86,7 @@ public class PopOutPanel : MonoBehaviour {
 
 		if(transition != null)
 		{
-			transition.RemoveEventListener("complete", OnOpenComplete);
+			transition.RemoveEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
 		}
 
 		openning = false;
@@ -110,12 +110,12 @@ public class PopOutPanel : MonoBehaviour {
 	{
 		if(transition!= null)
 		{
-			transition.RemoveEventListener("complete", OnOpenComplete);
+			transition.RemoveEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
 		}
 		openning = false;
 		animating = false;
 
-		Dispatch.DispatchEvent("open");
+		Dispatch.DispatchEvent(EventDispatcher.OPEN);
 	}
 
 	void OnCloseComplete()
@@ -125,11 +125,11 @@ public class PopOutPanel : MonoBehaviour {
 
 		if(transition!= null)
 		{
-			transition.RemoveEventListener("complete", OnCloseComplete);
+			transition.RemoveEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
 		}
 		openning = false;
 		animating = false;
 
-		Dispatch.DispatchEvent("close");
+		Dispatch.DispatchEvent(EventDispatcher.CLOSE);
 	}
 }

@@ -45,8 +45,8 @@ public class SlidePanel : MonoBehaviour {
 		transform.localPosition = new Vector3(xSlide.value, ySlide.value, 0);
 		// Completion is heard only on ySlide, since both tweens share duration and fuse. The
 		// unused opposite listener is cleared so a stale handler cannot fire.
-		ySlide.RemoveEventListener("complete", OnCloseComplete);
-		ySlide.AddEventListener("complete", OnOpenComplete);
+		ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
+		ySlide.AddEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
 
 		_sliding = true;
 		_openning = true;
@@ -63,8 +63,8 @@ public class SlidePanel : MonoBehaviour {
 		xSlide = new BasicTween(openPosition.x, closePosition.x, closeDuration + durationOffset, closeEase, fuse);
 		ySlide = new BasicTween(openPosition.y, closePosition.y, closeDuration + durationOffset, closeEase, fuse);
 		transform.localPosition = new Vector3(xSlide.value, ySlide.value, 0);
-		ySlide.RemoveEventListener("complete", OnOpenComplete);
-		ySlide.AddEventListener("complete", OnCloseComplete);
+		ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
+		ySlide.AddEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
 		
 		_sliding = true;
 		_openning = false;
@@ -103,8 +103,8 @@ public class SlidePanel : MonoBehaviour {
 
 		if(ySlide != null)
 		{
-			ySlide.RemoveEventListener("complete", OnOpenComplete);
-			ySlide.RemoveEventListener("complete", OnCloseComplete);
+			ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
+			ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
 		}
 
 		_sliding = false;
@@ -112,10 +112,10 @@ public class SlidePanel : MonoBehaviour {
 
 	void OnOpenComplete()
 	{
-		ySlide.RemoveEventListener("complete", OnOpenComplete);
+		ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnOpenComplete);
 		_openning = false;
 		_sliding = false;
-		dispatch.DispatchEvent("open");
+		dispatch.DispatchEvent(EventDispatcher.OPEN);
 	}
 
 	/// <summary>
@@ -126,9 +126,9 @@ public class SlidePanel : MonoBehaviour {
 		gameObject.GetComponent<CanvasGroup>().alpha = 0;
 		if(ySlide != null)
 		{
-			ySlide.RemoveEventListener("complete", OnCloseComplete);
+			ySlide.RemoveEventListener(EventDispatcher.COMPLETE, OnCloseComplete);
 		}
 		_sliding = false;
-		dispatch.DispatchEvent("close");
+		dispatch.DispatchEvent(EventDispatcher.CLOSE);
 	}
 }
