@@ -171,7 +171,7 @@ public class JoinGameDialog : DialogController
                     {                          
                         if(mUnusedGameDescs.Count == 0)
                         {                           
-                            mUnusedGameDescs.Add(new GameDesc((GameObject)GameObject.Instantiate(mGameButtonPrefab)));
+                            mUnusedGameDescs.Add(new GameDesc(GameObject.Instantiate(mGameButtonPrefab)));
                         }
                         GameDesc desc = mUnusedGameDescs[0];
                         mUnusedGameDescs.Remove(desc);

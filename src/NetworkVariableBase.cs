@@ -307,8 +307,8 @@ public abstract class NetworkVariableBase
 		}
 		else
 		{
-			float frameOneNum = (float)frameOne.mFrameNumber;
-			float frameTwoNum = (float)frameTwo.mFrameNumber;
+			float frameOneNum = frameOne.mFrameNumber;
+			float frameTwoNum = frameTwo.mFrameNumber;
 			float amount = (frameNum - frameOneNum) / (frameTwoNum - frameOneNum);
 			CreateInterpolatedFrame( ref mInterpolatedFrame, frameOne, frameTwo, amount );
 			return mInterpolatedFrame;
