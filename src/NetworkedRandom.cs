@@ -31,7 +31,7 @@ public class NetworkedRandom
 		mValues = new float[kNumValues];
 		BuildRandomTable( kSeed );
 		
-		NetworkMessageManager.Instance.RegisterMessageHandler( 600, new GenericIntMessage(), new NetworkMessageBase.MessageHandlerDelegate(HandleSeedRandomMessage), null );
+		NetworkMessageManager.Instance.RegisterMessageHandler( EngineMessageTypes.MESSAGE_TICKS, new GenericIntMessage(), new NetworkMessageBase.MessageHandlerDelegate(HandleSeedRandomMessage), null );
 	}
 	
 	public float Value()
