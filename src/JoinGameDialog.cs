@@ -114,9 +114,9 @@ public class JoinGameDialog : DialogController
         }
         else
         {
-            List<NetworkConnectionManager.AvailableHost> gameKeys = NetworkConnectionManager.Instance.GetAvailableHosts();
+            List<NetworkConnectionManager.AvailableHost> hosts = NetworkConnectionManager.Instance.GetAvailableHosts();
             // With no hosts, every button goes back to the spare pool.
-            if (gameKeys == null || gameKeys.Count == 0)
+            if (hosts == null || hosts.Count == 0)
             {
                 while (mGameDescs.Count > 0)
                 {
@@ -134,16 +134,16 @@ public class JoinGameDialog : DialogController
                 // steps back after each removal so no entry is skipped.
                 for (int i = 0; i < mGameDescs.Count; i++)
                 {
-                    bool flag = false;
-                    for (int j = 0; j < gameKeys.Count; j++)
+                    bool found = false;
+                    for (int j = 0; j < hosts.Count; j++)
                     {
-                        if(gameKeys[j].mIpAddr == mGameDescs[i].mHost.mIpAddr && gameKeys[j].mPort == mGameDescs[i].mHost.mPort)
+                        if(hosts[j].mIpAddr == mGameDescs[i].mHost.mIpAddr && hosts[j].mPort == mGameDescs[i].mHost.mPort)
                         {
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!found)
                     {
                         GameDesc desc = mGameDescs[i];
                         desc.mGameObject.transform.parent = null;
@@ -156,18 +156,18 @@ public class JoinGameDialog : DialogController
 
                 // Then add a button for each host not already shown, taking it from the spare pool
                 // or creating one.
-                for (int i = 0; i < gameKeys.Count; i++)
+                for (int i = 0; i < hosts.Count; i++)
                 {
-                    bool flag = false;
+                    bool found = false;
                     for (int j = 0; j < mGameDescs.Count; j++)
                     {
-                        if (gameKeys[i].mIpAddr == mGameDescs[j].mHost.mIpAddr && gameKeys[i].mPort == mGameDescs[j].mHost.mPort)
+                        if (hosts[i].mIpAddr == mGameDescs[j].mHost.mIpAddr && hosts[i].mPort == mGameDescs[j].mHost.mPort)
                         {
-                            flag = true;
+                            found = true;
                             break;
                         }
                     }
-                    if (!flag)
+                    if (!found)
                     {                          
                         if(mUnusedGameDescs.Count == 0)
                         {                           
@@ -175,7 +175,7 @@ public class JoinGameDialog : DialogController
                         }
                         GameDesc desc = mUnusedGameDescs[0];
                         mUnusedGameDescs.Remove(desc);
-                        desc.SetGameDesc(mNextId++, gameKeys[i],new ButtonDelegate(GameSelected));
+                        desc.SetGameDesc(mNextId++, hosts[i],new ButtonDelegate(GameSelected));
                         // Scale and rotation are reset before parenting without keeping world
                         // position, so reused and new buttons lay out alike.
                         desc.mGameObject.transform.localScale = Vector3.one;

@@ -128,8 +128,8 @@ public class JoinMultiplayerGame : MonoBehaviour {
                     if(hosts[h].mData == null) {
                         continue;
                     }
-                    string[] parts = { "," };
-                    string[] dataParts = hosts[h].mData.Split(parts, System.StringSplitOptions.None);
+                    string[] separators = { "," };
+                    string[] dataParts = hosts[h].mData.Split(separators, System.StringSplitOptions.None);
                     if(dataParts.Length < 3) {
                         continue;
                     }

@@ -331,12 +331,12 @@ public class MultiplayerLounge : MonoBehaviour
 	/// </summary>
 	private void SetupArenas()
 	{
-		ArenaDesc[] eArenas = ArenaManager.Instance.GetArenaDescs();
+		ArenaDesc[] allArenas = ArenaManager.Instance.GetArenaDescs();
 		
 		int numValidArenas = 0;
-		for(int i = 0; i < eArenas.Length; i++)
+		for(int i = 0; i < allArenas.Length; i++)
 		{
-			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(eArenas[i].Id))
+			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(allArenas[i].Id))
 			{
 				numValidArenas++;
 			}
@@ -345,11 +345,11 @@ public class MultiplayerLounge : MonoBehaviour
 		mArenaDescs = new ArenaDesc[numValidArenas];
 		
 		numValidArenas = 0;
-		for(int i = 0; i < eArenas.Length; i++)
+		for(int i = 0; i < allArenas.Length; i++)
 		{
-			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(eArenas[i].Id))
+			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(allArenas[i].Id))
 			{
-				mArenaDescs[numValidArenas] = eArenas[i];
+				mArenaDescs[numValidArenas] = allArenas[i];
 				numValidArenas++;
 			}
 		}

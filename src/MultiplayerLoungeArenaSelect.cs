@@ -81,8 +81,8 @@ public class MultiplayerLoungeArenaSelect : MonoBehaviour
 
 		if(maskTween != null)
 		{
-			float val = maskTween.Update();
-			arenaNameMaskRect.sizeDelta = new Vector2(val, 100);
+			float maskWidth = maskTween.Update();
+			arenaNameMaskRect.sizeDelta = new Vector2(maskWidth, 100);
 		}
 	}
 }

@@ -51,31 +51,31 @@ public class MultiplayerLoungePanel : MonoBehaviour
 		bladeRotationHolder.transform.localRotation = Quaternion.Euler(Vector3.zero);
 
 
-		GameObject part0 = BladeManager.Instance.GetBladeTopObj(layerID);
-		GameObject part1 = BladeManager.Instance.GetBladeMiddleObj(diskID);
-		GameObject part2 = BladeManager.Instance.GetBladeBottomObj(driverID);
+		GameObject topPart = BladeManager.Instance.GetBladeTopObj(layerID);
+		GameObject middlePart = BladeManager.Instance.GetBladeMiddleObj(diskID);
+		GameObject bottomPart = BladeManager.Instance.GetBladeBottomObj(driverID);
 		
 		bladeParts = new List<GameObject>();
-		bladeParts.Add(part0);
-		bladeParts.Add(part1);
-		bladeParts.Add(part2);
+		bladeParts.Add(topPart);
+		bladeParts.Add(middlePart);
+		bladeParts.Add(bottomPart);
 		
-		foreach(GameObject obj in bladeParts)
+		foreach(GameObject part in bladeParts)
 		{
 			// Parts take this panel's layer so the UI camera renders them.
-			obj.layer = gameObject.layer;
-			obj.transform.SetParent(bladeRotationHolder.transform);
-			obj.transform.localScale = Vector3.one;
+			part.layer = gameObject.layer;
+			part.transform.SetParent(bladeRotationHolder.transform);
+			part.transform.localScale = Vector3.one;
 		}
 		
 		Vector3 topPosition = Vector3.zero;
 		Vector3 middlePosition = Vector3.zero;
 		Vector3 bottomPosition = Vector3.zero;
-		ModelComponent.GetPositions(part0.transform, part1.transform, part2.transform, out topPosition, out middlePosition, out bottomPosition);
+		ModelComponent.GetPositions(topPart.transform, middlePart.transform, bottomPart.transform, out topPosition, out middlePosition, out bottomPosition);
 		
-		part0.transform.localPosition = topPosition;
-		part1.transform.localPosition = middlePosition;
-		part2.transform.localPosition = bottomPosition;
+		topPart.transform.localPosition = topPosition;
+		middlePart.transform.localPosition = middlePosition;
+		bottomPart.transform.localPosition = bottomPosition;
 		
 		// Parts come in at world-unit size, so the holder is scaled up to show them at UI size.
 		bladeRotationHolder.transform.localScale = new Vector3(325, 325, 325);
@@ -110,10 +110,10 @@ public class MultiplayerLoungePanel : MonoBehaviour
 		spiritThumb.Close();
 		if(bladeParts != null)
 		{
-			foreach(GameObject obj in bladeParts)
+			foreach(GameObject part in bladeParts)
 			{
-				obj.transform.SetParent(null);
-				Destroy(obj);
+				part.transform.SetParent(null);
+				Destroy(part);
 			}
 			bladeParts = null;
 		}
