@@ -331,12 +331,12 @@ public class MultiplayerLounge : MonoBehaviour
 	/// </summary>
 	private void SetupArenas()
 	{
-		ArenaDesc[] eArenas = ArenaManager.Instance.GetArenaDescs();
+		ArenaDesc[] allArenas = ArenaManager.Instance.GetArenaDescs();
 		
 		int numValidArenas = 0;
-		for(int i = 0; i < eArenas.Length; i++)
+		for(int i = 0; i < allArenas.Length; i++)
 		{
-			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(eArenas[i].Id))
+			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(allArenas[i].Id))
 			{
 				numValidArenas++;
 			}
@@ -345,11 +345,11 @@ public class MultiplayerLounge : MonoBehaviour
 		mArenaDescs = new ArenaDesc[numValidArenas];
 		
 		numValidArenas = 0;
-		for(int i = 0; i < eArenas.Length; i++)
+		for(int i = 0; i < allArenas.Length; i++)
 		{
-			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(eArenas[i].Id))
+			if(PlayerSaveDataManager.Instance.IsArenaUnlocked(allArenas[i].Id))
 			{
-				mArenaDescs[numValidArenas] = eArenas[i];
+				mArenaDescs[numValidArenas] = allArenas[i];
 				numValidArenas++;
 			}
 		}
@@ -448,11 +448,11 @@ public class MultiplayerLounge : MonoBehaviour
             {
                 // Blade slot 0 is the host and 1 the client, the same numbering PlayerInfoMessage
                 // uses.
-                NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageManager.MessageId.CreateBlade, new CreateBladeMessage(0, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
             }
             else
             {
-                NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageManager.MessageId.CreateBlade, new CreateBladeMessage(1, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
             }
         }
 	}
