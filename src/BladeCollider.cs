@@ -256,7 +256,7 @@ public class BladeCollider
                             }
 
                             // The message is sent even when both damage values are zero.
-                            NetworkMessageManager.Instance.SendMessage(500, new BladeDamageMessage(
+                            NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.BLADE_DAMAGE_MESSAGE_ID, new BladeDamageMessage(
                                 localBlade.Id,
                                 activeBladeDamage,
                                 activeBladeBounceback,

@@ -24,7 +24,7 @@ public class LaunchFailBuff : BaseBuff
     {
         if (mBlade.MoveComponent.BouncedCount() >= 3 && !mDamageSent)
         {
-            NetworkMessageManager.Instance.SendMessage(500, 
+            NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.BLADE_DAMAGE_MESSAGE_ID, 
                 new BladeDamageMessage(mBlade.Id, 0f, 1.5f, BladeManager.Instance.GetOtherBlade(mBlade).Id, 0f, 0f, mBlade.MoveComponent.Position()), true) ;
             return false;
         }
