@@ -182,7 +182,7 @@ public class BladeAttributes
         // Regen grows with the square of time since the last hit. For example, half of
         // StaminaMaxTime gives 0.25 of the Stamina value, and full regen needs the whole
         // StaminaMaxTime.
-        float staminaPower = (float)Stamina * Mathf.Pow(Mathf.Min(1f, mTimeSinceHit / GameTuningValues.Instance.StaminaMaxTime), 2f);
+        float staminaPower = Stamina * Mathf.Pow(Mathf.Min(1f, mTimeSinceHit / GameTuningValues.Instance.StaminaMaxTime), 2f);
         // Regen never raises health above the cap. A value already above the cap is kept but
         // cannot grow.
         float maxHitPoints = Mathf.Max(k_healthCap, mHitPoints);

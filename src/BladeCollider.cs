@@ -285,7 +285,7 @@ public class BladeCollider
                     Vector3 from1To0 = blade1Pos - collisionPt;
                     // ImpactResist at 1 or above cancels the push completely; the factor never
                     // drops below zero.
-                    float impactResist = Mathf.Max(1.0f - (float)localBlade.Attributes.ImpactResist, 0.0f);
+                    float impactResist = Mathf.Max(1.0f - localBlade.Attributes.ImpactResist, 0.0f);
                     // The torque comes from the other top's speed, so a fast attacker spins up the
                     // top it hits.
                     float torque = perpLength2 * 0.5f;
@@ -294,7 +294,7 @@ public class BladeCollider
                 if (remoteBlade.GetState() == BeyBlade.BeyBladeState.ACTIVE)
                 {
                     Vector3 from2To0 = blade2Pos - collisionPt;
-                    float impactResist = Mathf.Max(1.0f - (float)remoteBlade.Attributes.ImpactResist, 0.0f);
+                    float impactResist = Mathf.Max(1.0f - remoteBlade.Attributes.ImpactResist, 0.0f);
 
                     float torque = perpLength1 * 0.5f;
                     remoteBlade.MoveComponent.AddImpactForce(from2To0 * perpLength2 * impactResist, from2To0 * torque * impactResist);

@@ -27,7 +27,7 @@ public class DeathScytherAttack : SpiritAttack
     {
         base.Start(blade1, blade2);
         // A little inside the sum of the collision radii, so the sweep cuts into the rival.
-        mRadius = ((float)blade1.Attributes.CollisionRadius + (float)blade2.Attributes.CollisionRadius) * 0.9f;
+        mRadius = (blade1.Attributes.CollisionRadius + blade2.Attributes.CollisionRadius) * 0.9f;
     }
 
     protected override void Jump()

@@ -71,12 +71,12 @@ public class EncounterComponent
             share = tuning.IncidentalDamage;
         }
 
-        float attackPower = tuning.BaseAttack + (float)attacker.Attributes.Attack;
-        float resist = Mathf.Min((tuning.BaseDefense + (float)target.Attributes.Defense) * target.StabilityComponent.GetStabilityValue() * tuning.DefenseFactor, 1.0f);
+        float attackPower = tuning.BaseAttack + attacker.Attributes.Attack;
+        float resist = Mathf.Min((tuning.BaseDefense + target.Attributes.Defense) * target.StabilityComponent.GetStabilityValue() * tuning.DefenseFactor, 1.0f);
         float variance = 1.0f + Random.Range(-tuning.DamageVariance, tuning.DamageVariance);
         damage = tuning.BaseDamage * attackPower * (1.0f - resist) * AIBrain.Instance.GetLevelDiffDamageModifier(attacker) * variance * share;
 
-        float burstResist = Mathf.Min((float)target.Attributes.Burst * tuning.DefenseFactor, 1.0f);
+        float burstResist = Mathf.Min(target.Attributes.Burst * tuning.DefenseFactor, 1.0f);
         float spiritVariance = 1.0f + Random.Range(-tuning.SpiritDamageVariance, tuning.SpiritDamageVariance);
         bounceback = tuning.BaseSpiritDamage * (1.0f - burstResist) * spiritVariance * share;
     }

@@ -190,7 +190,7 @@ public class MoveComponent
     /// </summary>
     public void AddImpactForce(Vector3 force, Vector3 torque)
     {
-        Vector3 push = (2.0f * force + Vector3.Cross(torque, Vector3.up)) / (float)mBlade.Attributes.CollisionRadius;
+        Vector3 push = (2.0f * force + Vector3.Cross(torque, Vector3.up)) / mBlade.Attributes.CollisionRadius;
         mVelocity.x += push.x;
         mVelocity.z += push.z;
     }
@@ -240,7 +240,7 @@ public class MoveComponent
     /// </summary>
     public float GetDrivingForceSpeedModifier()
     {
-        return Mathf.Max(GameTuningValues.Instance.BladeSpeedMinimum, (float)mBlade.Attributes.Agility * mBlade.SpinComponent.GetSpinFraction());
+        return Mathf.Max(GameTuningValues.Instance.BladeSpeedMinimum, mBlade.Attributes.Agility * mBlade.SpinComponent.GetSpinFraction());
     }
 
     /// <summary>

@@ -38,7 +38,7 @@ public class SpinComponent
     {
         if (mBlade.GetState() != BeyBlade.BeyBladeState.EXHIBIT)
         {
-            mSpin -= mSpin * dTime * k_SpinLoss / (1.0f + (float)mBlade.Attributes.Stamina);
+            mSpin -= mSpin * dTime * k_SpinLoss / (1.0f + mBlade.Attributes.Stamina);
         }
 
         mAngle = (mAngle + mSpin * GameTuningValues.Instance.BladeSpinSpeedMultiplier * Mathf.Rad2Deg * dTime) % 360.0f;
