@@ -157,10 +157,10 @@ public class AIBrain
 	private bool IsScanning()
 	{
 		// Only the launch state can report scanning; every other state counts as not scanning.
-		LaunchState lc=GameStateManager.Instance.GetCurrentState() as LaunchState;
-		if(lc!=null)
+		LaunchState launchState=GameStateManager.Instance.GetCurrentState() as LaunchState;
+		if(launchState!=null)
 		{
-			return lc.IsScanning();
+			return launchState.IsScanning();
 		}
 		return false;
 	}
@@ -720,19 +720,19 @@ public class AIBrain
 		FeedbackText txt=EffectManager.Instance.PlayEffect(effect) as FeedbackText;
 		txt.SetNumberValue(string.Format("{0:f0}%", score_message.mValue*100.0f));
 		
-		BeyBlade local_blade=BladeManager.Instance.GetLocalBlade();
+		BeyBlade blade=BladeManager.Instance.GetLocalBlade();
 		// The score goes to whichever blade has its spirit active, local first; if neither does,
 		// only the feedback is shown.
-		if (local_blade.IsSpiritActive())
+		if (blade.IsSpiritActive())
 		{
-			local_blade.GetSpiritAbility().SetMinigameScore(score_message.mValue); 
+			blade.GetSpiritAbility().SetMinigameScore(score_message.mValue); 
 			return;
 		}
 
-		local_blade=BladeManager.Instance.GetRemoteBlade();
-		if (local_blade.IsSpiritActive())
+		blade=BladeManager.Instance.GetRemoteBlade();
+		if (blade.IsSpiritActive())
 		{
-			local_blade.GetSpiritAbility().SetMinigameScore(score_message.mValue); 
+			blade.GetSpiritAbility().SetMinigameScore(score_message.mValue); 
 			return;
 		}
 	}

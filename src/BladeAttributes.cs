@@ -195,9 +195,9 @@ public class BladeAttributes
     {
         mTimeSinceHit = 0.0f;
 
-        float val = GameTuningValues.Instance.HitDamageMultiplier * damage;
+        float hitPointLoss = GameTuningValues.Instance.HitDamageMultiplier * damage;
 
-        mHitPoints -= val;
+        mHitPoints -= hitPointLoss;
         mSpiritDamage += spiritDamage;
 
         if (mSpiritDamage > 1f)
@@ -215,13 +215,13 @@ public class BladeAttributes
         // lerp(0.4, 0.8, 0.5) = 0.6.
         float damage = Mathf.Lerp(hitPower, hitPower * speed, k_speedDamageFactor);
         damage *= 1f - resist; //stability and defense can zero the damage
-        float val = GameTuningValues.Instance.HitDamageMultiplier * damage;
+        float hitPointLoss = GameTuningValues.Instance.HitDamageMultiplier * damage;
 
-        mHitPoints -= val;
+        mHitPoints -= hitPointLoss;
 
         // A heavy enough hit adds one spirit damage. Reaching 4 clamps it there and marks the
         // blade to explode.
-        if (val >= GameTuningValues.Instance.SpiritHitThreshold)
+        if (hitPointLoss >= GameTuningValues.Instance.SpiritHitThreshold)
         {
             mSpiritDamage += 1f;
             if (mSpiritDamage >= 4f)

@@ -92,8 +92,8 @@ public class BuffManager
     /// </summary>
     public void ReturnBuff(BaseBuff buff)
     {
-        int hash = (int)buff.GetBuffType() ;
-        buff.mNext = mBuffs[hash] ;
-        mBuffs[hash] = buff ;
+        int typeIndex = (int)buff.GetBuffType() ;
+        buff.mNext = mBuffs[typeIndex] ;
+        mBuffs[typeIndex] = buff ;
     }
 }

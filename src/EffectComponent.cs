@@ -86,9 +86,9 @@ public class EffectComponent
     /// </summary>
     public void Destroy()
     {
-        for (int i = mEffects.Count, numEffects = 0 ; numEffects < i ; ++numEffects)
+        for (int numEffects = mEffects.Count, i = 0 ; i < numEffects ; ++i)
         {
-            mEffects[numEffects].Kill() ;
+            mEffects[i].Kill() ;
         }
         mEffects.Clear();
 
@@ -232,11 +232,11 @@ public class EffectComponent
     /// </summary>
     public void RemoveEffect(Effect effect)
     {
-        for (int i = mEffects.Count, numEffects = 0 ; numEffects < i ; ++numEffects)
+        for (int numEffects = mEffects.Count, i = 0 ; i < numEffects ; ++i)
         {
-            if (mEffects[numEffects] == effect)
+            if (mEffects[i] == effect)
             {
-                mEffects[numEffects].Kill() ;
+                mEffects[i].Kill() ;
                 mEffects.Remove(effect) ;
                 return ;
             }

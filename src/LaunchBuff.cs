@@ -4,7 +4,7 @@ public class LaunchBuff : BaseBuff
 {
     private BeyBlade    mBlade ;
     private Effect      mEffect ;
-    private Effect      mEffect2 ;
+    private Effect      mFireEffect ;
 
     /// <summary>
     /// Boosts last for the buff's life. At strength 1: brightness 3, attack +50% of base, defense
@@ -27,7 +27,7 @@ public class LaunchBuff : BaseBuff
             mEffect = blade.EffectComponent.AddEffect("VFX/Buffs/LaunchEffect", true) ;
             if (strength >= 0.98)
             {
-                mEffect2 = blade.EffectComponent.AddEffect("VFX/Materials/lightingFire", true) ;
+                mFireEffect = blade.EffectComponent.AddEffect("VFX/Materials/lightingFire", true) ;
             }
         }		
     }
@@ -41,11 +41,11 @@ public class LaunchBuff : BaseBuff
             mEffect = null;
         }
 
-        if (mEffect2 != null)
+        if (mFireEffect != null)
         {
-            mEffect2.Stop(false);
-            mBlade.EffectComponent.RemoveEffect(mEffect2);
-            mEffect2 = null;
+            mFireEffect.Stop(false);
+            mBlade.EffectComponent.RemoveEffect(mFireEffect);
+            mFireEffect = null;
         }
 	}
 

@@ -327,8 +327,8 @@ public class ProjectileManager
 			len = toTarget.magnitude;
 			if (len < projectile.mRadius + target.ModelComponent.Radius)
 			{
-				float len2 = 1.0f / len;
-				toTarget *= len2;
+				float invLen = 1.0f / len;
+				toTarget *= invLen;
 				
 				// Places the impact on the target's surface on the side the projectile came from,
 				// at the projectile's height.
@@ -369,17 +369,17 @@ public class ProjectileManager
 		// 0.8*dir + 0.2*toTarget, normalized, times 10.
 		if (projectile.mHomingStr > 0.0001f && projectile.mTargetId >= 0)
 		{
-			float len2 = projectile.mVel.magnitude;
-			if (len2 > 0.001f)
+			float speed = projectile.mVel.magnitude;
+			if (speed > 0.001f)
 			{
-				float oLen2 = 1.0f / len2;
-				projectile.mVel *= oLen2;
+				float invSpeed = 1.0f / speed;
+				projectile.mVel *= invSpeed;
 			}
 			
 			toTarget.Normalize();
 			projectile.mVel = (1.0f - projectile.mHomingStr) * projectile.mVel + projectile.mHomingStr * toTarget;
 			projectile.mVel.Normalize();
-			projectile.mVel *= len2;
+			projectile.mVel *= speed;
 		}
 		// Gravity is scaled per projectile; 0 means a straight flight path.
 		projectile.mVel.y -= 9.8f * dTime * projectile.mGravity;

@@ -115,7 +115,7 @@ public class WyvernAttack : BaseAI
                 if (mRotation >= mFireProjectileDegrees)
                 {
                     mFireProjectileDegrees += mFireProjectileDegreeStep;
-                    FileProjectile(pos); 
+                    FireProjectile(pos); 
                 }
 
                 // The trail is removed here. mTrailKilled stops Stop from destroying the emitter a
@@ -169,7 +169,7 @@ public class WyvernAttack : BaseAI
         return false;
     }
 
-    void FileProjectile(Vector3 pos)
+    void FireProjectile(Vector3 pos)
     {
         // Only single-player or the server spawns projectiles, so clients do not create
         // duplicates.
