@@ -41,8 +41,7 @@ public class BezierSpline : MonoBehaviour
 
     private static Vector2 VectorFromAngle(float angle, float magnitude)
     {
-        Vector2 returnVector = new Vector2(Mathf.Cos(angle) * magnitude, Mathf.Sin(angle) * magnitude);
-        return returnVector;
+        return new Vector2(Mathf.Cos(angle) * magnitude, Mathf.Sin(angle) * magnitude);
     }
 
     private static float VectorAngle(Vector2 v)

@@ -348,8 +348,7 @@ public class BladeCollider
         // How far into the collision did blade 1 travel?
         float normDist = radius1 / (radius1 + radius2);
 
-        Vector3 collisionPt = blade1Pos + from1To2 * dist * normDist;
-        return collisionPt;
+        return blade1Pos + from1To2 * dist * normDist;
     }
 
     private bool IsScanning() {
