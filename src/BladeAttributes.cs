@@ -182,7 +182,7 @@ public class BladeAttributes
         // Regen grows with the square of time since the last hit. For example, half of
         // StaminaMaxTime gives 0.25 of the Stamina value, and full regen needs the whole
         // StaminaMaxTime.
-        float staminaPower = (float)Stamina * Mathf.Pow(Mathf.Min(1f, mTimeSinceHit / GameTuningValues.Instance.StaminaMaxTime), 2f);
+        float staminaPower = Stamina * Mathf.Pow(Mathf.Min(1f, mTimeSinceHit / GameTuningValues.Instance.StaminaMaxTime), 2f);
         // Regen never raises health above the cap. A value already above the cap is kept but
         // cannot grow.
         float maxHitPoints = Mathf.Max(k_healthCap, mHitPoints);
@@ -195,9 +195,9 @@ public class BladeAttributes
     {
         mTimeSinceHit = 0.0f;
 
-        float val = GameTuningValues.Instance.HitDamageMultiplier * damage;
+        float hitPointLoss = GameTuningValues.Instance.HitDamageMultiplier * damage;
 
-        mHitPoints -= val;
+        mHitPoints -= hitPointLoss;
         mSpiritDamage += spiritDamage;
 
         if (mSpiritDamage > 1f)
@@ -215,13 +215,13 @@ public class BladeAttributes
         // lerp(0.4, 0.8, 0.5) = 0.6.
         float damage = Mathf.Lerp(hitPower, hitPower * speed, k_speedDamageFactor);
         damage *= 1f - resist; //stability and defense can zero the damage
-        float val = GameTuningValues.Instance.HitDamageMultiplier * damage;
+        float hitPointLoss = GameTuningValues.Instance.HitDamageMultiplier * damage;
 
-        mHitPoints -= val;
+        mHitPoints -= hitPointLoss;
 
         // A heavy enough hit adds one spirit damage. Reaching 4 clamps it there and marks the
         // blade to explode.
-        if (val >= GameTuningValues.Instance.SpiritHitThreshold)
+        if (hitPointLoss >= GameTuningValues.Instance.SpiritHitThreshold)
         {
             mSpiritDamage += 1f;
             if (mSpiritDamage >= 4f)

@@ -256,7 +256,7 @@ public class BladeCollider
                             }
 
                             // The message is sent even when both damage values are zero.
-                            NetworkMessageManager.Instance.SendMessage(500, new BladeDamageMessage(
+                            NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.BLADE_DAMAGE_MESSAGE_ID, new BladeDamageMessage(
                                 localBlade.Id,
                                 activeBladeDamage,
                                 activeBladeBounceback,
@@ -285,7 +285,7 @@ public class BladeCollider
                     Vector3 from1To0 = blade1Pos - collisionPt;
                     // ImpactResist at 1 or above cancels the push completely; the factor never
                     // drops below zero.
-                    float impactResist = Mathf.Max(1.0f - (float)localBlade.Attributes.ImpactResist, 0.0f);
+                    float impactResist = Mathf.Max(1.0f - localBlade.Attributes.ImpactResist, 0.0f);
                     // The torque comes from the other top's speed, so a fast attacker spins up the
                     // top it hits.
                     float torque = perpLength2 * 0.5f;
@@ -294,7 +294,7 @@ public class BladeCollider
                 if (remoteBlade.GetState() == BeyBlade.BeyBladeState.ACTIVE)
                 {
                     Vector3 from2To0 = blade2Pos - collisionPt;
-                    float impactResist = Mathf.Max(1.0f - (float)remoteBlade.Attributes.ImpactResist, 0.0f);
+                    float impactResist = Mathf.Max(1.0f - remoteBlade.Attributes.ImpactResist, 0.0f);
 
                     float torque = perpLength1 * 0.5f;
                     remoteBlade.MoveComponent.AddImpactForce(from2To0 * perpLength2 * impactResist, from2To0 * torque * impactResist);
@@ -348,8 +348,7 @@ public class BladeCollider
         // How far into the collision did blade 1 travel?
         float normDist = radius1 / (radius1 + radius2);
 
-        Vector3 collisionPt = blade1Pos + from1To2 * dist * normDist;
-        return collisionPt;
+        return blade1Pos + from1To2 * dist * normDist;
     }
 
     private bool IsScanning() {
