@@ -5,7 +5,7 @@ using UnityEngine;
 public class AudioManager
 {
     /// <summary>
-    /// Declared here, but no shown code limits the cue count by it.
+    /// Declared here, but nothing limits the cue count by it.
     /// </summary>
     private const int k_CueLimit = 10;
 
@@ -76,41 +76,41 @@ public class AudioManager
 
     public void Update(float dTime)
     {
-        // cue1 walks the list and cue2 trails it as the previous node, so a finished cue can be
+        // cue walks the list and prevCue trails it as the previous node, so a finished cue can be
         // unlinked in one pass.
-        PlayingCue cue1 = mActiveCues;
-        PlayingCue cue2 = mActiveCues;
+        PlayingCue cue = mActiveCues;
+        PlayingCue prevCue = mActiveCues;
 
-        while (cue1 != null)
+        while (cue != null)
         {
-            cue1.Update(dTime);
+            cue.Update(dTime);
 
-            if (cue1.mState == PlayingCueState.Finished)
+            if (cue.mState == PlayingCueState.Finished)
             {
                 // remove from the active list
                 // add to inactive list
-                if (cue2 == cue1)
+                if (prevCue == cue)
                 {
-                    mActiveCues = cue1.mNext;
-                    cue1.mNext = mInactiveCues;    
-                    mInactiveCues = cue1;
+                    mActiveCues = cue.mNext;
+                    cue.mNext = mInactiveCues;    
+                    mInactiveCues = cue;
 
-                    cue2 = cue1 = mActiveCues;                          
+                    prevCue = cue = mActiveCues;                          
                 }
                 else
                 {
-                    cue2.mNext = cue1.mNext;
-                    cue1.mNext = mInactiveCues;    
-                    mInactiveCues = cue1;
+                    prevCue.mNext = cue.mNext;
+                    cue.mNext = mInactiveCues;    
+                    mInactiveCues = cue;
 
-                    // cue2 stays put because its successor was just replaced.
-                    cue1 = cue2.mNext;
+                    // prevCue stays put because its successor was just replaced.
+                    cue = prevCue.mNext;
                 }
             }
             else
             {
-                cue2 = cue1;
-                cue1 = cue1.mNext;
+                prevCue = cue;
+                cue = cue.mNext;
             }
         }
 
@@ -407,13 +407,13 @@ public class AudioManager
         private int mCurrentSuffle;
         private int mNumClipsPlayed;
         
-        public PlayingCue(GameObject mAudioParentObject)
+        public PlayingCue(GameObject audioParentObject)
         {
             mClipTime = new int[2];
             mClipIndex = new int[2];
             
             mAudioGameObject = new GameObject("AudioGameObject");
-            mAudioGameObject.transform.parent = mAudioParentObject.transform;
+            mAudioGameObject.transform.parent = audioParentObject.transform;
             mAudioSources = new AudioSource[2];
             mAudioSources[0] = mAudioGameObject.AddComponent<AudioSource>();
             mAudioSources[0].playOnAwake = false;
@@ -720,17 +720,17 @@ public class AudioManager
                                 float mult = 1.0f;
                                 if (mCue.mStartFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mStartFade;
+                                    mult = 1.0f / mCue.mStartFade;
                                 }
 
-                                vol = (float)mClipTime[which] * mult;
+                                vol = mClipTime[which] * mult;
                             }
                             else if (mClipTime[which] > (mCue.mClipDescs[clipIndex].mEnd - mCue.mClipDescs[clipIndex].mStart) - mCue.mEndFade)
                             {
                                 float mult = 1.0f;
                                 if (mCue.mEndFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mEndFade;
+                                    mult = 1.0f / mCue.mEndFade;
                                 }
 
                                 finished = true;
@@ -744,17 +744,17 @@ public class AudioManager
                                 float mult = 1.0f;
                                 if (mCue.mCrossFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mCrossFade;
+                                    mult = 1.0f / mCue.mCrossFade;
                                 }
 
-                                vol = (float)mClipTime[which] * mult;
+                                vol = mClipTime[which] * mult;
                             }
                             else if (mClipTime[which] > (mCue.mClipDescs[clipIndex].mEnd - mCue.mClipDescs[clipIndex].mStart) - mCue.mEndFade)
                             {
                                 float mult = 1.0f;
                                 if (mCue.mEndFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mEndFade;
+                                    mult = 1.0f / mCue.mEndFade;
                                 }
                                 
                                 finished = true;
@@ -768,17 +768,17 @@ public class AudioManager
                                 float mult = 1.0f;
                                 if (mCue.mCrossFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mCrossFade;
+                                    mult = 1.0f / mCue.mCrossFade;
                                 }
 
-                                vol = (float)mClipTime[which] * mult;
+                                vol = mClipTime[which] * mult;
                             }
                             else if (mClipTime[which] > (mCue.mClipDescs[clipIndex].mEnd - mCue.mClipDescs[clipIndex].mStart) - mCue.mCrossFade)
                             {
                                 float mult = 1.0f;
                                 if (mCue.mCrossFade > 0)
                                 {
-                                    mult = 1.0f / (float)mCue.mCrossFade;
+                                    mult = 1.0f / mCue.mCrossFade;
                                 }
 
                                 finished = true;
@@ -793,17 +793,17 @@ public class AudioManager
                             float mult = 1.0f;
                             if (mCue.mCrossFade > 0)
                             {
-                                mult = 1.0f / (float)mCue.mCrossFade;
+                                mult = 1.0f / mCue.mCrossFade;
                             }
 
-                            vol = (float)mClipTime[which] * mult;
+                            vol = mClipTime[which] * mult;
                         }
                         else if (mClipTime[which] > (mCue.mClipDescs[clipIndex].mEnd - mCue.mClipDescs[clipIndex].mStart) - mCue.mCrossFade)
                         {
                             float mult = 1.0f;
                             if (mCue.mCrossFade > 0)
                             {
-                                mult = 1.0f / (float)mCue.mCrossFade;
+                                mult = 1.0f / mCue.mCrossFade;
                             }
 
                             finished = true;
@@ -867,7 +867,7 @@ public class AudioManager
                 mAudioSources[which].clip = mCue.Clips[clipToPlay];
                 // AudioSource.time is in seconds, so mStart plus the offset in ms is scaled by
                 // 0.001.
-                mAudioSources[which].time = ((float)mCue.mClipDescs[clipToPlay].mStart + (float)time) * 0.001f;
+                mAudioSources[which].time = ((float)mCue.mClipDescs[clipToPlay].mStart + time) * 0.001f;
                 mAudioSources[which].Play();
 
             }
@@ -887,7 +887,7 @@ public class AudioManager
         }
 
         /// <summary>
-        /// No shown code calls this method.
+        /// Nothing calls this method.
         /// </summary>
         private AudioClip GetClipToPlay()
         {
