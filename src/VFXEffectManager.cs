@@ -268,16 +268,16 @@ public class VFXEffectManager
     /// </summary>
     public void DeactivateAttractor(int id)
     {
-        VFXAttractor attractorIter1 = null;
-        VFXAttractor attractorIter2 = null;
+        VFXAttractor attractorIter = null;
+        VFXAttractor prevAttractor = null;
         VFXEmitter emitterIter = null;
 
-        attractorIter1 = mActiveAttractors;
-        attractorIter2 = mActiveAttractors;
+        attractorIter = mActiveAttractors;
+        prevAttractor = mActiveAttractors;
 
-        while (attractorIter1 != null)
+        while (attractorIter != null)
         {
-            if (attractorIter1.mId == id)
+            if (attractorIter.mId == id)
             {
                 emitterIter = mActiveEmitters;
                 while (emitterIter != null)
@@ -290,29 +290,29 @@ public class VFXEffectManager
                     emitterIter = emitterIter.Next;
                 }
 
-                // attractorIter2 trails one node behind; equal iterators mean the match is the
+                // prevAttractor trails one node behind; equal iterators mean the match is the
                 // head, so the head pointer moves.
-                if (attractorIter1 != attractorIter2)
+                if (attractorIter != prevAttractor)
                 {
-                    attractorIter2.mNext = attractorIter1.mNext;
-                    ReturnVFXAttractor(attractorIter1);
-                    attractorIter1 = attractorIter2.mNext;
+                    prevAttractor.mNext = attractorIter.mNext;
+                    ReturnVFXAttractor(attractorIter);
+                    attractorIter = prevAttractor.mNext;
                 }
                 else
                 {
-                    attractorIter2 = attractorIter1.mNext;
-                    ReturnVFXAttractor(attractorIter1);
-                    attractorIter1 = attractorIter2;
-                    mActiveAttractors = attractorIter2;
+                    prevAttractor = attractorIter.mNext;
+                    ReturnVFXAttractor(attractorIter);
+                    attractorIter = prevAttractor;
+                    mActiveAttractors = prevAttractor;
                 }
                 break;
             }
             else
             {
-                attractorIter2 = attractorIter1;
+                prevAttractor = attractorIter;
             }
 
-            attractorIter1 = attractorIter1.mNext;
+            attractorIter = attractorIter.mNext;
         }
     }
 
@@ -476,53 +476,53 @@ public class VFXEffectManager
     }
 
     /// <summary>
-    /// Dead emitters are finished, unlinked and pooled in the same pass. emitterIter2 trails one
+    /// Dead emitters are finished, unlinked and pooled in the same pass. prevEmitter trails one
     /// node behind, and equal iterators mean the head is being removed.
     /// </summary>
     private void UpdateEmitters(float dtime)
     {
-        VFXEmitter emitterIter1 = null;
-        VFXEmitter emitterIter2 = null;
+        VFXEmitter emitterIter = null;
+        VFXEmitter prevEmitter = null;
 
-        emitterIter1 = mActiveEmitters;
-        emitterIter2 = mActiveEmitters;
+        emitterIter = mActiveEmitters;
+        prevEmitter = mActiveEmitters;
 
-        while (emitterIter1 != null)
+        while (emitterIter != null)
         {
-            emitterIter1.UpdateEmitter(dtime);
+            emitterIter.UpdateEmitter(dtime);
 
-            if (emitterIter1.IsAlive())
+            if (emitterIter.IsAlive())
             {
-                emitterIter2 = emitterIter1;
-                emitterIter1 = emitterIter1.Next;
+                prevEmitter = emitterIter;
+                emitterIter = emitterIter.Next;
             }
             else
             {
-                emitterIter1.Finish();
+                emitterIter.Finish();
 
                 // A finish callback that plays an effect pushes it in front of the head; the new
                 // emitters stay listed and the one before this emitter becomes its trailer.
-                if (emitterIter1 == emitterIter2 && mActiveEmitters != emitterIter1)
+                if (emitterIter == prevEmitter && mActiveEmitters != emitterIter)
                 {
-                    emitterIter2 = mActiveEmitters;
-                    while (emitterIter2.Next != emitterIter1)
+                    prevEmitter = mActiveEmitters;
+                    while (prevEmitter.Next != emitterIter)
                     {
-                        emitterIter2 = emitterIter2.Next;
+                        prevEmitter = prevEmitter.Next;
                     }
                 }
 
-                if (emitterIter1 != emitterIter2)
+                if (emitterIter != prevEmitter)
                 {
-                    emitterIter2.Next = emitterIter1.Next;
-                    ReturnEmitter(emitterIter1);
-                    emitterIter1 = emitterIter2.Next;
+                    prevEmitter.Next = emitterIter.Next;
+                    ReturnEmitter(emitterIter);
+                    emitterIter = prevEmitter.Next;
                 }
                 else
                 {
-                    emitterIter2 = emitterIter1.Next;
-                    ReturnEmitter(emitterIter1);
-                    emitterIter1 = emitterIter2;
-                    mActiveEmitters = emitterIter2;
+                    prevEmitter = emitterIter.Next;
+                    ReturnEmitter(emitterIter);
+                    emitterIter = prevEmitter;
+                    mActiveEmitters = prevEmitter;
                 }
             }
         }
@@ -727,11 +727,11 @@ public class VFXEffectManager
         if (!mMaterials.ContainsKey(finalName))
         {
             Material newMat;
-            Material iter = (Material)Resources.Load(name, typeof(Material));
+            Material sourceMat = (Material)Resources.Load(name, typeof(Material));
 
-            if (iter != null)
+            if (sourceMat != null)
             {
-                newMat = new Material(iter);
+                newMat = new Material(sourceMat);
                 newMat.name = finalName;
 
                 if (blendType == VFXEmitterDesc.VFXBlendType.Additive)
