@@ -78,9 +78,9 @@ public class FlyByCamera : BaseCamera
 		{
 			mAngle -= 360.0f;
 		}
-		Quaternion fyRot = new Quaternion();
-		fyRot.eulerAngles = new Vector3(0, mAngle, 0);
-		mTransform.rotation = fyRot;
+		Quaternion yawRot = new Quaternion();
+		yawRot.eulerAngles = new Vector3(0, mAngle, 0);
+		mTransform.rotation = yawRot;
 
 		Matrix4x4 tmat = new Matrix4x4();
 		tmat = mTransform.localToWorldMatrix;

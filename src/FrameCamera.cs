@@ -43,10 +43,10 @@ public class FrameCamera : BaseCamera
 	{
 		Vector3 center = Vector3.zero;
 		Vector3 fromOneToTwo = Vector3.zero;
-		float seperation = 0;
-		GetCenter(ref center, ref fromOneToTwo, ref seperation);
+		float separation = 0;
+		GetCenter(ref center, ref fromOneToTwo, ref separation);
 		
-		mTargetDist = CalculateCameraDistBasedOnTargetSeparation(seperation);
+		mTargetDist = CalculateCameraDistBasedOnTargetSeparation(separation);
 		
 		UpdateDist(dTime, center);
 		UpdateRotation(dTime, center, fromOneToTwo);

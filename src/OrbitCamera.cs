@@ -59,9 +59,9 @@ public class OrbitCamera : BaseCamera
 			mHeight = Mathf.Clamp(mHeight, 0.5f, 2.5f);
 		}
 		
-		Quaternion fyRot = new Quaternion();
-		fyRot.eulerAngles = new Vector3(0, mAngle, 0);
-		mTransform.rotation = fyRot;
+		Quaternion yawRot = new Quaternion();
+		yawRot.eulerAngles = new Vector3(0, mAngle, 0);
+		mTransform.rotation = yawRot;
 		
 		Matrix4x4 tmat = new Matrix4x4();
 		tmat = mTransform.localToWorldMatrix;

@@ -73,13 +73,13 @@ public class ShieldEffect : MonoBehaviour
 			
 
 			Matrix4x4 localWorld = Matrix4x4.TRS(mProjector.localPosition, mProjector.localRotation, Vector3.one);
-			Matrix4x4 l = Matrix4x4.Perspective(60f, 1f, 0.1f, 10f);
-			Matrix4x4 mat = localWorld * l ;
+			Matrix4x4 projection = Matrix4x4.Perspective(60f, 1f, 0.1f, 10f);
+			Matrix4x4 mat = localWorld * projection ;
 			
 			mMaterial.SetMatrix ("_ProjMat", mat);
 			
 			localWorld = Matrix4x4.TRS(mProjector.localPosition, mProjector.localRotation, new Vector3(sizeMult,sizeMult,sizeMult) );
-			mat = localWorld * l ;
+			mat = localWorld * projection ;
 			mMaterial.SetMatrix ("_RingProjMat", mat);
 
 			mMaterial.SetFloat( "_Brightness", outRadiusScale );
