@@ -38,9 +38,7 @@ public class Flicker : MonoBehaviour
         totalTime += Time.deltaTime;
         if (image != null || canvasGroup != null)
         {
-            float power = Power;
-            bool absoluteValue = AbsoluteValue;
-            float fbm = FractionalBrownianMotion.Sample(totalTime, Seed, Scale, Octaves, 0.5f, 2f, absoluteValue, Invert, power);
+            float fbm = FractionalBrownianMotion.Sample(totalTime, Seed, Scale, Octaves, 0.5f, 2f, AbsoluteValue, Invert, Power);
             float delta = maxValue - minValue;
             float value = minValue + fbm * delta;
             if (image != null)

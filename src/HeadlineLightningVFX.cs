@@ -82,7 +82,6 @@ public class LightningVFX
 	public void Update ()
 	{		
 		// Scale Pulse
-		float scale = 1f;
 		float scaleX = 1f;
 		// Only Y pulses, from 0.8 to 1.2; X keeps its current value.
 		float scaleY = 1f+ Mathf.Sin(angle)*0.2f;

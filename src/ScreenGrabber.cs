@@ -28,8 +28,6 @@ public class ScreenGrabber : MonoBehaviour
     {
         if (Input.GetKeyDown("r") && mState == 0)
         {
-            Camera cam = Camera.main;
-
             mRenderTexture = new RenderTexture(Screen.width, Screen.height, 24, RenderTextureFormat.ARGB32);
             mRenderTexture.Create();
             mCamera.targetTexture = mRenderTexture;
