@@ -98,8 +98,8 @@ public class LightningVFX
 	{
 		if (flickerTime < 0)
 		{
-			this.canvasGroup.alpha = Random.Range(0.6f, 1f);
-			flickerTime = 0.05f;
+			this.canvasGroup.alpha = Random.Range(MIN_ALPHA, MAX_ALPHA);
+			flickerTime = FLICKER_SPEED;
 		}
 		else
 		{
