@@ -82,7 +82,6 @@ public class LightningVFX
 	public void Update ()
 	{		
 		// Scale Pulse
-		float scale = 1f;
 		float scaleX = 1f;
 		// Only Y pulses, from 0.8 to 1.2; X keeps its current value.
 		float scaleY = 1f+ Mathf.Sin(angle)*0.2f;
@@ -99,8 +98,8 @@ public class LightningVFX
 	{
 		if (flickerTime < 0)
 		{
-			this.canvasGroup.alpha = Random.Range(0.6f, 1f);
-			flickerTime = 0.05f;
+			this.canvasGroup.alpha = Random.Range(MIN_ALPHA, MAX_ALPHA);
+			flickerTime = FLICKER_SPEED;
 		}
 		else
 		{
