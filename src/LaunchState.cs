@@ -7,7 +7,7 @@ public class LaunchState : BaseState
     private const float k_LauncherYPos = -0.1f;
     private const float k_LauncherZPos = -0.4f;
     private const float k_UVAnimSpeed = -1.73313f;
-    private const float k_LauncherArkDist = 32.0f;
+    private const float k_LauncherArcDist = 32.0f;
     private const float k_LauncherViewDistMax = 35.0f;
     private const float k_LauncherIntroAnimDuration = 0.6f;
     private const float k_LaunchLineIntroAnimDuration = 0.6f;
@@ -26,7 +26,7 @@ public class LaunchState : BaseState
     private GameObject mLauncher = null;
     private GameObject mLauncherObj = null;
     private GameObject mLauncherLine = null;
-    private Material mLaucherLineMat = null;
+    private Material mLauncherLineMat = null;
     private float mLaunchArcUVOffset = 0.0f;
     private float mLauncherViewDist = 0.0f;
     private float mLauncherViewDistAnimTime = 0.0f;
@@ -141,7 +141,7 @@ public class LaunchState : BaseState
                     mPlayingFlyBy = false;
                     BuildLauncherArc();
                     AudioManager.Instance.PlayCue("Audio/Cues/LauncherAppear", 400, true);
-                    mLaucherLineMat.SetFloat("_Dist", 0.0f);
+                    mLauncherLineMat.SetFloat("_Dist", 0.0f);
                     mLauncherViewDistAnimTime = 0.0f;
                     mAnimateLauncherState = 1;
                     StartMiniGame(false);
@@ -220,7 +220,7 @@ public class LaunchState : BaseState
             {
                 // The arc's mesh and line material were made for this launcher alone.
                 MonoBehaviour.Destroy(mLaunchArcRenderer.GetComponent<MeshFilter>().sharedMesh);
-                MonoBehaviour.Destroy(mLaucherLineMat);
+                MonoBehaviour.Destroy(mLauncherLineMat);
             }
             MonoBehaviour.Destroy(mLauncher);
             mLauncher = null;
@@ -382,7 +382,7 @@ public class LaunchState : BaseState
             }
             // Later rounds reset the launch line to zero length and leave state 0. FadeInComplete
             // then sets state 1 when the fade ends.
-            mLaucherLineMat.SetFloat("_Dist", 0.0f);
+            mLauncherLineMat.SetFloat("_Dist", 0.0f);
             mLauncherViewDistAnimTime = 0.0f;
             mAnimateLauncherState = 0;
             mPlayingFlyBy = false;
@@ -485,8 +485,8 @@ public class LaunchState : BaseState
         // about 114.6 degrees of yaw around the camera direction.
         float angle = localAngle * 4.0f * Mathf.Rad2Deg;
         rot.eulerAngles = new Vector3(0, angle, 0);
-        Vector3 localAngleVector = rot * camDir;
-        localBlade.MoveComponent.Launch(camPos, localAngleVector, 50.0f);
+        Vector3 launchDir = rot * camDir;
+        localBlade.MoveComponent.Launch(camPos, launchDir, 50.0f);
 
 		float minHP = 0.865f;
 
@@ -517,8 +517,8 @@ public class LaunchState : BaseState
         remoteBlade.SetState(BeyBlade.BeyBladeState.ACTIVE);
         angle = remoteAngle * 4.0f * Mathf.Rad2Deg;
         rot.eulerAngles = new Vector3(0, angle, 0);
-        localAngleVector = rot * camDir;
-        remoteBlade.MoveComponent.Launch(camPos, localAngleVector, 50.0f);
+        launchDir = rot * camDir;
+        remoteBlade.MoveComponent.Launch(camPos, launchDir, 50.0f);
         remoteBlade.Attributes.SetHitPoints(minHP + ((1.0f - minHP) * remotePower));
         if (remotePower < 0.05f)
         {
@@ -589,13 +589,13 @@ public class LaunchState : BaseState
             if (mLauncherViewDistAnimTime >= k_LaunchLineIntroAnimDuration)
             {
                 // The shader's _Dist grows from 0 to 35 over 0.6 s and then stays at its maximum.
-                mLaucherLineMat.SetFloat("_Dist", k_LauncherViewDistMax);
+                mLauncherLineMat.SetFloat("_Dist", k_LauncherViewDistMax);
                 mAnimateLauncherState = 3;
             }
             else
             {
                 float t = mLauncherViewDistAnimTime / k_LaunchLineIntroAnimDuration;
-                mLaucherLineMat.SetFloat("_Dist", k_LauncherViewDistMax * t);
+                mLauncherLineMat.SetFloat("_Dist", k_LauncherViewDistMax * t);
             }
         }
         else if (mAnimateLauncherState == 3)
@@ -626,64 +626,64 @@ public class LaunchState : BaseState
         // Subtracting yOffset makes the curve start at y = 0.
         float endAngle = 1.75f * Mathf.PI;
         float arcAngle = endAngle - startAngle;
-        float arcDist = k_LauncherArkDist;
+        float arcDist = k_LauncherArcDist;
 
         // The launcher prefab is expected to have the body as child 0, the line as child 1, and
         // the prism under child 2.
         mLauncherObj = mLauncher.transform.GetChild(0).gameObject;
         mLauncherLine = mLauncher.transform.GetChild(1).gameObject;
-        MeshFilter[] mf = mLauncherLine.GetComponents<MeshFilter>();
-        MeshRenderer[] mr = mLauncherLine.GetComponents<MeshRenderer>();
+        MeshFilter[] meshFilters = mLauncherLine.GetComponents<MeshFilter>();
+        MeshRenderer[] meshRenderers = mLauncherLine.GetComponents<MeshRenderer>();
 
-        if (mf != null && mf.Length > 0 && mr != null && mr.Length > 0)
+        if (meshFilters != null && meshFilters.Length > 0 && meshRenderers != null && meshRenderers.Length > 0)
         {
             Vector3[] vertices = new Vector3[segmentCount * 4];
             Vector2[] uvs = new Vector2[segmentCount * 4];
             int[] indices = new int[segmentCount * 6];
-            mf[0].sharedMesh = new Mesh();
+            meshFilters[0].sharedMesh = new Mesh();
 
             float yOffset = Mathf.Sin(startAngle) * radius;
-            float deltaAngle = arcAngle / (float)segmentCount;
-            float deltaZOffset = arcDist / (float)segmentCount;
+            float deltaAngle = arcAngle / segmentCount;
+            float deltaZOffset = arcDist / segmentCount;
             // The width narrows from 2.0 to 0.5 (a change of -0.0375 per segment) while z moves
             // forward 0.8 per segment, out to 32 in total.
-            float deltaWidth = (maxArcDistScale - minArcDistScale) / (float)segmentCount;
+            float deltaWidth = (maxArcDistScale - minArcDistScale) / segmentCount;
 
             int index = 0;
             int vert = 0;
             for (int i = 0; i < segmentCount; ++i)
             {
-                AddPolygon(vertices, uvs, indices, ref index, ref vert, (float)i,
-                    (minArcDistScale + (float)i * deltaWidth), (minArcDistScale + (float)(i+1) * deltaWidth),
-                    (Mathf.Sin((float)(i) * deltaAngle + startAngle) * radius - yOffset),
-                    (Mathf.Sin((float)(i + 1) * deltaAngle + startAngle) * radius - yOffset),
-                    (deltaZOffset * (float)(i)), (deltaZOffset * (float)(i + 1)));
+                AddPolygon(vertices, uvs, indices, ref index, ref vert, i,
+                    (minArcDistScale + i * deltaWidth), (minArcDistScale + (i+1) * deltaWidth),
+                    (Mathf.Sin(i * deltaAngle + startAngle) * radius - yOffset),
+                    (Mathf.Sin((i + 1) * deltaAngle + startAngle) * radius - yOffset),
+                    (deltaZOffset * i), (deltaZOffset * (i + 1)));
             }
 
-            mf[0].sharedMesh.vertices = vertices;
-            mf[0].sharedMesh.uv = uvs;
-            mf[0].sharedMesh.SetIndices(indices, MeshTopology.Triangles, 0);
+            meshFilters[0].sharedMesh.vertices = vertices;
+            meshFilters[0].sharedMesh.uv = uvs;
+            meshFilters[0].sharedMesh.SetIndices(indices, MeshTopology.Triangles, 0);
 
-            mLaunchArcRenderer = mr[0];
-            mr[0].sharedMaterial = Resources.Load<Material>("LaunchAssets/LaunchLine");
-            mLaucherLineMat = mr[0].material;
+            mLaunchArcRenderer = meshRenderers[0];
+            meshRenderers[0].sharedMaterial = Resources.Load<Material>("LaunchAssets/LaunchLine");
+            mLauncherLineMat = meshRenderers[0].material;
 
             BladeLayer primaryLayer = BladeManager.Instance.GetLocalBlade().Top.GetComponent<BladeLayer>();
-            mr[0].sharedMaterial.SetColor("_MainColor", primaryLayer.PrimaryColor);
+            meshRenderers[0].sharedMaterial.SetColor("_MainColor", primaryLayer.PrimaryColor);
         }
 
         Cubemap arenaEnvMap = ArenaManager.Instance.GetArenaDescs()[ArenaManager.Instance.GetCurrentArena()].ArenaEnveMap;
         GameObject prism = mLauncher.transform.GetChild(2).GetChild(0).gameObject;
-        mr = prism.GetComponents<MeshRenderer>();
-        if(mr != null && mr.Length > 0)
+        meshRenderers = prism.GetComponents<MeshRenderer>();
+        if(meshRenderers != null && meshRenderers.Length > 0)
         {
-            for(int i=0; i<mr.Length; ++i)
+            for(int i=0; i<meshRenderers.Length; ++i)
             {
                 // Reading materials gives per-renderer copies, so every prism material gets the
                 // current arena's environment map.
-                for(int j=0; j<mr[i].materials.Length; ++j)
+                for(int j=0; j<meshRenderers[i].materials.Length; ++j)
                 {
-                    mr[i].materials[j].SetTexture("_CubeTex", arenaEnvMap);
+                    meshRenderers[i].materials[j].SetTexture("_CubeTex", arenaEnvMap);
                 }
             }
         }
