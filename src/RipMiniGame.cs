@@ -181,15 +181,15 @@ public class RipMiniGame : DialogController
 		// Spreads CellCount cells evenly over a 97 degree fan centred on zero. With 29 cells each
 		// step is 97/28, about 3.46 degrees, from -48.5 to +48.5. CellCount must be above 1 or
 		// this divides by zero.
-		float cellStep = arc / ((float)CellCount - 1.0f);
+		float cellStep = arc / (CellCount - 1.0f);
 
 		for (int i = 0; i < CellCount; i++)
 		{
-			GameObject go = (GameObject)Instantiate (CellTemplate);
+			GameObject go = Instantiate (CellTemplate);
 			// false keeps the template's local layout under the shared parent instead of keeping
 			// world position.
 			go.transform.SetParent(CellTemplate.transform.parent, false);
-			float angle = (cellStep) * (float)i - (arc/2f);
+			float angle = (cellStep) * i - (arc/2f);
 			RectTransform rt = go.GetComponent<RectTransform>();
 			rt.localEulerAngles = new Vector3 (0, 0, angle);
 
@@ -429,7 +429,7 @@ public class RipMiniGame : DialogController
 		LaunchState state = GameStateManager.Instance.GetCurrentState() as LaunchState;
 
 		// dt here counts sprite frames at SEQUENCE_FPS, not seconds.
-		float dt = Time.deltaTime * (float)SEQUENCE_FPS;
+		float dt = Time.deltaTime * SEQUENCE_FPS;
 
 		circleFrame = (circleFrame + dt) % electricCircleFrames.Length;
 		leftBallFrame = (leftBallFrame + dt) % electricBallFrames.Length;
@@ -576,10 +576,10 @@ public class RipMiniGame : DialogController
 				}
 
 				// The marker leaves a fading trail of four cells behind it at full brightness.
-				SetIndicator (position, -4, CELL_INTRO_START);
+				SetIndicator (position, -4, 0.1f);
 				SetIndicator (position, -3, 0.2f);
 				SetIndicator (position, -2, 0.4f);
-				SetIndicator (position, -1, FADE_TIME);
+				SetIndicator (position, -1, 0.6f);
 				SetIndicator (position, 0, 1.0f);
 
 			
@@ -632,11 +632,11 @@ public class RipMiniGame : DialogController
 					{
 						float sectionPosition = (position * 2.0f) % 1.0f;
 						
-						float w = (8.0f / (float)CellCount);
+						float w = (8.0f / CellCount);
 						
 						if (sectionPosition < w)
 						{
-							TapNow.alpha = (float)sectionPosition / w;
+							TapNow.alpha = sectionPosition / w;
 						}
 						else
 						if (sectionPosition > (1.0f - w))
@@ -718,9 +718,7 @@ public class RipMiniGame : DialogController
 		float adjustedPosition = position < 0.5f ? position * 2.0f : 1.0f - (position - 0.5f) * 2.0f;
 		
 		// At exactly position 0.5, adjustedPosition is 1, which is the last cell.
-		int closestIndex = Mathf.Min(Mathf.FloorToInt(adjustedPosition * CellCount), CellCount - 1);
-
-		return closestIndex;
+		return Mathf.Min(Mathf.FloorToInt(adjustedPosition * CellCount), CellCount - 1);
 	}
 
 	public void Tap()
@@ -878,10 +876,10 @@ public class RipMiniGame : DialogController
 			if (animating)
 			{
 				animateTimer += Time.deltaTime;
-				flicker.MinValue = Mathf.Pow(Mathf.Clamp01(animateTimer / 0.5f), 4);
+				flicker.MinValue = Mathf.Pow(Mathf.Clamp01(animateTimer / CELL_ANIMATION_TIME), 4);
 				flicker.MaxValue = 1.0f;
 
-				if (animateTimer >= 0.5f)
+				if (animateTimer >= CELL_ANIMATION_TIME)
 				{
 					animating = false;
 				}
@@ -890,7 +888,7 @@ public class RipMiniGame : DialogController
 			if (missTimer > 0.0f)
 			{
 				missTimer -= Time.deltaTime;
-				highlight.color = new Color(1,(int)43 / 255.0f,(int)31 / 255.0f, Mathf.Clamp01(missTimer / FADE_TIME));
+				highlight.color = new Color(1,43 / 255.0f,31 / 255.0f, Mathf.Clamp01(missTimer / FADE_TIME));
 			}
 			else
 			if (hitTimer > 0.0f)
