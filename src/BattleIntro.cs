@@ -122,8 +122,8 @@ public class BattleIntro : BaseState {
 				);
 
 				Vector3 camAt = Vector3.Lerp(
-					new Vector3(0, k_ZoomTime, 0),
-					new Vector3(0, k_ZoomTime, 1),
+					new Vector3(0, .2f, 0),
+					new Vector3(0, .2f, 1),
 					t
 				);							
 
@@ -148,7 +148,7 @@ public class BattleIntro : BaseState {
                 if (spiritRight != null) {
                     spiritRight.FadeOut(1f);
                 }
-				UIManager.Instance.FadeOut(true, true, 1, (UIManager.FadeCompleteDelegate) FadeOutComplete);
+				UIManager.Instance.FadeOut(true, true, 1, FadeOutComplete);
 			} 
 		}
 	
@@ -196,13 +196,13 @@ public class BattleIntro : BaseState {
 		
 		CameraManager.Instance.SetCamera(BaseCamera.CameraType.LOOKAT,
 			null, null, 0, new Vector3(0, .5f, -.8f),
-			new Vector3(0, k_ZoomTime, 0)			
+			new Vector3(0, .2f, 0)			
 		);
 
 		// Held in Finsihed so Update does nothing until the fade-in callback sets Enter.
 		mState = BattleIntro.IntroState.Finsihed;
         stadiumLights = EffectManager.Instance.PlayEffect("VFX/UI/StadiumLights");
-        UIManager.Instance.FadeIn(true, true, 0, (UIManager.FadeCompleteDelegate) FadeInComplete);
+        UIManager.Instance.FadeIn(true, true, 0, FadeInComplete);
 	}
 
 	public override void EndState () {
@@ -250,7 +250,7 @@ public class BattleIntro : BaseState {
 	/// </summary>
 	Vector3 EaseEnd(Vector3 startVal, Vector3 endVal, float t, float duration) {
 		
-		float t2 = t / duration;
-		return Vector3.Lerp(startVal, endVal, Mathf.Pow(t2, 2f));
+		float progress = t / duration;
+		return Vector3.Lerp(startVal, endVal, Mathf.Pow(progress, 2f));
 	}
 }

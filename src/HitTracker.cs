@@ -54,7 +54,7 @@ public class HitTracker : MonoBehaviour {
 		float intro = (ANIMATION_DELAY - ANIMATE_IN);
 		if (showIntro && counter > intro) {
 			float t = 1 - (counter - intro)/ANIMATE_IN;
-			float scale = ANIMATION_DELAY - (Mathf.Pow(t, 2) * 0.2f);
+			float scale = 1.2f - (Mathf.Pow(t, 2) * 0.2f);
 			canvas.alpha = 1 - Mathf.Pow(1-t, 4);
 			text.rectTransform.localScale = new Vector3(scale,scale,1f);
 		} else if (counter < ANIMATE_IN) {

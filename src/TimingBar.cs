@@ -72,7 +72,7 @@ public class TimingBar : Minigame {
 			if (i >= MaxPosition) index += MaxCells;
 			// The max cell goes into the list just before cell MaxPosition, so list index
 			// MaxPosition is the perfect cell and the list holds CellCount + 1 entries.
-			if (i == MaxPosition) cells.Add(new Cell(MaxCell, 1.0f, (float)i / total, 0));
+			if (i == MaxPosition) cells.Add(new Cell(MaxCell, 1.0f, i / total, 0));
 
 			int distance = i - MaxPosition;
 			float power = 0.5f;
@@ -83,13 +83,13 @@ public class TimingBar : Minigame {
 			GameObject cellObject = GameObject.Instantiate(CellTemplate);
 			cellObject.transform.SetParent(CellTemplate.transform.parent, false);
 			
-			float offset = ((float)index) * CellOffset;
+			float offset = index * CellOffset;
 			RectTransform rect = cellObject.GetComponent<RectTransform>();
 			rect.localPosition = new Vector3(offset, 0.0f, 0.0f);
 
 			// Distance is negative before the max cell and starts at 1 after it, so only the max
 			// cell has Distance 0.
-			cells.Add(new Cell(cellObject, power, (float)index / total, distance >= 0 ? distance + 1 : distance));
+			cells.Add(new Cell(cellObject, power, index / total, distance >= 0 ? distance + 1 : distance));
 		}
 		CellTemplate.SetActive(false);
 	}
@@ -190,8 +190,8 @@ public class TimingBar : Minigame {
 
 			if (!hit) {
 				LateFeedback.SetActive(true);
-				// With no lit cell the score falls back to 0.25, the value of DECAY_TIME.
-				score = DECAY_TIME;
+				// With no lit cell the score falls back to 0.25.
+				score = 0.25f;
 			}
 		}
 	}

@@ -83,7 +83,7 @@ public class TimingRing : Minigame {
 		
 		// The game starts halfway through the intro spin, so the ring shrinks while still
 		// rotating.
-		if (introTimer > FLICKER_START) {
+		if (introTimer > GAME_START) {
 			if (!clicked) {
 				time += Time.deltaTime;
 			
@@ -103,10 +103,10 @@ public class TimingRing : Minigame {
 				}
 				Indicator.transform.localScale = new Vector3(scale, scale, scale);
 
-				float scaledRatio = Mathf.Min(1.0f, ratio);
-				scaledRatio = Mathf.Pow(scaledRatio, OpacitySpeed);
+				float opacity = Mathf.Min(1.0f, ratio);
+				opacity = Mathf.Pow(opacity, OpacitySpeed);
 				Color color = Indicator.color;
-				Indicator.color = new Color(color[0], color[1], color[2], scaledRatio);
+				Indicator.color = new Color(color[0], color[1], color[2], opacity);
 
 				// Scale reaches 0 when time reaches TotalTime, which counts as an automatic, late
 				// tap.
