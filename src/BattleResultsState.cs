@@ -65,7 +65,7 @@ public class BattleResultsState : BaseState {
 				mDialogShown = true;
 				
 				if(MatchManager.Instance.MatchIsOver()) {
-					UIManager.Instance.FadeOut(true, false, 1f, (UIManager.FadeCompleteDelegate)FadeOutComplete);
+					UIManager.Instance.FadeOut(true, false, 1f, FadeOutComplete);
 				} else {
 					// so if there is a round rematch, play intro music
 					MusicManager.Instance.Play("Theme_BattleRoundIntro", true);					
@@ -107,7 +107,7 @@ public class BattleResultsState : BaseState {
         // before Init, which may read it.
         MatchResultModel.Instance.Init();		
         GameObject prefab = Resources.Load("Scenes/MatchResults") as GameObject;
-        GameObject sceneObj = GameObject.Instantiate(prefab) as GameObject;	
+        GameObject sceneObj = GameObject.Instantiate(prefab);	
 		scene = sceneObj.GetComponent<MatchResults>();
 		MatchResultModel.Instance.results = scene;
 		scene.Init();

@@ -76,8 +76,8 @@ public class MatchResultsDialog : DialogController
 
         // Blade 0 is rebuilt from the local blade and blade 1 from the remote one, with the same
         // parts and levels, before the battle intro starts.
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(0, topPart, middlePart, bottomPart, topLevel, middleLevel, bottomLevel), true);
-        NetworkMessageManager.Instance.SendMessage(100, new CreateBladeMessage(1, remoteTopPart, remoteMiddlePart, remoteBottomPart, remoteTopLevel, remoteMiddleLevel, remoteBottomLevel), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageBase.MessageTypes.CREATE_BLADE, new CreateBladeMessage(0, topPart, middlePart, bottomPart, topLevel, middleLevel, bottomLevel), true);
+        NetworkMessageManager.Instance.SendMessage(NetworkMessageBase.MessageTypes.CREATE_BLADE, new CreateBladeMessage(1, remoteTopPart, remoteMiddlePart, remoteBottomPart, remoteTopLevel, remoteMiddleLevel, remoteBottomLevel), true);
         GameStateManager.Instance.SwitchToState(BaseState.StateType.BATTLEINTRO, 0);
     }
 	

@@ -38,7 +38,7 @@ public class SpiritThumbsController : MonoBehaviour
         GameObject thumbPrefab = Resources.Load( "UI/SpiritThumbs/" + id ) as GameObject;
         if( thumbPrefab != null )
         {
-            thumb = (GameObject)GameObject.Instantiate( thumbPrefab );
+            thumb = GameObject.Instantiate( thumbPrefab );
             thumb.transform.SetParent( thumbContainer.transform );
             thumb.transform.localScale = thumbContainer.transform.localScale;
             thumb.transform.localPosition = new Vector3( 0, 0, 0 );
@@ -113,15 +113,15 @@ public class SpiritThumbsController : MonoBehaviour
     {
         if( _animate && !_open )
         {
-            float scale = basePanelTween.Update();
-            basePanel.transform.localScale = new Vector3( scale, scale, 1f );
+            float panelScale = basePanelTween.Update();
+            basePanel.transform.localScale = new Vector3( panelScale, panelScale, 1f );
             if( basePanelTween.HasStarted )
             {
                 basePanel.GetComponent<CanvasGroup>().alpha = 1f;
             }
 
-            float scale2 = thumbTween.Update();
-            thumbContainer.transform.localScale = new Vector3( scale2, scale2, 1f );
+            float thumbScale = thumbTween.Update();
+            thumbContainer.transform.localScale = new Vector3( thumbScale, thumbScale, 1f );
             // Each container stays transparent until its tween starts, hiding the small start
             // scale during the delay.
             if( thumbTween.HasStarted )
