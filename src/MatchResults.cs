@@ -140,14 +140,14 @@ public class MatchResults : MonoBehaviour
         // Tweens only exist after Open, so Update must not touch them before then.
         if (_open)
         {
-            float btZ = bladeTween.Update();
-            model.CurrentBeyBlade.SetPosition(new Vector3(bladeX, bladeY, btZ));
+            float bladeZ = bladeTween.Update();
+            model.CurrentBeyBlade.SetPosition(new Vector3(bladeX, bladeY, bladeZ));
 
-            float gtZ = glowTween.Update();
-            activeGlow.transform.localPosition = new Vector3(glowX, glowY, gtZ);
+            float glowZ = glowTween.Update();
+            activeGlow.transform.localPosition = new Vector3(glowX, glowY, glowZ);
 
-            float stZ = stadiumTween.Update();
-            stadium.transform.localPosition = new Vector3(0, 0, stZ);
+            float stadiumZ = stadiumTween.Update();
+            stadium.transform.localPosition = new Vector3(0, 0, stadiumZ);
         }
 
         float w = Screen.width;
@@ -155,9 +155,9 @@ public class MatchResults : MonoBehaviour
         // The fog is pinned below the screen at depth 5: the point at half width and twice the
         // screen height under the bottom edge, recomputed each frame so it follows resolution
         // changes.
-        Vector3 pp = Camera.main.ScreenToWorldPoint(new Vector3(w / 2, -h * 2, 5));
-        fogDefeat.gameObject.transform.localPosition = new Vector3(pp.x , pp.y ,pp.z );
-        fogVictory.gameObject.transform.localPosition = new Vector3(pp.x , pp.y ,pp.z );
+        Vector3 fogPosition = Camera.main.ScreenToWorldPoint(new Vector3(w / 2, -h * 2, 5));
+        fogDefeat.gameObject.transform.localPosition = new Vector3(fogPosition.x , fogPosition.y ,fogPosition.z );
+        fogVictory.gameObject.transform.localPosition = new Vector3(fogPosition.x , fogPosition.y ,fogPosition.z );
     }
 
     public bool IsOpen

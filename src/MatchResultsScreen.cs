@@ -45,8 +45,8 @@ public class MatchResultsScreen : MonoBehaviour {
 
         // The panel starts at the balance minus this match's coins, and Update sets it to the full
         // balance once CURRENCY_DELAY runs out.
-        int dispalyCoins = PlayerSaveDataManager.Instance.GetNumPoints() - model.Coins;
-        currencyPanel.Init(dispalyCoins);
+        int displayCoins = PlayerSaveDataManager.Instance.GetNumPoints() - model.Coins;
+        currencyPanel.Init(displayCoins);
 
         // Each bonus panel is given the total including the bonus, plus the bonus alone.
         coinBonusPanel.Init(model.Coins + model.BonusCoins, model.BonusCoins);

@@ -255,13 +255,13 @@ public class SpiritMiniGame : DialogController
 		float min = angle-12f;
 		float max = angle+12f;
 
-		int num = 0;
+		int liveTargets = 0;
 
 		foreach(Target target in targets)
 		{
 			if(target.State != State.Inactive)
 			{
-				num++;
+				liveTargets++;
 			}
 
 			target.Update(min, max);
@@ -269,7 +269,7 @@ public class SpiritMiniGame : DialogController
 
 		// A new target is spawned only once every target is back to Inactive, so at most one
 		// target is ever live.
-		if(num == 0)
+		if(liveTargets == 0)
 		{
 			targets[UnityEngine.Random.Range(0, targets.Count)].
 				Activate(min, max);

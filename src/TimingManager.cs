@@ -91,7 +91,7 @@ public class TimingManager
 			tokens.Pop();
 		}
 		var newTimeMultiplierTargetValue = tokens.Count == 0 ? 1.0f : tokens.Peek().Multiplier;
-		var newMTimeMultiplierTargetValue = tokens.Count == 0 ? 1.0f : tokens.Peek().TransitionSpeed;
+		var newTransitionSpeed = tokens.Count == 0 ? 1.0f : tokens.Peek().TransitionSpeed;
 
 		if(mCurrentTarget != newTimeMultiplierTargetValue)
 		{
@@ -100,7 +100,7 @@ public class TimingManager
 			mTimeMultiplierTransitionTime = 0.0f;
 			// Duration grows with the size of the change. E.g. going from 1.0 to 0.25 with speed 1
 			// takes 0.75 s, and with speed 2 takes 1.5 s.
-			mTimeMultiplierTransitionLength = Mathf.Abs( newTimeMultiplierTargetValue - mCurrentTarget ) * newMTimeMultiplierTargetValue;
+			mTimeMultiplierTransitionLength = Mathf.Abs( newTimeMultiplierTargetValue - mCurrentTarget ) * newTransitionSpeed;
 			// Too short a transition to blend over takes the target at once.
 			if (mTimeMultiplierTransitionLength <= 0.001f) mTimeMultiplier = newTimeMultiplierTargetValue;
 			mCurrentTarget = newTimeMultiplierTargetValue;
