@@ -63,23 +63,23 @@ public class BattleDialog : DialogController
         // buttons in, instead of assuming they are already visible.
         wasShowingButtons = false;
 
-        BeyBlade LocalBlade = BladeManager.Instance.GetLocalBlade();
+        BeyBlade localBlade = BladeManager.Instance.GetLocalBlade();
         RoundTime.text = "90";
         RoundText.text = Translator.Instance.Token("battle_round") + " " + MatchManager.Instance.GetCurrentRound();
-        Player1.text = LocalBlade.Top.Level.ToString();
+        Player1.text = localBlade.Top.Level.ToString();
 
-        BeyBlade RemoteBlade = BladeManager.Instance.GetRemoteBlade();
-        Player2.text = RemoteBlade.Top.Level.ToString();
+        BeyBlade remoteBlade = BladeManager.Instance.GetRemoteBlade();
+        Player2.text = remoteBlade.Top.Level.ToString();
 
         // A null camera means no override, so the camera manager uses its automatic camera. Keys
         // are both the dropdown labels and the lookup keys in SwitchCamera, so renaming one breaks
         // the other.
         cameras["Auto"] = null;
-        cameras["Follow"] = SetupCamera<FollowCamera>(LocalBlade.transform, null, new Vector3(4, 3, 0), Vector3.zero);
-        cameras["Follow Behind"] = SetupCamera<FollowBehindCamera>(LocalBlade.transform, null, new Vector3(3, 2, 0), Vector3.zero);
-        cameras["Frame"] = SetupCamera<FrameCamera>(LocalBlade.transform, RemoteBlade.transform, new Vector3(0.5f, 0, 0), Vector3.zero);
-        cameras["1st Person"] = SetupCamera<FirstPersonCamera>(LocalBlade.CenterEmitter, RemoteBlade.CenterEmitter, new Vector3(1.5f, 0.75f, 0f), new Vector3(7, 3.5f, 0));
-        cameras["Top Down"] = SetupCamera<TopDownCamera>(LocalBlade.CenterEmitter, RemoteBlade.CenterEmitter, new Vector3(0f, 20, 0f), Vector3.zero);
+        cameras["Follow"] = SetupCamera<FollowCamera>(localBlade.transform, null, new Vector3(4, 3, 0), Vector3.zero);
+        cameras["Follow Behind"] = SetupCamera<FollowBehindCamera>(localBlade.transform, null, new Vector3(3, 2, 0), Vector3.zero);
+        cameras["Frame"] = SetupCamera<FrameCamera>(localBlade.transform, remoteBlade.transform, new Vector3(0.5f, 0, 0), Vector3.zero);
+        cameras["1st Person"] = SetupCamera<FirstPersonCamera>(localBlade.CenterEmitter, remoteBlade.CenterEmitter, new Vector3(1.5f, 0.75f, 0f), new Vector3(7, 3.5f, 0));
+        cameras["Top Down"] = SetupCamera<TopDownCamera>(localBlade.CenterEmitter, remoteBlade.CenterEmitter, new Vector3(0f, 20, 0f), Vector3.zero);
         
         // Options follow the order the entries were added, so index 0 is "Auto", which matches a
         // null override at start.

@@ -75,22 +75,22 @@ public class HitTracker : MonoBehaviour {
 			return;
 		}
 
-		float HP = blade.Attributes.GetHitPoints();
-		if (lastHitPoints.HasValue && HP < lastHitPoints.Value) {
+		float hitPoints = blade.Attributes.GetHitPoints();
+		if (lastHitPoints.HasValue && hitPoints < lastHitPoints.Value) {
 			// Fractional hit points are shown as whole points: a drop of 0.123 adds 12.
-			damage += Mathf.FloorToInt((lastHitPoints.Value - HP)*100);
+			damage += Mathf.FloorToInt((lastHitPoints.Value - hitPoints)*100);
 			counter = ANIMATION_DELAY;
 		}
-		lastHitPoints = HP;
+		lastHitPoints = hitPoints;
 
-		float BP = 1 - blade.Attributes.GetSpiritDamage();
-		if (lastBurstHitPoints.HasValue && BP < lastBurstHitPoints.Value) {
+		float burstHitPoints = 1 - blade.Attributes.GetSpiritDamage();
+		if (lastBurstHitPoints.HasValue && burstHitPoints < lastBurstHitPoints.Value) {
 			// The burst number is shown without the intro pop.
 			firstBurst = burstDamage == 0;
-			burstDamage += Mathf.FloorToInt((lastBurstHitPoints.Value - BP)*100);
+			burstDamage += Mathf.FloorToInt((lastBurstHitPoints.Value - burstHitPoints)*100);
 			burstCounter = ANIMATION_DELAY;
 		}
-		lastBurstHitPoints = BP;
+		lastBurstHitPoints = burstHitPoints;
 
 		if (counter > 0) {
 			counter -= Time.deltaTime;

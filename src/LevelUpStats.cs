@@ -38,14 +38,14 @@ public class LevelUpStats : MonoBehaviour
 
 		// The bonus is taken for the next level, Level + 1. Each gain is the base stat times 0.1
 		// times that bonus; for example, Attack 50 with a bonus of 2 gives 10.
-		float level_multiplier = PlayerSaveDataManager.GetLevelBonus(newPart.Level + 1);
+		float levelMultiplier = PlayerSaveDataManager.GetLevelBonus(newPart.Level + 1);
 
-		float attackValue = newPart.Attack * 0.1f * level_multiplier;
-		float defenseValue = newPart.Defense * 0.1f * level_multiplier;
-		float staminaValue = newPart.Stamina * 0.1f * level_multiplier;
-		float weightValue = newPart.Weight * 0.1f * level_multiplier;
-		float agilityValue = newPart.Agility * 0.1f * level_multiplier;
-		float burstValue = newPart.Burst * 0.1f * level_multiplier;
+		float attackValue = newPart.Attack * 0.1f * levelMultiplier;
+		float defenseValue = newPart.Defense * 0.1f * levelMultiplier;
+		float staminaValue = newPart.Stamina * 0.1f * levelMultiplier;
+		float weightValue = newPart.Weight * 0.1f * levelMultiplier;
+		float agilityValue = newPart.Agility * 0.1f * levelMultiplier;
+		float burstValue = newPart.Burst * 0.1f * levelMultiplier;
 
 		attackStats.Init(newPart.AttackAmount, attackValue);
 		defenseStats.Init(newPart.DefenseAmount, defenseValue);
