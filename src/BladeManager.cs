@@ -332,7 +332,7 @@ public class BladeManager
 	public BeyBlade CreateBeyBlade(int id, bool isLocal, BladeDescription description)
 	{
 		// New tops start INACTIVE, and they are not stored in either slot here.
-		GameObject bladeObj = (GameObject)GameObject.Instantiate(mBeyBladeHolder);
+		GameObject bladeObj = GameObject.Instantiate(mBeyBladeHolder);
 		
 		BeyBlade blade = bladeObj.GetComponent<BeyBlade>();
 		blade.Initialize(id, isLocal, description);
@@ -837,7 +837,7 @@ public class BladeManager
 	/// </summary>
 	public GameObject CopyBlade(GameObject blade)
 	{
-		GameObject newBlade = (GameObject)GameObject.Instantiate(blade);
+		GameObject newBlade = GameObject.Instantiate(blade);
 
 		BladePart[] parts = newBlade.GetComponentsInChildren<BladePart>();
 		BladePart[] oldParts = blade.GetComponentsInChildren<BladePart>();
@@ -923,9 +923,9 @@ public class BladeManager
                                                  new BladeDescription(cbm.mTopId, 
                                                                       cbm.mMiddleId, 
                                                                       cbm.mBottomId, 
-                                                                      (int)cbm.mTopLevel, 
-                                                                      (int)cbm.mMiddleLevel, 
-                                                                      (int)cbm.mBottomLevel));
+                                                                      cbm.mTopLevel, 
+                                                                      cbm.mMiddleLevel, 
+                                                                      cbm.mBottomLevel));
         
 		
 		// Slot assignment mirrors the isLocal rule. On a client id 0 fills the remote slot;

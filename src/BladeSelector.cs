@@ -19,7 +19,7 @@ public class BladeSelector : MonoBehaviour
 		{
 			// One preview per saved configuration, loaded from Resources; the row grows with the
 			// count.
-			BladePreview bladePreview = (BladePreview)GameObject.Instantiate(Resources.Load<BladePreview>("BladeParts/BeyBladePreview"));
+			BladePreview bladePreview = GameObject.Instantiate(Resources.Load<BladePreview>("BladeParts/BeyBladePreview"));
 			bladePreview.Load(bladeConfigurations[i]);
 			bladePreview.transform.SetParent(transform, false);
 			bladePreview.transform.localPosition = new Vector3(x,0,0);

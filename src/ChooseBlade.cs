@@ -672,8 +672,8 @@ public class ChooseBlade : MonoBehaviour
     // follows the horizontal drag as a whole; a separated one routes the drag to a single part.
     if( InputManager.Instance.IsTouchActive() && !mBladeAnimator.IsMotionActive() )
     {
-      Vector2 pos = (Vector2)InputManager.Instance.GetPressedLocation();
-      Vector2 diff = (Vector2)InputManager.Instance.GetAxisDeltaSincePressed();
+      Vector2 pos = InputManager.Instance.GetPressedLocation();
+      Vector2 diff = InputManager.Instance.GetAxisDeltaSincePressed();
 
       if( wasFused )
       {

@@ -76,9 +76,7 @@ public class DataManager
         var json = JsonUtility.ToJson(data);
         var bytes = Encoding.UTF8.GetBytes(json);
 
-        var www = new WWW(BaseURL + url, bytes, BuildHeaders(useToken));
-
-        return www;
+        return new WWW(BaseURL + url, bytes, BuildHeaders(useToken));
     }
 
     public static IEnumerator TryRegisterUser()
@@ -103,13 +101,13 @@ public class DataManager
     {
         var request = new ConfigurationRequest
         {
-            lid = BladeManager.Instance.GetBladeTop((BladePartId)description.Top).PartName,
-            disc = BladeManager.Instance.GetBladeMiddle((BladePartId)description.Middle).PartName,
-            driver = BladeManager.Instance.GetBladeBottom((BladePartId)description.Bottom).PartName,
+            lid = BladeManager.Instance.GetBladeTop(description.Top).PartName,
+            disc = BladeManager.Instance.GetBladeMiddle(description.Middle).PartName,
+            driver = BladeManager.Instance.GetBladeBottom(description.Bottom).PartName,
 
-            lid_variant = ((BladePartId)description.Top).VariantId,
-            disc_variant = ((BladePartId)description.Middle).VariantId,
-            driver_variant = ((BladePartId)description.Bottom).VariantId,
+            lid_variant = description.Top.VariantId,
+            disc_variant = description.Middle.VariantId,
+            driver_variant = description.Bottom.VariantId,
 
             level = description.TopLevel,
         };

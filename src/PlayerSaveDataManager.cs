@@ -590,7 +590,7 @@ public class PlayerSaveDataManager
     {
       // The bonus applies only when the opponent's top outlevels ours and doubles per level of
       // gap. Example: opponent 4 against our 2 gives 2000/10 * 4 * 2^2 = 3200.
-      diffBonus = (int)((float)kTopExpPointsPerWin / (float)10 * (float)opponentTopLevel * Mathf.Pow(2.0f, (float)(opponentTopLevel - playerTopLevel)));
+      diffBonus = (int)((float)kTopExpPointsPerWin / 10 * opponentTopLevel * Mathf.Pow(2.0f, opponentTopLevel - playerTopLevel));
     }
 
     // The same difference bonus is added to all three parts, though it is worked out from the top
