@@ -517,14 +517,14 @@ public class BladeManager
 	/// </summary>
 	public GameObject GetBladeTopObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeTop(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeTop(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 	
 	public int GetNumBladeMiddles()
@@ -633,14 +633,14 @@ public class BladeManager
 	
 	public GameObject GetBladeMiddleObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeMiddle(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeMiddle(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 	
 	public int GetNumBladeBottoms()
@@ -750,23 +750,23 @@ public class BladeManager
 	
 	public GameObject GetBladeBottomObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeBottom(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeBottom(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 
 	/// <summary>
 	/// Parks the object, inactive, under the manager root; it is not destroyed.
 	/// </summary>
-	public void ReturnBladeObj(GameObject obj)
+	public void ReturnBladeObj(GameObject bladeObj)
 	{
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(false);
+		bladeObj.transform.parent = mBladeManagerRootObj.transform;
+		bladeObj.SetActive(false);
 	}
 	
 	public void GetRandomParts(ref BladePartId top, ref BladePartId middle, ref BladePartId bottom)

@@ -184,22 +184,22 @@ public class BladeRenderSheet : MonoBehaviour {
 	/// then moves the stack down by 60% of its total height so it sits near the camera centre.
 	/// </summary>
 	private void AddWholeBlade() {
-		float bottomLowerTop	= mBottom.BottomBound * mBottom.transform.localScale.y;
-		float bottomUpperTop	= mBottom.TopBound * mBottom.transform.localScale.y;
-		float middleLowerTop	= mMiddle.BottomBound * mMiddle.transform.localScale.y;
-		float middleUpperTop	= mMiddle.TopBound * mMiddle.transform.localScale.y;
-		float topLowerTop		= mTop.BottomBound * mTop.transform.localScale.y;
+		float bottomLowerBound	= mBottom.BottomBound * mBottom.transform.localScale.y;
+		float bottomUpperBound	= mBottom.TopBound * mBottom.transform.localScale.y;
+		float middleLowerBound	= mMiddle.BottomBound * mMiddle.transform.localScale.y;
+		float middleUpperBound	= mMiddle.TopBound * mMiddle.transform.localScale.y;
+		float topLowerBound		= mTop.BottomBound * mTop.transform.localScale.y;
 		float pos = 0;
 
-		float bottomPos			= pos + (-bottomLowerTop);
-		pos += bottomUpperTop-bottomLowerTop;
+		float bottomPos			= pos + (-bottomLowerBound);
+		pos += bottomUpperBound-bottomLowerBound;
 
-		float middlePos			= pos + (-middleLowerTop);
-		pos += middleUpperTop-middleLowerTop;
+		float middlePos			= pos + (-middleLowerBound);
+		pos += middleUpperBound-middleLowerBound;
 
-		float topPos			= pos + (-topLowerTop);
+		float topPos			= pos + (-topLowerBound);
 
-		float adjust			= (pos + (mTop.TopBound * mTop.transform.localScale.y-topLowerTop))*0.6f;
+		float adjust			= (pos + (mTop.TopBound * mTop.transform.localScale.y-topLowerBound))*0.6f;
 
 		mTop.transform.localPosition			= new Vector3(0, topPos-adjust, 0);
 		mMiddle.transform.localPosition			= new Vector3(0, middlePos-adjust, 0);

@@ -92,14 +92,14 @@ public class BladeRoomPartPanelController : MonoBehaviour {
         float middleNameWidth = middleName.GetComponent<RectTransform>().sizeDelta.x;
         float bottomNameWidth = bottomName.GetComponent<RectTransform>().sizeDelta.x;
 
-        // This local shadows the _contentWidth field, which is never written here.
-        float _contentWidth = shieldWidth + spacing + middleNameWidth + spacing + shieldWidth + spacing + bottomNameWidth;
-        float _leftStart = -_contentWidth / 2;
+        // The _contentWidth field is never written here.
+        float contentWidth = shieldWidth + spacing + middleNameWidth + spacing + shieldWidth + spacing + bottomNameWidth;
+        float leftStart = -contentWidth / 2;
 
         float middleOffset = shieldWidth + spacing + middleNameWidth;
-        float bottomContainerStart = _leftStart + middleOffset + spacing;
+        float bottomContainerStart = leftStart + middleOffset + spacing;
 
-        middleContainer.transform.localPosition = new Vector3(_leftStart, middleContainer.transform.localPosition.y, 0);
+        middleContainer.transform.localPosition = new Vector3(leftStart, middleContainer.transform.localPosition.y, 0);
         bottomContainer.transform.localPosition = new Vector3(bottomContainerStart, bottomContainer.transform.localPosition.y, 0);
     }
 

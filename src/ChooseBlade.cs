@@ -174,11 +174,11 @@ public class ChooseBlade : MonoBehaviour
     // Falls back to the first description when no description id appears in the slot's
     // configuration ids. The loop takes the first match in list order.
     mCurrentSlot = 0; // in case we have a new game and don't have anything
-    for( int id = 0; id < mDescriptions.Count; ++id )
+    for( int index = 0; index < mDescriptions.Count; ++index )
     {
-      if( ids.Contains( mDescriptions[id].Id ) )
+      if( ids.Contains( mDescriptions[index].Id ) )
       {
-        mCurrentSlot = id;
+        mCurrentSlot = index;
         break;
       }
     }

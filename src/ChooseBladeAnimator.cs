@@ -321,24 +321,24 @@ public class ChooseBladeAnimator
       slot.mLeaving = null;
     }
 
-    GameObject obj;
+    GameObject partObject;
     switch( id.PartType )
     {
       case BladeManager.BladePartType.TOP:
-        obj = BladeManager.Instance.GetBladeTopObj( id );
+        partObject = BladeManager.Instance.GetBladeTopObj( id );
         break;
       case BladeManager.BladePartType.MIDDLE:
-        obj = BladeManager.Instance.GetBladeMiddleObj( id );
+        partObject = BladeManager.Instance.GetBladeMiddleObj( id );
         break;
       default:
-        obj = BladeManager.Instance.GetBladeBottomObj( id );
+        partObject = BladeManager.Instance.GetBladeBottomObj( id );
         break;
     }
 
-    obj.transform.SetParent( mParent, false );
-    obj.layer = mParent.gameObject.layer;
+    partObject.transform.SetParent( mParent, false );
+    partObject.layer = mParent.gameObject.layer;
 
-    BladePart part = obj.GetComponent<BladePart>();
+    BladePart part = partObject.GetComponent<BladePart>();
     if( isPlayerBlade )
     {
       part.SetLevel( PlayerSaveDataManager.Instance.GetBladePartLevel( id ) );

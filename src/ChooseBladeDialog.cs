@@ -668,9 +668,9 @@ public class ChooseBladeDialog : DialogController
       // An empty slot skips the refresh, leaving panels showing the previous blade.
       if(PlayerSaveDataManager.Instance.GetBladeSlot(slotIndex) != null)
       {
-         PlayerSaveDataManager.BladeSlot b = PlayerSaveDataManager.Instance.GetBladeSlot(slotIndex);
+         PlayerSaveDataManager.BladeSlot slot = PlayerSaveDataManager.Instance.GetBladeSlot(slotIndex);
 
-         avatarTrackButton.UpdateStatus(b);
+         avatarTrackButton.UpdateStatus(slot);
 
          string spirit = BladeManager.Instance.GetBladeTop(PlayerSaveDataManager.Instance.GetBladeSlot(slotIndex).mTop).SpiritThumb;
          // The spirit image is only reloaded when it changes between blades.
@@ -678,7 +678,7 @@ public class ChooseBladeDialog : DialogController
          {
             historyPanel.UpdateSpirit(spirit);
          }         
-         historyPanel.UpdateContent(b);
+         historyPanel.UpdateContent(slot);
          UpdateStatBars(true);
 
          headline.ChangeContent();
@@ -693,25 +693,25 @@ public class ChooseBladeDialog : DialogController
       // 0.3, stamina 0.4 gives 0.3 + 0.2 = 0.5, above 0.2, so the blade shows as attack. Checks
       // run in attack, defense, stamina order, so the first type over 0.2 wins; if none is, the
       // blade is balanced.
-      float attackDefense = mCurrentBladeStats.Attack - mCurrentBladeStats.Defense + (mCurrentBladeStats.Attack - mCurrentBladeStats.Stamina);
+      float lead = mCurrentBladeStats.Attack - mCurrentBladeStats.Defense + (mCurrentBladeStats.Attack - mCurrentBladeStats.Stamina);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          Icons.SetAsAttack();
          return;
       }
 
-      attackDefense = mCurrentBladeStats.Defense - mCurrentBladeStats.Attack + (mCurrentBladeStats.Defense - mCurrentBladeStats.Stamina);
+      lead = mCurrentBladeStats.Defense - mCurrentBladeStats.Attack + (mCurrentBladeStats.Defense - mCurrentBladeStats.Stamina);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          Icons.SetAsDefense();
          return;
       }
 
-      attackDefense = mCurrentBladeStats.Stamina - mCurrentBladeStats.Attack + (mCurrentBladeStats.Stamina - mCurrentBladeStats.Defense);
+      lead = mCurrentBladeStats.Stamina - mCurrentBladeStats.Attack + (mCurrentBladeStats.Stamina - mCurrentBladeStats.Defense);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          Icons.SetAsStamina();
          return;
@@ -724,25 +724,25 @@ public class ChooseBladeDialog : DialogController
    {
       // Same classification as the type icons, applied to the modified stats so the modify icons
       // show the type the new parts would give.
-      float attackDefense = mModifiedBladeStats.Attack - mModifiedBladeStats.Defense + (mModifiedBladeStats.Attack - mModifiedBladeStats.Stamina);
+      float lead = mModifiedBladeStats.Attack - mModifiedBladeStats.Defense + (mModifiedBladeStats.Attack - mModifiedBladeStats.Stamina);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          modifyIcons.SetAsAttack();
          return;
       }
 
-      attackDefense = mModifiedBladeStats.Defense - mModifiedBladeStats.Attack + (mModifiedBladeStats.Defense - mModifiedBladeStats.Stamina);
+      lead = mModifiedBladeStats.Defense - mModifiedBladeStats.Attack + (mModifiedBladeStats.Defense - mModifiedBladeStats.Stamina);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          modifyIcons.SetAsDefense();
          return;
       }
 
-      attackDefense = mModifiedBladeStats.Stamina - mModifiedBladeStats.Attack + (mModifiedBladeStats.Stamina - mModifiedBladeStats.Defense);
+      lead = mModifiedBladeStats.Stamina - mModifiedBladeStats.Attack + (mModifiedBladeStats.Stamina - mModifiedBladeStats.Defense);
 
-      if(attackDefense > 0.2f)
+      if(lead > 0.2f)
       {
          modifyIcons.SetAsStamina();
          return;

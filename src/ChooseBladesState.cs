@@ -391,10 +391,10 @@ public class ChooseBladesState : BaseState
 
     public void ShowAvatarTrackResults()
     {
-        UIManager.Instance.FadeOut(true, true, 0.25f, FadeInForAvatarTrackResultsFinished);
+        UIManager.Instance.FadeOut(true, true, 0.25f, FadeOutForAvatarTrackResultsFinished);
     }
 
-    private void FadeInForAvatarTrackResultsFinished()
+    private void FadeOutForAvatarTrackResultsFinished()
     {
         PlayerSaveDataManager.Instance.CurrentBlade = mChooseBlade.GetCurrentSlot();
         PlayerSaveDataManager.Instance.SavePlayerData();
