@@ -932,19 +932,19 @@ public class ChooseBlade : MonoBehaviour
   {
     if( dim )
     {
-      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 0.15f, 0.0f, kMaxNonSwipeDist );
-      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 0.15f, 0.1f, kMaxNonSwipeDist );
-      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 0.15f, 0.2f, kMaxNonSwipeDist );
-      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 0.15f, 0.3f, kMaxNonSwipeDist );
-      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 0.15f, 0.4f, kMaxNonSwipeDist );
+      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 0.15f, 0.0f, 0.05f );
+      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 0.15f, 0.1f, 0.05f );
+      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 0.15f, 0.2f, 0.05f );
+      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 0.15f, 0.3f, 0.05f );
+      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 0.15f, 0.4f, 0.05f );
     }
     else
     {
-      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 1.0f, 0.0f, kMaxNonSwipeDist );
-      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 1.0f, 0.1f, kMaxNonSwipeDist );
-      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 1.0f, 0.2f, kMaxNonSwipeDist );
-      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 1.0f, 0.3f, kMaxNonSwipeDist );
-      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 1.0f, 0.4f, kMaxNonSwipeDist );
+      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 1.0f, 0.0f, 0.05f );
+      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 1.0f, 0.1f, 0.05f );
+      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 1.0f, 0.2f, 0.05f );
+      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 1.0f, 0.3f, 0.05f );
+      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 1.0f, 0.4f, 0.05f );
     }
   }
 

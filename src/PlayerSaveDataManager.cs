@@ -1284,10 +1284,10 @@ public class PlayerSaveDataManager
       { 
         if (mSpiritBattles != null)
         { 
-          // Caps the history using kPointsPerLoss (25) as the limit and index 24 as the last slot.
-          // The two numbers must stay in step: with 25 entries, the 25th is dropped before the new
-          // one goes in front, keeping the newest 25.
-          while (mSpiritBattles.Count >= PlayerSaveDataManager.kPointsPerLoss)
+          // Caps the history at 25, with index 24 as the last slot. The two numbers must stay in
+          // step: with 25 entries, the 25th is dropped before the new one goes in front, keeping
+          // the newest 25.
+          while (mSpiritBattles.Count >= 25)
             mSpiritBattles.RemoveAt(24);
         }
         else
@@ -1302,7 +1302,7 @@ public class PlayerSaveDataManager
         if (mBattles != null)
         {
           // Same cap as the spirit list; the newest battle is always at index 0.
-          while (mBattles.Count >= PlayerSaveDataManager.kPointsPerLoss)
+          while (mBattles.Count >= 25)
             mBattles.RemoveAt(24);
         }
         else
