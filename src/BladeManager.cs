@@ -332,7 +332,7 @@ public class BladeManager
 	public BeyBlade CreateBeyBlade(int id, bool isLocal, BladeDescription description)
 	{
 		// New tops start INACTIVE, and they are not stored in either slot here.
-		GameObject bladeObj = (GameObject)GameObject.Instantiate(mBeyBladeHolder);
+		GameObject bladeObj = GameObject.Instantiate(mBeyBladeHolder);
 		
 		BeyBlade blade = bladeObj.GetComponent<BeyBlade>();
 		blade.Initialize(id, isLocal, description);
@@ -517,14 +517,14 @@ public class BladeManager
 	/// </summary>
 	public GameObject GetBladeTopObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeTop(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeTop(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 	
 	public int GetNumBladeMiddles()
@@ -633,14 +633,14 @@ public class BladeManager
 	
 	public GameObject GetBladeMiddleObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeMiddle(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeMiddle(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 	
 	public int GetNumBladeBottoms()
@@ -750,23 +750,23 @@ public class BladeManager
 	
 	public GameObject GetBladeBottomObj(BladePartId id)
 	{
-		GameObject obj = GameObject.Instantiate(GetBladeBottom(id)).gameObject;
-		obj.name = id.ObjectName;
-		BladePart part = obj.GetComponent<BladePart>();
+		GameObject partObject = GameObject.Instantiate(GetBladeBottom(id)).gameObject;
+		partObject.name = id.ObjectName;
+		BladePart part = partObject.GetComponent<BladePart>();
 		part.Initialize();
 		part.SetVariant(id.VariantId);
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(true);
-		return obj;
+		partObject.transform.parent = mBladeManagerRootObj.transform;
+		partObject.SetActive(true);
+		return partObject;
 	}
 
 	/// <summary>
 	/// Parks the object, inactive, under the manager root; it is not destroyed.
 	/// </summary>
-	public void ReturnBladeObj(GameObject obj)
+	public void ReturnBladeObj(GameObject bladeObj)
 	{
-		obj.transform.parent = mBladeManagerRootObj.transform;
-		obj.SetActive(false);
+		bladeObj.transform.parent = mBladeManagerRootObj.transform;
+		bladeObj.SetActive(false);
 	}
 	
 	public void GetRandomParts(ref BladePartId top, ref BladePartId middle, ref BladePartId bottom)
@@ -837,7 +837,7 @@ public class BladeManager
 	/// </summary>
 	public GameObject CopyBlade(GameObject blade)
 	{
-		GameObject newBlade = (GameObject)GameObject.Instantiate(blade);
+		GameObject newBlade = GameObject.Instantiate(blade);
 
 		BladePart[] parts = newBlade.GetComponentsInChildren<BladePart>();
 		BladePart[] oldParts = blade.GetComponentsInChildren<BladePart>();
@@ -923,9 +923,9 @@ public class BladeManager
                                                  new BladeDescription(cbm.mTopId, 
                                                                       cbm.mMiddleId, 
                                                                       cbm.mBottomId, 
-                                                                      (int)cbm.mTopLevel, 
-                                                                      (int)cbm.mMiddleLevel, 
-                                                                      (int)cbm.mBottomLevel));
+                                                                      cbm.mTopLevel, 
+                                                                      cbm.mMiddleLevel, 
+                                                                      cbm.mBottomLevel));
         
 		
 		// Slot assignment mirrors the isLocal rule. On a client id 0 fills the remote slot;

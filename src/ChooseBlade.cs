@@ -174,11 +174,11 @@ public class ChooseBlade : MonoBehaviour
     // Falls back to the first description when no description id appears in the slot's
     // configuration ids. The loop takes the first match in list order.
     mCurrentSlot = 0; // in case we have a new game and don't have anything
-    for( int id = 0; id < mDescriptions.Count; ++id )
+    for( int index = 0; index < mDescriptions.Count; ++index )
     {
-      if( ids.Contains( mDescriptions[id].Id ) )
+      if( ids.Contains( mDescriptions[index].Id ) )
       {
-        mCurrentSlot = id;
+        mCurrentSlot = index;
         break;
       }
     }
@@ -672,8 +672,8 @@ public class ChooseBlade : MonoBehaviour
     // follows the horizontal drag as a whole; a separated one routes the drag to a single part.
     if( InputManager.Instance.IsTouchActive() && !mBladeAnimator.IsMotionActive() )
     {
-      Vector2 pos = (Vector2)InputManager.Instance.GetPressedLocation();
-      Vector2 diff = (Vector2)InputManager.Instance.GetAxisDeltaSincePressed();
+      Vector2 pos = InputManager.Instance.GetPressedLocation();
+      Vector2 diff = InputManager.Instance.GetAxisDeltaSincePressed();
 
       if( wasFused )
       {
@@ -932,19 +932,19 @@ public class ChooseBlade : MonoBehaviour
   {
     if( dim )
     {
-      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 0.15f, 0.0f, kMaxNonSwipeDist );
-      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 0.15f, 0.1f, kMaxNonSwipeDist );
-      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 0.15f, 0.2f, kMaxNonSwipeDist );
-      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 0.15f, 0.3f, kMaxNonSwipeDist );
-      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 0.15f, 0.4f, kMaxNonSwipeDist );
+      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 0.15f, 0.0f, 0.05f );
+      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 0.15f, 0.1f, 0.05f );
+      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 0.15f, 0.2f, 0.05f );
+      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 0.15f, 0.3f, 0.05f );
+      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 0.15f, 0.4f, 0.05f );
     }
     else
     {
-      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 1.0f, 0.0f, kMaxNonSwipeDist );
-      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 1.0f, 0.1f, kMaxNonSwipeDist );
-      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 1.0f, 0.2f, kMaxNonSwipeDist );
-      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 1.0f, 0.3f, kMaxNonSwipeDist );
-      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 1.0f, 0.4f, kMaxNonSwipeDist );
+      mGlow1Anim.StartAnim( mGlow1Anim.Value(), 1.0f, 0.0f, 0.05f );
+      mGlow2Anim.StartAnim( mGlow2Anim.Value(), 1.0f, 0.1f, 0.05f );
+      mGlow3Anim.StartAnim( mGlow3Anim.Value(), 1.0f, 0.2f, 0.05f );
+      mGlow4Anim.StartAnim( mGlow4Anim.Value(), 1.0f, 0.3f, 0.05f );
+      mGlow5Anim.StartAnim( mGlow5Anim.Value(), 1.0f, 0.4f, 0.05f );
     }
   }
 

@@ -590,7 +590,7 @@ public class PlayerSaveDataManager
     {
       // The bonus applies only when the opponent's top outlevels ours and doubles per level of
       // gap. Example: opponent 4 against our 2 gives 2000/10 * 4 * 2^2 = 3200.
-      diffBonus = (int)((float)kTopExpPointsPerWin / (float)10 * (float)opponentTopLevel * Mathf.Pow(2.0f, (float)(opponentTopLevel - playerTopLevel)));
+      diffBonus = (int)((float)kTopExpPointsPerWin / 10 * opponentTopLevel * Mathf.Pow(2.0f, opponentTopLevel - playerTopLevel));
     }
 
     // The same difference bonus is added to all three parts, though it is worked out from the top
@@ -1284,10 +1284,10 @@ public class PlayerSaveDataManager
       { 
         if (mSpiritBattles != null)
         { 
-          // Caps the history using kPointsPerLoss (25) as the limit and index 24 as the last slot.
-          // The two numbers must stay in step: with 25 entries, the 25th is dropped before the new
-          // one goes in front, keeping the newest 25.
-          while (mSpiritBattles.Count >= PlayerSaveDataManager.kPointsPerLoss)
+          // Caps the history at 25, with index 24 as the last slot. The two numbers must stay in
+          // step: with 25 entries, the 25th is dropped before the new one goes in front, keeping
+          // the newest 25.
+          while (mSpiritBattles.Count >= 25)
             mSpiritBattles.RemoveAt(24);
         }
         else
@@ -1302,7 +1302,7 @@ public class PlayerSaveDataManager
         if (mBattles != null)
         {
           // Same cap as the spirit list; the newest battle is always at index 0.
-          while (mBattles.Count >= PlayerSaveDataManager.kPointsPerLoss)
+          while (mBattles.Count >= 25)
             mBattles.RemoveAt(24);
         }
         else
