@@ -73,8 +73,8 @@ public class AvatarTrackDialog : DialogController {
 			currentSlot.CompleteAvatarTrack();
 			PlayerSaveDataManager.Instance.SavePlayerData();
 			BladeDescription bladeDescription = ((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).GetChooseBlade().CurrentBlade();
-			BeyBlade p = BladeManager.Instance.CreateBeyBlade(0,true,bladeDescription);
-			BladeManager.Instance.SetLocalBlade(p);
+			BeyBlade blade = BladeManager.Instance.CreateBeyBlade(0,true,bladeDescription);
+			BladeManager.Instance.SetLocalBlade(blade);
 			DialogManager.Instance.Hide("AvatarTrackDialog", null);
 			((ChooseBladesState)GameStateManager.Instance.GetCurrentState()).ShowAvatarTrackResults();
 		}

@@ -97,7 +97,7 @@ public class BattleHistoryDialog : DialogController
     /// </summary>
     public void Update()
     {
-        float battlePermt = battleCount.GetComponent<RectTransform>().sizeDelta.x;
+        float battleCountWidth = battleCount.GetComponent<RectTransform>().sizeDelta.x;
 
         float textMargin = 25;
         float groupMargin = 10;
@@ -107,7 +107,7 @@ public class BattleHistoryDialog : DialogController
         float burstWidth = burstIcon.GetComponent<RectTransform>().sizeDelta.x;
         float burstPercentWidth = burstPercent.GetComponent<RectTransform>().sizeDelta.x;
 
-        float trophyLoc = battleCount.transform.localPosition.x + battlePermt + textMargin;
+        float trophyLoc = battleCount.transform.localPosition.x + battleCountWidth + textMargin;
         float winPercentLoc = trophyLoc + trophyWidth + groupMargin;
         float burstLoc = winPercentLoc + winPercentWidth + textMargin;
         float burstPercentLoc = burstLoc + burstWidth + groupMargin;
@@ -148,14 +148,14 @@ public class BattleHistoryDialog : DialogController
 
         for (int i = 0; i < battles.Count; i++)
         {
-            GameObject resultPanel;
+            GameObject resultPrefab;
 
             if (battles[i].Result == BattleHistoryResult.ResultType.LOSS || battles[i].Result == BattleHistoryResult.ResultType.SPIRIT_TAKEOVER)
-                resultPanel = lossPrefab;
+                resultPrefab = lossPrefab;
             else if (battles[i].Result == BattleHistoryResult.ResultType.TIE)
-                resultPanel = drawPrefab;
+                resultPrefab = drawPrefab;
             else
-                resultPanel = winPrefab;
+                resultPrefab = winPrefab;
 
             // Play back any level-ups that happened since the last battle
             int battleLevel = battles[i].Level;
@@ -176,16 +176,16 @@ public class BattleHistoryDialog : DialogController
 
             previousLevel = battleLevel;
             
-            GameObject obj = GameObject.Instantiate(resultPanel);
-            BattleHistoryResult res = obj.GetComponent<BattleHistoryResult>();
-            res.Init(battles[i], topPartName, bladeSlot);
+            GameObject resultObject = GameObject.Instantiate(resultPrefab);
+            BattleHistoryResult result = resultObject.GetComponent<BattleHistoryResult>();
+            result.Init(battles[i], topPartName, bladeSlot);
 
-            AddResultPanel(index, yPosition, obj);
-            yPosition -= contentMargin + res.GetComponent<RectTransform>().sizeDelta.y;
-            results.Add(res);
+            AddResultPanel(index, yPosition, resultObject);
+            yPosition -= contentMargin + result.GetComponent<RectTransform>().sizeDelta.y;
+            results.Add(result);
 
             // Each result opens 0.08 s after the previous one, so they appear in sequence.
-            res.Open(i * 0.08f, true, i);
+            result.Open(i * 0.08f, true, i);
 
             ++index;
         }

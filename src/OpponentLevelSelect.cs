@@ -51,8 +51,8 @@ public class OpponentLevelSelect : MonoBehaviour {
         }
 
         if (maskTween != null) {
-            float w = maskTween.Update();
-            partNameRect.sizeDelta = new Vector2(w, partNameRect.sizeDelta.y);
+            float maskWidth = maskTween.Update();
+            partNameRect.sizeDelta = new Vector2(maskWidth, partNameRect.sizeDelta.y);
         }
 	}
 

@@ -31,8 +31,8 @@ public class OverlayPanelController : MonoBehaviour {
 		// Scales the native 855x1150 width to the current height; at height 575 the factor is 0.5
 		// and the panel opens to 427.5 wide.
 		float scalingFactor = GetComponent<RectTransform>().rect.height / nativeSize.y;
-		float unscaledPanelWidth = nativeSize.x * scalingFactor;
-		maskTween = new BasicTween(0, unscaledPanelWidth, 0.35f, new EaseFuntion(Ease.QuartEaseInOut), 0.2f);
+		float panelWidth = nativeSize.x * scalingFactor;
+		maskTween = new BasicTween(0, panelWidth, 0.35f, new EaseFuntion(Ease.QuartEaseInOut), 0.2f);
 		maskTween.AddEventListener("complete", onOpenComplete);
 
 		tint.GetComponent<CanvasGroup>().alpha = tintTween.value;

@@ -236,12 +236,12 @@ public class ScanBladeDialog : DialogController
 			OpenCVForUnity.Utils.webCamTextureToMat (webCamTexture, rgbaMat, colorBuffer);
 			// Detection only looks at a centred square whose side is a third of the frame height,
 			// e.g. 160x160 from a 640x480 frame at rows 160..320 and columns 240..400.
-			int width = actualHeight / 3;
-			int xOffset = (actualWidth - width) / 2;
-			OpenCVForUnity.Mat imageCopy = rgbaMat.submat (width, width + width, xOffset, xOffset+width); 
-			List<ArUcoMarker> markers = detector.detectMarkers (imageCopy);
+			int side = actualHeight / 3;
+			int xOffset = (actualWidth - side) / 2;
+			OpenCVForUnity.Mat centreSquare = rgbaMat.submat (side, side + side, xOffset, xOffset+side); 
+			List<ArUcoMarker> markers = detector.detectMarkers (centreSquare);
 			// The submat is released right away; only the marker list is used after this.
-			imageCopy.release();
+			centreSquare.release();
 			// Frames showing zero or several markers are ignored so the result cannot be
 			// ambiguous.
 			if (markers.Count == 1) {

@@ -28,19 +28,19 @@ public class ScanTutorialDialog : DialogController
 
 	private void Update ()
 	{
-		BeyBlade lb = BladeManager.Instance.GetLocalBlade();
-		BeyBlade rb = BladeManager.Instance.GetRemoteBlade();
+		BeyBlade localBlade = BladeManager.Instance.GetLocalBlade();
+		BeyBlade remoteBlade = BladeManager.Instance.GetRemoteBlade();
 		
 		// Buttons show only while both blades exist and are ACTIVE; the flag makes each fade start
 		// once per change.
-		bool showBtns = lb != null && lb.GetState() == BeyBlade.BeyBladeState.ACTIVE && rb != null && rb.GetState() == BeyBlade.BeyBladeState.ACTIVE;
+		bool showButtons = localBlade != null && localBlade.GetState() == BeyBlade.BeyBladeState.ACTIVE && remoteBlade != null && remoteBlade.GetState() == BeyBlade.BeyBladeState.ACTIVE;
 		
-		if (showBtns && !wasShowingButtons)
+		if (showButtons && !wasShowingButtons)
 		{
 			ButtonContainer.gameObject.FadeIn(1.0f, EaseMode.In, EaseType.Quadratic, 0f);
 			wasShowingButtons = true;
 		}
-		else if (!showBtns && wasShowingButtons)
+		else if (!showButtons && wasShowingButtons)
 		{
 			ButtonContainer.gameObject.FadeOut(1.0f, EaseMode.Out, EaseType.Quadratic, 0f);
 			wasShowingButtons = false;
@@ -48,7 +48,7 @@ public class ScanTutorialDialog : DialogController
 		
 		// pauseToken guards against stacking more time-scale changes while the prompt is up;
 		// activatedSpirit stops it reopening afterwards.
-		if (!activatedSpirit && pauseToken == null && rb != null && BladeManager.Instance.GetLocalBlade().Attributes.GetSpirit() >= 1.0f)
+		if (!activatedSpirit && pauseToken == null && remoteBlade != null && BladeManager.Instance.GetLocalBlade().Attributes.GetSpirit() >= 1.0f)
 		{
 			pushButtonPrompt.SetActive(true);
 			CameraManager.Instance.SetCamera (BaseCamera.CameraType.FIRSTPERSON, BladeManager.Instance.GetLocalBlade().transform, BladeManager.Instance.GetRemoteBlade().transform,
@@ -61,7 +61,7 @@ public class ScanTutorialDialog : DialogController
 
 	public void ActivateSpirit () 
 	{
-		BeyBlade bb = BladeManager.Instance.GetLocalBlade();
+		BeyBlade localBlade = BladeManager.Instance.GetLocalBlade();
 		if (AIBrain.Instance.IsSpiritAbiltyUsable ()) {
             pushButtonPrompt.SetActive(false);
 			if (pauseToken != null) {
@@ -70,7 +70,7 @@ public class ScanTutorialDialog : DialogController
 			}	
 			activatedSpirit = true;
 			
-			NetworkMessageManager.Instance.SendMessage(400, new ActivateAbilityMessage(bb.Id, 0), true);			
+			NetworkMessageManager.Instance.SendMessage(400, new ActivateAbilityMessage(localBlade.Id, 0), true);			
 		}
 	}
     

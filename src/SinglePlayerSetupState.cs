@@ -68,10 +68,10 @@ public class SinglePlayerSetupState : BaseState
 		DialogManager.Instance.Hide("SinglePlayerDialog");
 
 		//let's get some random parts
-		BladePartId mParts = new BladePartId();
-		BladePartId bParts = new BladePartId();
-		BladePartId chParts = new BladePartId();
-		BladeManager.Instance.GetRandomParts(ref mParts, ref bParts, ref chParts);
+		BladePartId topPart = new BladePartId();
+		BladePartId middlePart = new BladePartId();
+		BladePartId bottomPart = new BladePartId();
+		BladeManager.Instance.GetRandomParts(ref topPart, ref middlePart, ref bottomPart);
 		
 	
 		//now let's get the player's parts and upgrade them
@@ -113,7 +113,7 @@ public class SinglePlayerSetupState : BaseState
 		
 		//send a message to generate a blade
 		NetworkMessageManager.Instance.SendMessage(NetworkMessageManager.MessageId.CreateBlade,
-			new CreateBladeMessage(1, mParts, bParts, chParts, topLevel, middleLevel, bottomLevel), true);	
+			new CreateBladeMessage(1, topPart, middlePart, bottomPart, topLevel, middleLevel, bottomLevel), true);	
 	}
 	
 	public void FadeOutForGoBack()

@@ -161,8 +161,8 @@ public class StoreBladeOverlayDisplay : MonoBehaviour {
         // together.
         if( this.purchaseRotationTween != null )
         {
-            var rotationDelta = purchaseRotationTween.Update();
-            product.transform.localEulerAngles = new Vector3( product.transform.localEulerAngles.x, rotationDelta, 0f  );
+            var rotationY = purchaseRotationTween.Update();
+            product.transform.localEulerAngles = new Vector3( product.transform.localEulerAngles.x, rotationY, 0f  );
 
             float scale = this.purchaseScaleTween.Update();
             this.productContainer.transform.localScale = new Vector3( scale, scale, 1f );

@@ -624,12 +624,12 @@ public class StoreDialog : DialogController
 
 		productPanelObj.transform.SetParent(productContainer.transform);
 
-		RectTransform thisRect = productPanelObj.GetComponent<RectTransform>();
-		thisRect.localPosition = Vector3.zero;
+		RectTransform productRect = productPanelObj.GetComponent<RectTransform>();
+		productRect.localPosition = Vector3.zero;
 		
-		thisRect.anchoredPosition = new Vector2(76.25f + (colIndex * horizDistance), -36 + (rowIndex * vertDistance));
+		productRect.anchoredPosition = new Vector2(76.25f + (colIndex * horizDistance), -36 + (rowIndex * vertDistance));
 
-		thisRect.localScale = productContainer.GetComponent<RectTransform>().localScale;
+		productRect.localScale = productContainer.GetComponent<RectTransform>().localScale;
 
 		switch(storeItem.mPartType)
 		{
@@ -743,19 +743,19 @@ public class StoreDialog : DialogController
 				{
 					this.products[i].Disable();
 					
-					BladeDescription bd = new BladeDescription
+					BladeDescription bladeDescription = new BladeDescription
 					(
 						StoreModel.Instance.bladeConfiguration.GetTopPartId(),
 						StoreModel.Instance.bladeConfiguration.GetMiddlePartId(),
 						StoreModel.Instance.bladeConfiguration.GetBottomPartId(),
 						1, 1, 1
 					);
-					bd.Id = StoreModel.Instance.bladeConfiguration.Id;
+					bladeDescription.Id = StoreModel.Instance.bladeConfiguration.Id;
 					
 					// record analytic
 					AnalyticsManager.Instance.RecordBladePurchase(StoreModel.Instance.bladeConfiguration.ProjectNumItemName, StoreModel.Instance.bladeConfiguration.Id, false);
 
-					PlayerSaveDataManager.Instance.AddBlade(bd, false);
+					PlayerSaveDataManager.Instance.AddBlade(bladeDescription, false);
 				}
 			}
 		}

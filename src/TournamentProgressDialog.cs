@@ -19,11 +19,11 @@ public class TournamentProgressDialog : DialogController
 	List<TournamentCard> cards = new List<TournamentCard>();
 	public void DoLoad()
 	{
-		Tournament tourny = TournamentManager.Instance.GetWeeklyTournament();
+		Tournament tournament = TournamentManager.Instance.GetWeeklyTournament();
 		// Cycles place through 0..opponents.Length, one past the last opponent so the boss card is
 		// included; with 3 opponents it goes 1,2,3,0,1...
-		lastItem = (lastItem + 1) % (tourny.opponents.Length + 1);
-		LoadTournament(tourny, lastItem);
+		lastItem = (lastItem + 1) % (tournament.opponents.Length + 1);
+		LoadTournament(tournament, lastItem);
 	}
 
 	public override void Enter()
@@ -38,23 +38,23 @@ public class TournamentProgressDialog : DialogController
 	/// </summary>
 	public void LoadTournament(Tournament tournament, int place)
 	{
-		foreach(TournamentCard t in cards)
+		foreach(TournamentCard card in cards)
 		{
-			Destroy(t.gameObject);
+			Destroy(card.gameObject);
 		}
 		cards.Clear();
-		List<BladeDescription> opps = new List<BladeDescription>(tournament.opponents);
-		opps.Add(tournament.boss);
-		for(int i = 0; i < opps.Count; i++)
+		List<BladeDescription> opponents = new List<BladeDescription>(tournament.opponents);
+		opponents.Add(tournament.boss);
+		for(int i = 0; i < opponents.Count; i++)
 		{
-			TournamentCard tcard = GameObject.Instantiate(CardPrefab);
+			TournamentCard card = GameObject.Instantiate(CardPrefab);
 			// The card at place-1 is the one just reached; it starts full size and every other
 			// card starts at backgroundScale.
 			bool current = i == place-1;
-			tcard.LoadOpponent(opps[i], i == opps.Count-1, !current, i < place-1);
-			tcard.transform.SetParent(CardContainer, false);
-			tcard.transform.localScale = current? new Vector3(1,1,1) : new Vector3(backgroundScale, backgroundScale, 1);
-			cards.Add(tcard);
+			card.LoadOpponent(opponents[i], i == opponents.Count-1, !current, i < place-1);
+			card.transform.SetParent(CardContainer, false);
+			card.transform.localScale = current? new Vector3(1,1,1) : new Vector3(backgroundScale, backgroundScale, 1);
+			cards.Add(card);
 		}
 		if(GBPlugin.GetLanguage().Equals("es"))
 		{
@@ -67,13 +67,13 @@ public class TournamentProgressDialog : DialogController
 		if(GBPlugin.GetLanguage().Equals("es"))
 		{
 			// Spanish gets "N DE M"; other languages get "N/M".
-			Counter.text = (place + 1).ToString() + " DE " + opps.Count.ToString();
+			Counter.text = (place + 1).ToString() + " DE " + opponents.Count.ToString();
 		}
 		else
 		{
-			Counter.text = (place + 1)+"/"+opps.Count;
+			Counter.text = (place + 1)+"/"+opponents.Count;
 		}
-		float height = CardContainer.anchoredPosition.y;
+		float containerY = CardContainer.anchoredPosition.y;
 		if(place > 0)
 		{
 			// Each card slot is cardWidth plus a spacer on both sides, 444 units; the half card
@@ -81,20 +81,20 @@ public class TournamentProgressDialog : DialogController
 			// 1010.
 			float fromX = (cardWidth + cardSpacer * 2)* (place-1) + (cardWidth/2);
 			float toX = (cardWidth + cardSpacer * 2)*place + (cardWidth/2);
-			CardContainer.anchoredPosition = new Vector2(-fromX, height);
+			CardContainer.anchoredPosition = new Vector2(-fromX, containerY);
 			cards[place-1].MarkComplete(1f);
 			// All three animations share the 2 second start so the shrink, reveal and pan happen
 			// together after MarkComplete.
 			cards[place-1].gameObject.AnimateScaleTo(new Vector3(backgroundScale, backgroundScale, 1f), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
 			cards[place].Reveal(2f);
 			cards[place].gameObject.AnimateScaleTo(new Vector3(1,1,1), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
-			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-toX, height), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
+			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-toX, containerY), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:2f);
 		} else {
 			// Starts the container at the last (boss) card so the intro pans back across the whole
 			// row to the first card's centre, where a load at place 1 starts.
-			float fromX = (cardWidth + cardSpacer * 2)* (opps.Count-1) + (cardWidth/2);
-			CardContainer.anchoredPosition = new Vector2(-fromX, height);
-			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-(cardWidth/2), height), 1f, EaseMode.InOut, EaseType.Quadratic, startTime: 1f);
+			float fromX = (cardWidth + cardSpacer * 2)* (opponents.Count-1) + (cardWidth/2);
+			CardContainer.anchoredPosition = new Vector2(-fromX, containerY);
+			CardContainer.gameObject.AnimateUIPositionTo(new Vector2(-(cardWidth/2), containerY), 1f, EaseMode.InOut, EaseType.Quadratic, startTime: 1f);
 			cards[0].Reveal(1.75f);
 			cards[0].gameObject.AnimateScaleTo(new Vector3(1,1,1), PROGRESS_DIALOG_ANIM_TIME, EaseMode.InOut, EaseType.Cubic, startTime:1.5f);
 		}

@@ -26,11 +26,11 @@ public class UserNamePanel : MonoBehaviour {
 
 		float textWidth = userNameText.GetComponent<RectTransform>().sizeDelta.x;
 		float localXCenter = Mathf.Abs(userNameText.gameObject.transform.localPosition.x);
-		float contentWidth = hitRect.transform.localPosition.x;
+		float hitRectOffset = hitRect.transform.localPosition.x;
 		float buffer = 10;
 		// Widens the hit area to cover the text and its offset plus the rect's own offset and a 10
 		// unit margin.
-		float rectWidth = textWidth + localXCenter + contentWidth + buffer;
+		float rectWidth = textWidth + localXCenter + hitRectOffset + buffer;
 
 		hitRect.sizeDelta = new Vector2(rectWidth, hitRect.sizeDelta.y);
 	}
