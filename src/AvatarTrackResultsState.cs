@@ -29,7 +29,7 @@ public class AvatarTrackResultsState : BaseState {
 	    CameraManager.Instance.SetCamera(BaseCamera.CameraType.LOOKAT, null, null, 0, new Vector3(0, 0, 0), new Vector3(0, 0, 0));	
 
         GameObject prefab = Resources.Load("Scenes/AvatarTrackResults") as GameObject;
-        GameObject sceneObj = GameObject.Instantiate(prefab) as GameObject;	
+        GameObject sceneObj = GameObject.Instantiate(prefab);	
 		scene = sceneObj.GetComponent<AvatarTrackResults>();
 		scene.Init(blade);
 		scene.Open();

@@ -66,7 +66,7 @@ public class ScanBladeDialog : DialogController
 	/// </summary>
 	public override void Enter()
 	{
-		partsIntro = (BladeIntro) GameObject.Instantiate(Resources.Load<BladeIntro>("UI/BladePartsIntro"));
+		partsIntro = GameObject.Instantiate(Resources.Load<BladeIntro>("UI/BladePartsIntro"));
 		partsIntro.gameObject.SetActive(false);
 		foundOverlay.SetActive(false);
 		hexGrid.Reset();
@@ -222,8 +222,8 @@ public class ScanBladeDialog : DialogController
 				colorBuffer = new Color32[actualWidth * actualHeight];
 				rgbaMat = new OpenCVForUnity.Mat (actualHeight, actualWidth, OpenCVForUnity.CvType.CV_8UC4);
 				texture = new Texture2D(actualWidth, actualHeight, TextureFormat.RGBA32, false);
-				float screenAspect = (float)Screen.width / (float)Screen.height;
-				float texAspect = (float)actualWidth / (float)actualHeight;
+				float screenAspect = (float)Screen.width / Screen.height;
+				float texAspect = (float)actualWidth / actualHeight;
 				float vertFlip = webCamTexture.videoVerticallyMirrored ? -1 : 1f;
 				// Stretches the image vertically by the screen-to-camera aspect ratio and flips it
 				// when the device reports a mirrored feed.

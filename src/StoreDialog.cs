@@ -616,7 +616,7 @@ public class StoreDialog : DialogController
 		int rowIndex = products.Count / 4;
 		int colIndex = products.Count % 4;
 
-		GameObject productPanelObj = GameObject.Instantiate(productPanelPrefab) as GameObject;
+		GameObject productPanelObj = GameObject.Instantiate(productPanelPrefab);
 		
 		StoreProductController storeProduct = productPanelObj.GetComponent<StoreProductController>();
 
