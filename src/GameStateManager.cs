@@ -31,7 +31,7 @@ public class GameStateManager
     public void Initialize()
     {
         // Size must cover every StateType index used below; slots never filled stay null.
-        mStates = new BaseState[17];
+        mStates = new BaseState[(int)BaseState.StateType.NUMSTATES];
 
         mStates[(int)BaseState.StateType.BLADESELECTOR] = new BladeSelectorState();
         mStates[(int)BaseState.StateType.BLADESELECTOR].SetStateType(BaseState.StateType.BLADESELECTOR);

@@ -70,7 +70,7 @@ public class ScanTutorialDialog : DialogController
 			}	
 			activatedSpirit = true;
 			
-			NetworkMessageManager.Instance.SendMessage(400, new ActivateAbilityMessage(localBlade.Id, 0), true);			
+			NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.ACTIVATE_ABILITY_MESSAGE_ID, new ActivateAbilityMessage(localBlade.Id, (int)ActivateAbilityMessage.ABILITYTYPE.SPIRIT), true);			
 		}
 	}
     

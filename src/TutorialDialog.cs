@@ -139,7 +139,7 @@ public class TutorialDialog : DialogController
 			
 			// Releases the pause before sending the activation so the match resumes as the ability
 			// fires.
-			NetworkMessageManager.Instance.SendMessage(400, new ActivateAbilityMessage(localBlade.Id, 0), true);
+			NetworkMessageManager.Instance.SendMessage(NetworkMessageIds.ACTIVATE_ABILITY_MESSAGE_ID, new ActivateAbilityMessage(localBlade.Id, (int)ActivateAbilityMessage.ABILITYTYPE.SPIRIT), true);
 			
 		}
 	}
