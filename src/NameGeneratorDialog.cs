@@ -50,10 +50,8 @@ public class NameGeneratorDialog : DialogController
 		{
 			firstTime = false;
 			generatorName.Name = PlayerSaveDataManager.Instance.UserName;
-			int tumbler1 = PlayerSaveDataManager.Instance.NameTumbler1;
-			int tumbler2 = PlayerSaveDataManager.Instance.NameTumbler2;
-			firstNamePanel.SetName(tumbler1, NameGeneratorUtility.NameType.First);
-			secondNamePanel.SetName(tumbler2, NameGeneratorUtility.NameType.Second);
+			firstNamePanel.SetName(PlayerSaveDataManager.Instance.NameTumbler1, NameGeneratorUtility.NameType.First);
+			secondNamePanel.SetName(PlayerSaveDataManager.Instance.NameTumbler2, NameGeneratorUtility.NameType.Second);
 			// Storing the loaded names means Update sees no change until a panel changes.
 			currFirstName = firstNamePanel.Name;
 			currSecondName = secondNamePanel.Name;
