@@ -66,7 +66,7 @@ public class ScanBladeDialog : DialogController
 	/// </summary>
 	public override void Enter()
 	{
-		partsIntro = (BladeIntro) GameObject.Instantiate(Resources.Load<BladeIntro>("UI/BladePartsIntro"));
+		partsIntro = GameObject.Instantiate(Resources.Load<BladeIntro>("UI/BladePartsIntro"));
 		partsIntro.gameObject.SetActive(false);
 		foundOverlay.SetActive(false);
 		hexGrid.Reset();
@@ -222,8 +222,8 @@ public class ScanBladeDialog : DialogController
 				colorBuffer = new Color32[actualWidth * actualHeight];
 				rgbaMat = new OpenCVForUnity.Mat (actualHeight, actualWidth, OpenCVForUnity.CvType.CV_8UC4);
 				texture = new Texture2D(actualWidth, actualHeight, TextureFormat.RGBA32, false);
-				float screenAspect = (float)Screen.width / (float)Screen.height;
-				float texAspect = (float)actualWidth / (float)actualHeight;
+				float screenAspect = (float)Screen.width / Screen.height;
+				float texAspect = (float)actualWidth / actualHeight;
 				float vertFlip = webCamTexture.videoVerticallyMirrored ? -1 : 1f;
 				// Stretches the image vertically by the screen-to-camera aspect ratio and flips it
 				// when the device reports a mirrored feed.
@@ -236,12 +236,12 @@ public class ScanBladeDialog : DialogController
 			OpenCVForUnity.Utils.webCamTextureToMat (webCamTexture, rgbaMat, colorBuffer);
 			// Detection only looks at a centred square whose side is a third of the frame height,
 			// e.g. 160x160 from a 640x480 frame at rows 160..320 and columns 240..400.
-			int width = actualHeight / 3;
-			int xOffset = (actualWidth - width) / 2;
-			OpenCVForUnity.Mat imageCopy = rgbaMat.submat (width, width + width, xOffset, xOffset+width); 
-			List<ArUcoMarker> markers = detector.detectMarkers (imageCopy);
+			int side = actualHeight / 3;
+			int xOffset = (actualWidth - side) / 2;
+			OpenCVForUnity.Mat centreSquare = rgbaMat.submat (side, side + side, xOffset, xOffset+side); 
+			List<ArUcoMarker> markers = detector.detectMarkers (centreSquare);
 			// The submat is released right away; only the marker list is used after this.
-			imageCopy.release();
+			centreSquare.release();
 			// Frames showing zero or several markers are ignored so the result cannot be
 			// ambiguous.
 			if (markers.Count == 1) {
