@@ -1,6 +1,5 @@
 /// <summary>
-/// Message ids used by the AI brain; activate ability and blade damage pair with the literals 400
-/// and 500 other senders use.
+/// Message ids used by the AI brain and the senders of ability and blade damage messages.
 /// </summary>
 public static class NetworkMessageIds
 {
