@@ -448,11 +448,11 @@ public class MultiplayerLounge : MonoBehaviour
             {
                 // Blade slot 0 is the host and 1 the client, the same numbering PlayerInfoMessage
                 // uses.
-                NetworkMessageManager.Instance.SendMessage(NetworkMessageManager.MessageId.CreateBlade, new CreateBladeMessage(0, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageBase.MessageTypes.CREATE_BLADE, new CreateBladeMessage(0, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
             }
             else
             {
-                NetworkMessageManager.Instance.SendMessage(NetworkMessageManager.MessageId.CreateBlade, new CreateBladeMessage(1, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
+                NetworkMessageManager.Instance.SendMessage(NetworkMessageBase.MessageTypes.CREATE_BLADE, new CreateBladeMessage(1, topId, middleId, bottomId, topLevel, middleLevel, bottomLevel), true, 0);
             }
         }
 	}
