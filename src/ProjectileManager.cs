@@ -283,9 +283,9 @@ public class ProjectileManager
 	}
 
 	/// <summary>
-	/// Returns false when the projectile should die: on a ground hit when untargeted, or on contact
-	/// with its target blade. Stop lets the effect fade, and Kill comes one second later in
-	/// ReturnProjectile.
+	/// Returns false when the projectile should die: on a ground hit when untargeted, on contact
+	/// with its target blade, or once the tops are cleared. Stop lets the effect fade, and Kill
+	/// comes one second later in ReturnProjectile.
 	/// </summary>
 	private bool UpdateProjectile(Projectile projectile, float dTime)
 	{
@@ -322,6 +322,17 @@ public class ProjectileManager
 		float len = 999999.9f;
 		if (projectile.mTargetId >= 0)
 		{
+			// The tops are cleared once the battle is over, and a shot still flying dies with it.
+			if (BladeManager.Instance.GetLocalBlade() == null)
+			{
+				if (projectile.mEffect != null)
+				{
+					projectile.mEffect.Stop();
+				}
+				
+				return false;
+			}
+			
 			BeyBlade target = BladeManager.Instance.GetBladeById(projectile.mTargetId);
 			toTarget = target.transform.position - newPos;
 			len = toTarget.magnitude;

@@ -285,6 +285,27 @@ public class BattleTests
     }
 
     [Fact]
+    public void AShotStillFlyingWhenTheTopsAreClearedIsRetiredWithoutAFault()
+    {
+        GameStart game = new GameStart();
+        BladeManager blades = BladeManager.Instance;
+        blades.SetLocalBlade(blades.CreateBeyBlade(1, true, GameStart.Save.GetBladeDescription(0)));
+        blades.SetRemoteBlade(blades.CreateBeyBlade(2, false, blades.GetRandomBlade(1)));
+        // Fired at the rival as a spirit attack fires, far enough off to be still flying.
+        ProjectileManager.Instance.CreateProjectile(new Vector3(5, 3, 5), Vector3.right, 0.2f, 0f, 0.25f, 2,
+            ProjectileManager.EffectId.WaterBall, ProjectileManager.EffectId.WaterExplode, Vector3.zero);
+        game.Play("wait 0.1");
+        Assert.True(ProjectileManager.Instance.DoesProjectileWithTargetExist(2));
+
+        // The next state clears the tops as the battle ends.
+        blades.ClearBlades();
+        int faults = PlayerLoop.sExceptions;
+        game.Play("wait 1.5");
+        Assert.Equal(faults, PlayerLoop.sExceptions);
+        Assert.False(ProjectileManager.Instance.DoesProjectileWithTargetExist(2));
+    }
+
+    [Fact]
     public void TheLaunchMeterRevealsEveryCellAndItsMarkerTurnsOnTheLastCell()
     {
         GameStart game = ComputerOpponent();
